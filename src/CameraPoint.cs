@@ -1,0 +1,61 @@
+using PrineVia;
+using UnityEngine;
+
+/// <summary>
+/// Camerapoints are objects that represent a unique place in the world, from which you can toggle to
+/// in a variety of ways.
+/// </summary>
+public class CameraPoint : MonoBehaviour
+{
+    // Collections to hold the renderers and colliders that are attached directly to this gameObject or any of
+    // its children
+    private MeshRenderer[] _renderers;     
+    private Collider[] _colliders;
+
+    /// <summary>
+    /// Components are gathered once, so renderers or colliders added to children later are not
+    /// toggled.
+    /// </summary>
+    private void Awake()
+    {
+        // Gather components
+        _renderers = GetComponentsInChildren<MeshRenderer>();
+        _colliders = GetComponentsInChildren<Collider>();
+    }
+
+    private void OnEnable()
+    {
+    }
+
+    private void OnDisable()
+    {
+
+    }
+
+    public void ToggleRenderers(bool on)
+    {
+        for (int a = 0; a < _renderers.Length; a++)
+            _renderers[a].enabled = on;
+    }
+
+    public void ToggleColliders(bool on)
+    {
+        for (int a = 0; a < _colliders.Length; a++)
+            _colliders[a].enabled = on;
+    }
+
+    /// <summary>
+    /// Run function when this camera point has been clicked on - tells the managers that the play
+    /// wants to select this camera point.
+    /// </summary>
+    /// <param name="g"></param>
+    private void OnSelected(GameObject g)
+    {
+        // Every camera point receives every selection event, so each filters out selections meant
+        // for other objects.
+        if (g != gameObject)
+            return;
+
+        CameraPointManager.instance.SetActiveCameraPoint(this);
+    }
+}

@@ -1,0 +1,17 @@
+public class OrbitConnectedObject : ConnectedObject {
+
+    public float rotationDegrees = 360;
+    private float _lastProgress;
+    
+    protected override void OnProgressUpdated(Goal g, float progress)
+    {
+        base.OnProgressUpdated(g, progress);
+        // Turns by the change in total progress since the last update, so orbiting is relative and
+        // builds up.
+        float _delta = _totalProgress - _lastProgress;
+        // A full 0..1 sweep is one full turn about g's position on world up; the result is
+        // clamped, so steps are never negative.
+        transform.RotateAround(g.transform.position, UnityEngine.Vector3.up,  UnityEngine.Mathf.Lerp(0, 360, _delta));
+        _lastProgress = _totalProgress;
+    }
+}

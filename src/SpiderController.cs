@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the base movement unchanged.
+/// </summary>
+public class SpiderController : EnemyController 
+{
+}

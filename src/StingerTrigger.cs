@@ -1,0 +1,66 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using DarkTonic.MasterAudio;
+
+public class StingerTrigger : MonoBehaviour
+{
+    public enum StingerType
+    {
+        BigReveal,
+        Tiny,
+        Melodic1,
+        Melodic2,
+        BigReveal2,
+        Calm,
+        Finish
+    }
+
+    public StingerType stingerType;
+
+    public void PlayStinger()
+    {
+        switch(stingerType)
+        {
+            case StingerType.BigReveal:
+                StartCoroutine(Play("Stinger_BigReveal"));
+                break;
+            case StingerType.Melodic1:
+                StartCoroutine(Play("Stinger_Melodic_01"));
+                break;
+            case StingerType.Melodic2:
+                StartCoroutine(Play("Stinger_Melodic_02"));
+                break;
+            case StingerType.Tiny:
+                StartCoroutine(Play("Stinger_Tiny"));
+                break;
+            case StingerType.BigReveal2:
+                StartCoroutine(Play("Stinger_BigReveal_2"));
+                break;
+            case StingerType.Calm:
+                StartCoroutine(Play("Stinger_Calm"));
+                break;
+            case StingerType.Finish:
+                StartCoroutine(Play("Stinger_Finish"));
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Playlists are ducked to half for the stinger's whole length and then restored. If PlaySound
+    /// fails and returns null, the loop throws and the playlists stay lowered.
+    /// </summary>
+    IEnumerator Play(string clip)
+    {
+        PrineVia.TBAudioManager.instance.LowerAllPlaylistsVolume(.5f);
+
+        var result = MasterAudio.PlaySound(clip);
+
+        // Polled once per frame; the coroutine stops if this object is disabled, which also skips
+        // the restore.
+        while (result.ActingVariation.IsPlaying)
+            yield return null;
+
+        PrineVia.TBAudioManager.instance.RestoreAllPlaylistsVolume(.5f);
+    }
+}
