@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using EasyEditor;
-using HedgehogTeam.EasyTouch;
 
 [DisallowMultipleComponent]
 public abstract class BaseNPCAI : CacheTransform

@@ -25,11 +25,12 @@ public class CameraPoint : MonoBehaviour
 
     private void OnEnable()
     {
+        TBReticle.OnObjectSelected += OnSelected;
     }
 
     private void OnDisable()
     {
-
+        TBReticle.OnObjectSelected -= OnSelected;
     }
 
     public void ToggleRenderers(bool on)

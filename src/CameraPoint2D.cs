@@ -79,7 +79,7 @@ public class CameraPoint2D : MonoBehaviour
         if (_visible == true)
         {
             if (_pulse == true)
-                glowSprite.color = _semiTransparentColor;
+                glowSprite.color = _hoverColor;
             else
                 glowSprite.color = _semiTransparentColor;
 

@@ -44,7 +44,7 @@ public class ClimbAnimBehaviour : StateMachineBehaviour {
 
     override public void OnStateExit (Animator animator, AnimatorStateInfo stateInfo, int layerIndex){
         if (callStateExit) {
-            Kid.instance.Controller.SetClimbing(false);
+            StateExit();
         }
     }
 

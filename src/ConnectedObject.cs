@@ -112,7 +112,7 @@ public abstract class ConnectedObject : MonoBehaviour {
         // A player standing on this object is told it is being carried and loses the attention
         // target.
         if (KidIsOnThis()) {
-            Kid.instance.Controller.OnMovedByPlatform();
+            Kid.instance.Controller.OnMovedByPlatform(false);
             Kid.instance.Controller.SetAttentionTarget(null);
         }
         PlayFXOnMovementStart();

@@ -298,6 +298,7 @@ public class Enemy : MonoBehaviour
     IEnumerator ChaseRoutine()
     {
         StartCoroutine(TryToAttack());
+        _lastKidSightedTime = Time.time;
         _EnemyController.SetDestination(Kid.instance.transform.position);
         // This direction is computed once at chase start and reused for every later destination
         // update.
@@ -385,10 +386,10 @@ public class Enemy : MonoBehaviour
         // The ray is flattened to the horizontal and cast from 1 unit up; any collider between
         // enemy and Kid breaks sight.
         Vector3 vectorToKid = Vector3.ProjectOnPlane(Kid.instance.transform.position - transform.position, Vector3.up);
-        Physics.Raycast(transform.position + Vector3.up, vectorToKid, out _hit, vectorToKid.magnitude);
+        bool hitSomething = Physics.Raycast(transform.position + Vector3.up, vectorToKid, out _hit, vectorToKid.magnitude);
         Debug.DrawLine(transform.position + Vector3.up, transform.position + vectorToKid, Color.cyan, _checkForKidTime);
 
-        return _hit.collider.gameObject == Kid.instance.gameObject;                                 //Check to see if the raycast hit the Kid
+        return hitSomething && _hit.collider.gameObject == Kid.instance.gameObject;                                 //Check to see if the raycast hit the Kid
     }
     #endregion
 

@@ -115,7 +115,7 @@ public class EnemyController : MonoBehaviour
 
         Quaternion toRotation = Quaternion.LookRotation(dir);
 
-        Quaternion deltaQuaternion = fromRotation * toRotation;
+        Quaternion deltaQuaternion = toRotation * Quaternion.Inverse(fromRotation);
         float angleToRotate;
         Vector3 axisToRotate;
         deltaQuaternion.ToAngleAxis(out angleToRotate, out axisToRotate);                                   //Do this in case if the time is too big or something and the axis flips directions, this will fix it

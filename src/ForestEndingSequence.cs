@@ -205,7 +205,7 @@ using UnityEngine.UI;
             {
                 _DDRenderer.m_fogColorNear = x;
                 return;
-            }, darkSkyColor, 0.25f).OnComplete(LightningStrikeEnd).SetId("FogTween1b");
+            }, darkSkyColor, 0.25f).SetId("FogTween1b");
 
             DOTween.To(() => _DDRenderer.m_fogColorFar, x =>
             {

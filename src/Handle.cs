@@ -106,6 +106,8 @@ public class Handle : MonoBehaviour
                 _InteractiveObject = GetComponentInParent<PlayerMover>();
                 if (!_InteractiveObject)
                     _InteractiveObject = GetComponentInParent<PlayerSplineMover>();
+                if (!_InteractiveObject)
+                    _InteractiveObject = GetComponentInParent<PlayerGroundMover>();
                 _handleArt = Instantiate(Resources.Load("MoverHandleArt", typeof(HandleArt)), transform.position, Quaternion.identity) as HandleArt;
                 _handleArt.transform.MakeZeroedChildOf( transform );
                 break;
@@ -281,8 +283,8 @@ public class Handle : MonoBehaviour
         // Subscribed only while selected; removed again in OnDeselected and OnDisable.
         Reticle.OnObjectDeselected += OnDeselected;
 
-        // Assumes handle art exists, which only Mover and Rotator handles create.
-        _handleArt.Hide(true);
+        // Only Mover and Rotator handles have art.
+        if (_handleArt != null) _handleArt.Hide(true);
     }
 
     private void OnDeselected(GameObject g)
@@ -318,10 +320,10 @@ public class Handle : MonoBehaviour
 
         // the handle art should always face the reticle (distance doesn't really matter)
         _distanceToReticle = (transform.position - ReticleManager.instance.transform.position).sqrMagnitude;
-        _handleArt.transform.FaceCamera();
+        if (_handleArt != null) _handleArt.transform.FaceCamera();
         // Ratio of squared distances; HandleArt clamps it to 0.5..1, e.g. half the max distance
         // gives 0.25, clamped to 0.5.
-        _handleArt.UpdateRenderer(_distanceToReticle / _sqrMaxReticleDist);
+        if (_handleArt != null) _handleArt.UpdateRenderer(_distanceToReticle / _sqrMaxReticleDist);
     
         // check if we're close enough to the reticle
         if (_distanceToReticle <= _sqrMaxReticleDist)

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Static registry of items. Entries are never removed, so they outlive their scene.
+/// Static registry of items. Items destroyed with their scene are dropped when the next one
+/// registers.
 /// </summary>
 public class ItemsManager : MonoBehaviour
 {
@@ -25,6 +26,7 @@ public class ItemsManager : MonoBehaviour
 
     public static void RegisterItem(Item item) 
     {
+        _Items.RemoveAll(i => i == null);
         _Items.Add(item);
     }
 

@@ -1,4 +1,3 @@
-using SplineMesh;
 using UnityEngine;
 
 /// <summary>
@@ -39,13 +38,11 @@ public class Junction
 
 
 
-    /// <summary>
-    /// connectionActive is accepted but never assigned, so the field keeps its default.
-    /// </summary>
     public Junction(ConnectionPoint connectionPoint1, ConnectionPoint connectionPoint2, bool connectionActive = false)
     {
         this.connectionPoint1 = connectionPoint1;
         this.connectionPoint2 = connectionPoint2;
+        this.connectionActive = connectionActive;
 
         this.drawGizmos = true;
     }

@@ -230,17 +230,16 @@ public class KidAnim : Anim {
 
 	public void BlendLegLayerWeight(float targetWeight)
 	{
-		// The tween id lets a new blend kill the running one, so two blends never fight over layer
-		// 1.
+		// The tween id lets a new blend kill the running one, so two blends never fight over the
+		// leg layer.
 		DOTween.Kill("LegLayer");
-		// The tween always heads to 1 over 0.25 seconds from the current weight; targetWeight does
-		// not take part.
-		DOVirtual.Float(_legLayerWeight, 1f, 0.25f, SetLegLayerWeight).SetId("LegLayer");
+		// The tween heads to targetWeight over 0.25 seconds from the current weight.
+		DOVirtual.Float(_legLayerWeight, targetWeight, 0.25f, SetLegLayerWeight).SetId("LegLayer");
 	}
 
 	public void SetLegLayerWeight(float weight)
 	{
-		_animator.SetLayerWeight(1, weight);
+		_animator.SetLayerWeight((int)animationLayers.animLegLayer, weight);
 		_legLayerWeight = weight;
 	}
 
@@ -314,9 +313,8 @@ public class KidAnim : Anim {
 		// interactionVariants needs an entry for every animation index; Random.Range with an int
 		// upper bound excludes it, so a count of 3 yields 0 to 2.
 		int variant = Random.Range(0, interactionVariants[index]);
-		// The bound checks against the array length, not the variant count for this index, so a
-		// forced variant can exceed that count.
-		if (forceVariant > -1 && forceVariant < interactionVariants.Length)
+		// A forced variant applies only within this index's variant count.
+		if (forceVariant > -1 && forceVariant < interactionVariants[index])
 		{
 			variant = forceVariant;
 		}

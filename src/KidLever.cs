@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ObjectMovementFX;
+using static ObjectMovementFX;
 using DarkTonic.MasterAudio;
 
 /// <summary>

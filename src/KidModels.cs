@@ -3,7 +3,6 @@ using UnityEngine.Audio;
 using UnityEngine.UI;
 using PrineVia;
 using DarkTonic.MasterAudio;
-using RootMotion.FinalIK;
 
 public class KidModels : MonoBehaviour
 {

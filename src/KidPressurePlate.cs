@@ -84,6 +84,7 @@ public class KidPressurePlate : KidInteractiveObject
         {
             // Completion waits for every buddy, so a single plate in a group does nothing on its
             // own.
+            SetComplete(true);
             if (AllBuddiesComplete())
             {
                 CallCompletionEventForSelfAndBuddies();

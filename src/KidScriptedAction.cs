@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections;
 
 public class KidScriptedAction : ScriptedAction {
 
@@ -9,6 +10,14 @@ public class KidScriptedAction : ScriptedAction {
 	}
 
 	public ActionType actionType;
+
+	/// <summary>
+	/// The action carries no target or animation of its own, so it only takes up its delay in the
+	/// group; the Kid is moved or animated by the scene while it plays.
+	/// </summary>
+	public override IEnumerator PlayAction () {
+		yield return new WaitForSeconds (delay);
+	}
 	
 	/// <summary>
 	/// Interrupts the Kid animation and resets the trigger 0.25 s later so it does not linger.

@@ -44,12 +44,13 @@ public class LeverAnimation : MonoBehaviour
     }
     public void Resume()
     {
-        if (string.IsNullOrEmpty(_readiedClip))
+        if (_readiedClip == null)
         {
             return;
         }
 
-        _animation.Play(_readiedClip);
+        // A blank readied clip plays the default clip, as Play does.
+        Play(_readiedClip);
         _readiedClip = null;
     }
 

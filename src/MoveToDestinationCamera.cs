@@ -161,6 +161,7 @@ public class MoveToDestinationCamera : MonoBehaviour
 		if (_destinationMarker != null)
 		{
 			PoolBoss.Despawn(_destinationMarker);
+			_destinationMarker = null;
 		}
 	}
 

@@ -125,16 +125,13 @@ public class NPCController : BaseCharacterController {
         OnBlocked -= AIOnBlocked;
     }
 
-    /// <summary>
-    /// Unlike the other overload, this one does not set _currentAI, so Update keeps running the
-    /// previous AI.
-    /// </summary>
     public void EnableAI(int index) {
         for (int i=0; i<AI.Length; i++) {
             // Every entry must be non-null here, unlike in Awake, which skips null entries.
             AI[i].Disable ();
         }
         AI[index].Enable ();
+        _currentAI = AI[index];
     }
 
     public void EnableAI(BaseNPCAI ai) {

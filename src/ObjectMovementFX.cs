@@ -4,8 +4,8 @@ using DarkTonic.MasterAudio;
 
 /// <summary>
 /// Static lookup from a substance type to its grab, release, loop and bounce sound names plus the
-/// volume and low-pass ranges used while moving. InitializeFXSubstances must run before any Play
-/// call, or GetSoundGroup returns an unset null field and the sound name lookup throws.
+/// volume and low-pass ranges used while moving. GetSoundGroup runs InitializeFXSubstances on first
+/// use.
 /// </summary>
 public static class ObjectMovementFX
 {
@@ -275,6 +275,7 @@ public static class ObjectMovementFX
     /// </summary>
     public static SubstanceFXGroup GetSoundGroup(SubstanceType substance)
     {
+        if (woodGroup == null) InitializeFXSubstances();
         switch (substance)
         {
             case SubstanceType.Wood:

@@ -103,6 +103,7 @@ public class OptionsUI : MonoBehaviour
         if(_sliderSound != null)
         {
             _sliderSound.ActingVariation.Stop(false, false);
+            _sliderSound = null;
         }
         // Clearing the selection releases the slider so the next input is not routed back to it.
         _eventSystem.SetSelectedGameObject(null);
@@ -118,7 +119,7 @@ public class OptionsUI : MonoBehaviour
 
         while (true)
         {
-            if(Random.Range(-1, 0) < 0)
+            if(Random.Range(-1, 1) < 0)
             {
                 scale.y = -1f;
             }

@@ -9,9 +9,8 @@ public class OrbitConnectedObject : ConnectedObject {
         // Turns by the change in total progress since the last update, so orbiting is relative and
         // builds up.
         float _delta = _totalProgress - _lastProgress;
-        // A full 0..1 sweep is one full turn about g's position on world up; the result is
-        // clamped, so steps are never negative.
-        transform.RotateAround(g.transform.position, UnityEngine.Vector3.up,  UnityEngine.Mathf.Lerp(0, 360, _delta));
+        // A full 0..1 sweep turns rotationDegrees about g's position on world up.
+        transform.RotateAround(g.transform.position, UnityEngine.Vector3.up,  rotationDegrees * _delta);
         _lastProgress = _totalProgress;
     }
 }

@@ -4,7 +4,6 @@ using UnityEngine;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using EasyEditor;
 
 public class PlayerInteractiveObject : InteractiveObject 

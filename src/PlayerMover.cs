@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using FullSerializer;
 using DG.Tweening;
 using EasyEditor;
 using DarkTonic.MasterAudio;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using DarkTonic.MasterAudio;
 using EasyEditor;
-using MysterySquiggle;
 
 public class PlayerRotator : PlayerInteractiveObject {
 

@@ -114,14 +114,13 @@ public class ReticleKidNavArrow : Reticle
 
         _kidArrowSpriteRenderer = kidArrowContainer.GetComponentInChildren<SpriteRenderer>();
         
-        // Hide runs here, before the pointer scales are read, so it tweens the pointer toward a
-        // default scale that is still 0 or left over from an earlier instance.
-        Hide();
-
         // These pointer scales are static and are read from ReticlePointer in Awake, so
         // ReticlePointer.instance must already exist when this Awake runs.
         _defaultPointerReticleScale = ReticlePointer.instance.transform.localScale.x;
         _nearPointerReticleScale = _defaultPointerReticleScale * 0.8f;
+
+        // Hide runs after the pointer scales are read, so it tweens the pointer to its default scale.
+        Hide();
     }
 
     protected override void OnEnable()
@@ -509,9 +508,8 @@ public class ReticleKidNavArrow : Reticle
     #region Update
     protected override void OnLateUpdate()
     {
-        // This runs every late update while the child cannot move, so the stop sound and
-        // OnKidMovementEnd repeat on each of those frames.
-        if (!Kid.instance.Controller.CanMove())
+        // A moving arrow is stopped once when the child can no longer move.
+        if (_isMovingKid && !Kid.instance.Controller.CanMove())
         {
             DeactivateNavArrow();
             ReticleManager.instance.UpdateReticleType();

@@ -100,7 +100,7 @@ public class SaveFileUI : MonoBehaviour
         _saveFileSelected = false;
         // The first enable is covered by Unity calling Start; later re-enables replay the intro by
         // hand.
-        if (_started)
+        if (_started || _buttonSelectionRoutine != null)
         {
             StartCoroutine(Start());
         }

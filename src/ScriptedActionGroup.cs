@@ -26,7 +26,7 @@ public class ScriptedActionGroup : MonoBehaviour {
 
 	IEnumerator PlayAction (ScriptedAction action) {
 		_playingActions.Add (action);
-		yield return StartCoroutine (action.PlayAction ());
+		yield return action.StartCoroutine (action.PlayAction ());
 		_playingActions.Remove (action);
 	}
 

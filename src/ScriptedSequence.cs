@@ -86,8 +86,10 @@ public class ScriptedSequence : MonoBehaviour {
 
 	public void PlayNextActionGroup () {
 		// Non-interruptable groups are retried every 0.25 s until the sequence advances; once all
-		// groups finish _index equals the array length and a further call would index past the
-		// end.
+		// groups finish there is nothing left to skip.
+		if (_complete) {
+			return;
+		}
 		if (_sequence [_index].interruptable) {
 			_sequence [_index].StopGroup ();
 			_terminateNestedRoutine = true;

@@ -155,6 +155,7 @@ public class SoundGroupManager : PresetManager
 					{
 						Instantiate( environmentSoundGroups[i].soundGroups[j] );
 					}
+					_loadedEnvironmentGroups.Add( level.environmentType );
 					break;
 				}
 			}

@@ -461,8 +461,8 @@ public class ThirdPersonFollowCamera : MonoBehaviour
 
     public void SetCameraCanMove(bool canMove)
     {
-        // The same flag both roots and permits movement, so canMove true also roots the camera.
-        SetRooted(canMove);
+        // A camera that may not move is rooted.
+        SetRooted(!canMove);
         _canMove = canMove;
     }
 

@@ -107,9 +107,8 @@ public class TrackDef : MonoBehaviour
     public void SetCanConnect(bool val)
     {
         canConnect = val;
-        // This always enables, even when val is false; the enable call itself checks canConnect,
-        // so passing false toggles nothing.
-        _MineCartTrack.EnableAllJunctionsWithTrack(this);
+        if (val) _MineCartTrack.EnableAllJunctionsWithTrack(this);
+        else _MineCartTrack.DisableAllJunctionsWithTrack(this);
     }
 
     public void SetMineCartTrack(MineCartTrack m)

@@ -71,6 +71,18 @@ public class TreasureRoster : ScriptableObject
         treasurePaths.Add(TreasureType.GameKid, "uni-collectible-handheldGameKid-pfb");
         treasurePaths.Add(TreasureType.SparklePen, "uni-collectible-sparklePen-pfb");
         treasurePaths.Add(TreasureType.FloppyArmMan, "uni-collectible-floppyArmMan-pfb");
+        treasurePaths.Add(TreasureType.Robot, "uni-collectible-toyRobot-pfb");
+        treasurePaths.Add(TreasureType.TennisRacket, "uni-collectible-tennisRacket-pfb");
+        treasurePaths.Add(TreasureType.SoccerBall, "uni-collectible-soccerBall-pfb");
+        treasurePaths.Add(TreasureType.CellPhone, "uni-collectible-cellPhone-pfb");
+        treasurePaths.Add(TreasureType.CassetteTape, "uni-collectible-cassetteTape-pfb");
+        treasurePaths.Add(TreasureType.VHSTape, "uni-collectible-vhsTape-pfb");
+        treasurePaths.Add(TreasureType.SockPuppet, "uni-collectible-sockPuppet-pfb");
+        treasurePaths.Add(TreasureType.LaserGun, "uni-collectible-laserGun-pfb");
+        treasurePaths.Add(TreasureType.MagnifyingGlass, "uni-collectible-magnifyingGlass-pfb");
+        treasurePaths.Add(TreasureType.GameController, "uni-collectible-gameController-pfb");
+        treasurePaths.Add(TreasureType.TeddyBear, "uni-collectible-teddyBear-pfb");
+        treasurePaths.Add(TreasureType.DumpTruck, "uni-collectible-dumpTruck-pfb");
     }
 
     /// <summary>
@@ -94,13 +106,10 @@ public class TreasureRoster : ScriptableObject
         return null;
     }
 
-    /// <summary>
-    /// Needs treasurePaths to be built first, either by the instance getter or by
-    /// CreateTreasurePaths.
-    /// </summary>
     static string GetTreasureName(TreasureType treasure)
     {
         string retVal;
+        CreateTreasurePaths();
 
         if (treasurePaths.TryGetValue(treasure, out retVal))
         {

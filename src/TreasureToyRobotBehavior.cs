@@ -36,6 +36,8 @@ public class TreasureToyRobotBehavior : TreasureBehavior {
 
     protected override void OnDisable()
     {
+        _flickerRoutine = null;
+        ToggleImages(false);
         ToggleJoints(false);
         base.OnDisable();
     }

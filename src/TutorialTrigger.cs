@@ -19,9 +19,9 @@ public class TutorialTrigger : MonoBehaviour {
             if(sequenceToStart != null) {
                 sequenceToStart.StartSequence();
             }
-            // Destroys itself whatever destroyOnTrigger is set to, so each trigger fires only
-            // once.
-            Destroy(this.gameObject);
+            if(destroyOnTrigger) {
+                Destroy(this.gameObject);
+            }
         }
     }
 }

@@ -63,6 +63,7 @@ public class WorldMapLevelInfo : MonoBehaviour
             if(_showRoutine != null)
             {
                 StopCoroutine(_showRoutine);
+                _showRoutine = null;
                 _isAnimating = false;
             }
             else
@@ -107,6 +108,7 @@ public class WorldMapLevelInfo : MonoBehaviour
         levelNumberBox.rectTransform.DOScaleY(1f, .25f);
 
         yield return _hideSmallBoxes.WaitForCompletion();
+        _showRoutine = null;
         // After the flag clears, the border flips until the next show or hide sets the lock, so
         // both transitions end this loop.
         _isAnimating = false;

@@ -342,7 +342,7 @@ namespace PrineVia
 			TBGrabbyGlow curHighlight = go.GetComponent<TBGrabbyGlow>();
 			if (curHighlight == null)
 			{
-				highlights.Add(go.AddComponent<TBGrabbyGlow>());
+				highlights.Add(curHighlight = go.AddComponent<TBGrabbyGlow>());
 			}
 			else
 			{
@@ -361,7 +361,7 @@ namespace PrineVia
 			{
 				curHighlight = allRenderers[i].gameObject.GetComponent<TBGrabbyGlow>();
 				if (curHighlight == null)
-					highlights.Add(allRenderers[i].gameObject.AddComponent<TBGrabbyGlow>());
+					highlights.Add(curHighlight = allRenderers[i].gameObject.AddComponent<TBGrabbyGlow>());
 				else
 					highlights.Add(curHighlight);
 

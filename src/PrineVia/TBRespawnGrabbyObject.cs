@@ -23,7 +23,7 @@ namespace PrineVia
 		}
 
 		//--- Class Methods ---//
-		public void OnRelease()
+		public void OnTBGrabbyHandRelease()
 		{
 			Invoke("Respawn", respawnTime);
 		}

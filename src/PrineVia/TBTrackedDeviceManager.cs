@@ -32,6 +32,9 @@ namespace PrineVia
 		{	
 
 			if (TBGameSettings.controllerRequirements.motionControlSupported) {
+				int count = (HasTrackedDevice(TBTrackedDeviceType.LeftController) ? 1 : 0) + (HasTrackedDevice(TBTrackedDeviceType.RightController) ? 1 : 0);
+				initialized = true;
+				ready = count > 0 && count >= TBGameSettings.controllerRequirements.minMotionControllers;
 			}
 		}
 		/// <summary>
@@ -78,11 +81,11 @@ namespace PrineVia
 		{
 			switch (type) {
 			case TBTrackedDeviceType.LeftController:
-				return leftController == null;
+				return leftController != null;
 			case TBTrackedDeviceType.RightController:
-				return rightController == null;
+				return rightController != null;
 			case TBTrackedDeviceType.Gamepad:
-				return gamepad == null;
+				return gamepad != null;
 			}
 			Debug.LogWarning ("Uhh...why are we looking for a tracked device that we don't know about?");
 			return false;

@@ -1,0 +1,44 @@
+// Stands in for the scene files: builds each scene's objects and wires their fields as the
+// inspector would, when the game loads the scene.
+using PrineVia;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+
+public static class Scenes
+{
+    public const string FirstScene = "MainMenu";
+
+    public static void Install()
+    {
+        Engine.BuildScene = Build;
+    }
+
+    public static void LoadFirstScene()
+    {
+        SceneManager.LoadScene(FirstScene);
+        Engine.Step(0f);
+    }
+
+    public static void Build(string scene)
+    {
+        CameraRig();
+        MasterAudioObject();
+    }
+
+    /// <summary>The camera rig every scene carries; its TBCameraRig brings up TBManagers.</summary>
+    public static TBCameraRig CameraRig()
+    {
+        GameObject rig = new GameObject("TBCameraRig");
+        GameObject eye = new GameObject("CenterEyeAnchor");
+        eye.tag = "MainCamera";
+        eye.transform.SetParent(rig.transform, false);
+        eye.AddComponent<Camera>();
+        return rig.AddComponent<TBCameraRig>();
+    }
+
+    public static DarkTonic.MasterAudio.MasterAudio MasterAudioObject()
+    {
+        return new GameObject("MasterAudio").AddComponent<DarkTonic.MasterAudio.MasterAudio>();
+    }
+}

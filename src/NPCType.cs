@@ -1,0 +1,9 @@
+/// <summary>
+/// Kinds of NPC, used to look up each NPC's pooling and sound groups.
+/// </summary>
+public enum NPCType
+{
+	Dog,
+	Spider,
+	Crow
+}

@@ -1,0 +1,7 @@
+namespace PrineVia {
+	public enum TBAVRInputType {
+		ClickButton,
+		AppButton,
+		Touchpad
+	}
+}

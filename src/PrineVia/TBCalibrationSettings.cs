@@ -1,0 +1,7 @@
+using System;
+
+namespace PrineVia {
+	[Serializable]
+	public class TBCalibrationSettings {
+	}
+}

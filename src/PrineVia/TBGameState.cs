@@ -1,0 +1,6 @@
+namespace PrineVia {
+	public enum TBGameState {
+		InGame,
+		Paused
+	}
+}

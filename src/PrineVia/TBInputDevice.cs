@@ -1,0 +1,5 @@
+namespace PrineVia {
+	public enum TBInputDevice {
+		Gamepad
+	}
+}

@@ -1,0 +1,6 @@
+namespace PrineVia {
+	public enum TBTouchpadSwipe {
+		Left,
+		Right
+	}
+}

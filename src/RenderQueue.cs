@@ -1,0 +1,12 @@
+/// <summary>
+/// Material render queue slots, with Unity's queue numbers.
+/// </summary>
+public enum RenderQueue
+{
+	Background = 1000,
+	Geometry = 2000,
+	AlphaTest = 2450,
+	GeometryLast = 2500,
+	Transparent = 3000,
+	Overlay = 4000
+}
