@@ -24,6 +24,12 @@ public static class Scenes
     {
         CameraRig();
         MasterAudioObject();
+        switch (scene)
+        {
+            case "MainMenu": MenuScene.Build(); break;
+            case "WorldMap": WorldMapScene.Build(); break;
+            default: LevelScene.Build(scene); break;
+        }
     }
 
     /// <summary>The camera rig every scene carries; its TBCameraRig brings up TBManagers.</summary>

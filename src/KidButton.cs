@@ -56,8 +56,8 @@ public class KidButton : KidInteractiveObject
         if (!pushed)
         {
             _activated = false;
-            SetCanBeSelected(!_complete);
         }
+        SetCanBeSelected(!pushed && !_complete);
     }
 
     /// <summary>

@@ -13,6 +13,7 @@ using Xunit;
 public class Play : IDisposable
 {
     readonly string _home = Directory.GetCurrentDirectory();
+    readonly string _resources = Engine.ResourcesPath;
     public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
     public Play()
@@ -39,6 +40,7 @@ public class Play : IDisposable
     public void Dispose()
     {
         Engine.Reset();
+        Engine.ResourcesPath = _resources;
         Directory.SetCurrentDirectory(_home);
         try { Directory.Delete(DataFolder, true); } catch (IOException) { }
     }

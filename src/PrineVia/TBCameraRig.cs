@@ -12,6 +12,9 @@ namespace PrineVia {
 		[HideInInspector]
 		public Vector3 cameraScale = Vector3.one;
 
+		public TBTrackedController leftController;
+		public TBTrackedController rightController;
+
 		private Camera _centerCamera;
 
 		public float nearClipPlane {
@@ -27,6 +30,13 @@ namespace PrineVia {
 		private void Awake() {
 			instance = this;
 			new GameObject("TBManagers").AddComponent<TBManagers>();
+		}
+
+		private void Start() {
+			if (TBGameSettings.controllerRequirements.motionControlSupported) {
+				TBMotionController.SetupTrackedDevice(TBTrackedDeviceType.LeftController, leftController);
+				TBMotionController.SetupTrackedDevice(TBTrackedDeviceType.RightController, rightController);
+			}
 		}
 
 		/// <summary>

@@ -32,9 +32,6 @@ namespace PrineVia
 		{	
 
 			if (TBGameSettings.controllerRequirements.motionControlSupported) {
-				int count = (HasTrackedDevice(TBTrackedDeviceType.LeftController) ? 1 : 0) + (HasTrackedDevice(TBTrackedDeviceType.RightController) ? 1 : 0);
-				initialized = true;
-				ready = count > 0 && count >= TBGameSettings.controllerRequirements.minMotionControllers;
 			}
 		}
 		/// <summary>
@@ -74,6 +71,11 @@ namespace PrineVia
 			case TBTrackedDeviceType.Gamepad:
 				gamepad = device;
 				break;
+			}
+			if (TBGameSettings.controllerRequirements.motionControlSupported) {
+				int count = (HasTrackedDevice(TBTrackedDeviceType.LeftController) ? 1 : 0) + (HasTrackedDevice(TBTrackedDeviceType.RightController) ? 1 : 0);
+				initialized = true;
+				ready = count > 0 && count >= TBGameSettings.controllerRequirements.minMotionControllers;
 			}
 		}
 

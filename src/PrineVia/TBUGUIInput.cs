@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -9,7 +10,7 @@ namespace PrineVia {
 	/// to the point hit, and sends pointer enter/exit, down/up and click (click button) events.
 	/// Graphics count when they are raycast targets, their canvas has an enabled GraphicRaycaster,
 	/// and no CanvasGroup above them blocks raycasts. The hit drawn on top wins: higher canvas
-	/// sorting order, then nearer, then deeper in the hierarchy.
+	/// sorting order, then nearer, then later in hierarchy order.
 	/// </summary>
 	public class TBUGUIInput : BaseInputModule {
 		public static TBUGUIInput instance;
@@ -72,7 +73,7 @@ namespace PrineVia {
 		private RaycastResult Raycast(Ray ray) {
 			RaycastResult best = new RaycastResult();
 			int bestOrder = 0;
-			int bestDepth = 0;
+			List<int> bestPath = null;
 			Vector3[] corners = new Vector3[4];
 
 			foreach (Graphic graphic in FindObjectsOfType<Graphic>()) {
@@ -97,18 +98,18 @@ namespace PrineVia {
 				}
 
 				int order = SortingOrder(graphic);
-				int depth = Depth(rect);
+				List<int> path = DrawPath(rect);
 				bool better = !best.isValid
 					|| order > bestOrder
 					|| (order == bestOrder && distance < best.distance - 0.001f)
-					|| (order == bestOrder && Mathf.Abs(distance - best.distance) <= 0.001f && depth > bestDepth);
+					|| (order == bestOrder && Mathf.Abs(distance - best.distance) <= 0.001f && DrawnAfter(path, bestPath));
 				if (better) {
 					best.gameObject = graphic.gameObject;
 					best.distance = distance;
 					best.worldPosition = point;
 					best.worldNormal = -rect.forward;
 					bestOrder = order;
-					bestDepth = depth;
+					bestPath = path;
 				}
 			}
 			return best;
@@ -147,12 +148,22 @@ namespace PrineVia {
 			return 0;
 		}
 
-		private static int Depth(Transform t) {
-			int depth = 0;
+		private static List<int> DrawPath(Transform t) {
+			List<int> path = new List<int>();
 			for (; t != null; t = t.parent) {
-				depth++;
+				path.Insert(0, t.GetSiblingIndex());
 			}
-			return depth;
+			return path;
+		}
+
+		// Later siblings, and children after their parent, are drawn on top.
+		private static bool DrawnAfter(List<int> a, List<int> b) {
+			for (int i = 0; i < a.Count && i < b.Count; i++) {
+				if (a[i] != b[i]) {
+					return a[i] > b[i];
+				}
+			}
+			return a.Count > b.Count;
 		}
 	}
 }

@@ -117,6 +117,7 @@ namespace UnityEngine
         {
             get
             {
+                if (StandIn.Engine.SystemLanguage.HasValue) return StandIn.Engine.SystemLanguage.Value;
                 CultureInfo c = CultureInfo.CurrentUICulture;
                 if (c.Name.StartsWith("zh")) return c.Name.Contains("Hant") || c.Name.EndsWith("TW") || c.Name.EndsWith("HK") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
                 while (!c.IsNeutralCulture && !Equals(c, CultureInfo.InvariantCulture)) c = c.Parent;

@@ -13,6 +13,8 @@ namespace UnityEngine.StandIn
         public static string ResourcesPath { get; set; } = FindResources();
         // Builds the named scene's objects (called by scene loads inside Loading).
         public static Action<string> BuildScene { get; set; }
+        // The device's language as the host sets it; null reads the process's UI culture.
+        public static SystemLanguage? SystemLanguage { get; set; }
 
         internal static readonly List<GameObject> s_Objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
@@ -106,6 +108,7 @@ namespace UnityEngine.StandIn
             SceneManager.Reset();
             PlayerPrefs.Clear();
             DeviceInput.Reset();
+            SystemLanguage = null;
             Resources.ClearCache();
         }
 

@@ -1,0 +1,29 @@
+// Stands in for a level's scene file (Forest01 and the other levels): one small playable level
+// that every level scene gets. Each area of the game adds its objects in a part of its own.
+public static partial class LevelScene
+{
+    public static void Build(string scene)
+    {
+        BuildCore(scene);
+        BuildCamera();
+        BuildGrabObjects();
+        BuildKidObjects();
+        BuildJunkyard();
+        BuildNPCs();
+        BuildSequences();
+        BuildItems();
+        BuildSceneHelpers();
+        BuildHands();
+    }
+
+    static partial void BuildCore(string scene);
+    static partial void BuildCamera();
+    static partial void BuildGrabObjects();
+    static partial void BuildKidObjects();
+    static partial void BuildJunkyard();
+    static partial void BuildNPCs();
+    static partial void BuildSequences();
+    static partial void BuildItems();
+    static partial void BuildSceneHelpers();
+    static partial void BuildHands();
+}
