@@ -14,6 +14,8 @@ public static partial class LevelScene
         BuildItems();
         BuildSceneHelpers();
         BuildHands();
+        LevelEnd.Build();
+        LevelKidAnim.Build();
     }
 
     static partial void BuildCore(string scene);

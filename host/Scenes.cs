@@ -7,7 +7,7 @@ using UnityEngine.StandIn;
 
 public static class Scenes
 {
-    public const string FirstScene = "MainMenu";
+    public const string FirstScene = "menu";
 
     public static void Install()
     {
@@ -26,7 +26,7 @@ public static class Scenes
         MasterAudioObject();
         switch (scene)
         {
-            case "MainMenu": MenuScene.Build(); break;
+            case FirstScene: MenuScene.Build(); break;
             case "WorldMap": WorldMapScene.Build(); break;
             default: LevelScene.Build(scene); break;
         }

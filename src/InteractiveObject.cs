@@ -14,8 +14,6 @@ public abstract class InteractiveObject : MonoBehaviour
     public bool completable;
     [Tooltip("Completion is raised, for this object and every buddy, only once all of them are complete.")]
     public InteractiveObject[] completionBuddies;
-    [Tooltip("Scene wiring for completion: invoked whenever OnInteractionComplete is raised.")]
-    public ObjectEvent completionEvents;
 
     public InteractionEvent OnInteractionComplete;
 
@@ -34,7 +32,6 @@ public abstract class InteractiveObject : MonoBehaviour
     protected virtual void Awake()
     {
         _Goal = GetComponent<Goal>();
-        OnInteractionComplete += InvokeCompletionEvents;
     }
 
     protected virtual void Start()
@@ -250,14 +247,6 @@ public abstract class InteractiveObject : MonoBehaviour
         if (OnInteractionComplete != null)
         {
             OnInteractionComplete();
-        }
-    }
-
-    void InvokeCompletionEvents()
-    {
-        if (completionEvents != null)
-        {
-            completionEvents.Invoke();
         }
     }
 

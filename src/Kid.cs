@@ -362,9 +362,6 @@ public class Kid : MonoBehaviour {
 	IEnumerator PickUpItem(Item i) {
 		SetCanMove(false);
 
-		// Set directly, before EquipItem, so the equip at the end sees the item as already
-		// equipped and skips SetActive, SetEquipped and OnItemEquipped.
-		_equippedItem = i;
 		yield return StartCoroutine(instance.Controller.TurnToFace(Vector3.ProjectOnPlane(GetTargetItem().transform.position - transform.position, Vector3.up)));
 		yield return StartCoroutine(Anim.PickUpItem());
 		// Not awaited: the kid turns toward the camera while the item shrinks.

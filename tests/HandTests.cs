@@ -45,7 +45,7 @@ public class HandTests : IDisposable
             _ball = Grabbable("Ball", new Vector3(0f, 1f, 2f));
         };
         _play.Load("HandsRoom");
-        _play.Frames(2);
+        _play.Seconds(0.3f);
     }
 
     public void Dispose()

@@ -1,0 +1,96 @@
+// Stands in for the items part of a level's scene file: a torch and a key lying on the path, the
+// lock that lets the gate sequence open the gate, the inventory and its HUD, the level's
+// treasure (the roster's for this level) with its notification, and the imaginary items manager
+// with a horn spot, wired as the inspector would.
+using UnityEngine;
+
+public static partial class LevelScene
+{
+    static partial void BuildItems()
+    {
+        LevelItem("Torch", Item.Types.Torch, new Vector3(0.5f, 0.2f, 3f));
+        LevelItem("Key", Item.Types.Key, new Vector3(-5f, 0.2f, 5f));
+
+        GameObject lockObject = new GameObject("GateLock");
+        lockObject.layer = Layers.kidInteraction;
+        lockObject.transform.position = new Vector3(-7f, 0.5f, 7.5f);
+        lockObject.AddComponent<BoxCollider>().size = Vector3.one * 0.4f;
+        KidButton gateLock = lockObject.AddComponent<KidButton>();
+        gateLock.itemRequirement = Item.Types.Key;
+        gateLock.interactionAnimation = KidInteractiveObject.Animations.PickUpAndStash;
+        gateLock.toggleOnEvents = new ObjectEvent();
+        gateLock.toggleOnEvents.AddListener(GateSequence.PlayNextActionGroup);
+
+        GameObject hud = new GameObject("Inventory");
+        hud.transform.SetParent(Object.FindObjectOfType<PrineVia.TBCameraRig>().transform, false);
+        hud.AddComponent<Inventory>();
+        InventoryUI slots = hud.AddComponent<InventoryUI>();
+        slots.slots = new SpriteRenderer[2];
+        for (int i = 0; i < slots.slots.Length; i++)
+        {
+            slots.slots[i] = Child(hud, "Slot" + i, new Vector3(-0.3f + 0.15f * i, -0.5f, 1f)).gameObject.AddComponent<SpriteRenderer>();
+            slots.slots[i].gameObject.SetActive(false);
+        }
+
+        BuildTreasure(new Vector3(-8f, 0.3f, 3f));
+
+        GameObject notification = new GameObject("TreasureNotification");
+        notification.transform.SetParent(Object.FindObjectOfType<PrineVia.TBCameraRig>().transform, false);
+        TreasureNotification note = notification.AddComponent<TreasureNotification>();
+        note.notification = Child(notification, "TreasureFound", new Vector3(0f, -0.3f, 1.5f)).gameObject;
+        note.notification.AddComponent<TextMesh>().text = "Treasure found!";
+
+        GameObject hornPrefab = Prefab("ImaginaryHorn");
+        ImaginaryItem horn = hornPrefab.AddComponent<ImaginaryItem>();
+        horn.itemType = ImaginaryItem.Type.Horn;
+        horn.localPositionOffset = new Vector3(0f, 0.05f, 0.1f);
+        ImaginaryItemsManager imaginary = new GameObject("ImaginaryItemsManager").AddComponent<ImaginaryItemsManager>();
+        imaginary.imaginaryItemDefs = new[] { new ImaginaryItemsManager.ImaginaryItemDef { prefab = horn, itemType = ImaginaryItem.Type.Horn } };
+        GameObject spot = new GameObject("HornSpot");
+        spot.layer = Layers.kidInteraction;
+        spot.transform.position = new Vector3(-8f, 0.3f, 10f);
+        spot.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
+        spot.AddComponent<KidImaginaryItemLocation>().itemType = ImaginaryItem.Type.Horn;
+        if (Object.FindObjectOfType<Player>() == null) new GameObject("Player").AddComponent<Player>();
+    }
+
+    static Item LevelItem(string name, Item.Types type, Vector3 position)
+    {
+        GameObject go = new GameObject(name);
+        go.layer = Layers.kidInteraction;
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.4f;
+        Item item = go.AddComponent<Item>();
+        item.type = type;
+        item.realModel = Child(go, name + "Model", Vector3.zero).gameObject;
+        item.realModel.AddComponent<MeshRenderer>();
+        item.imaginaryModel = Child(go, name + "Imaginary", Vector3.zero).gameObject;
+        item.imaginaryModel.SetActive(false);
+        return item;
+    }
+
+    /// <summary>The treasure the roster assigns to this level, as its nested model prefab.</summary>
+    static void BuildTreasure(Vector3 position)
+    {
+        SceneLookup.ImaginaryFriendScene level = Object.FindObjectOfType<LevelDefinitions>().levelID;
+        TreasureRoster.TreasureType type = TreasureRoster.TreasureType.None;
+        foreach (TreasureRoster.TreasurePairs pair in TreasureRoster.GetTreasurePairs())
+            if (pair.targetScene == level) type = pair.treasure;
+        if (type == TreasureRoster.TreasureType.None) return;
+
+        GameObject go = new GameObject("Treasure");
+        go.layer = Layers.kidInteraction;
+        go.transform.position = position;
+        go.AddComponent<Rigidbody>().isKinematic = true;
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.4f;
+        TreasureModel model = Child(go, "TreasureModel", Vector3.zero).gameObject.AddComponent<TreasureModel>();
+        model.treasureType = type;
+        model.lowResModel = Child(model.gameObject, "LowRes", Vector3.zero).gameObject;
+        model.hiResModel = Child(model.gameObject, "HiRes", Vector3.zero).gameObject;
+        model.presentationAngle = new Vector3(0f, 180f, 0f);
+        KidTreasure treasure = go.AddComponent<KidTreasure>();
+        treasure.model = model;
+        treasure.completable = true;
+        _iconTutorial.displayPositions[0].transform = go.transform;
+    }
+}

@@ -1,0 +1,111 @@
+// Stands in for the NPC part of a level scene file: the dog (its AIs, its animator with the
+// animation-event receivers, the start sequence that sets it following the kid) and, in the first
+// camera zone, a spider patrolling a two-waypoint path across the way ahead.
+using DarkTonic.MasterAudio;
+using UnityEngine;
+
+public static partial class LevelScene
+{
+    static partial void BuildNPCs()
+    {
+        BuildDog(new Vector3(-1.5f, 0f, -1f));
+        BuildSpider(new Vector3(-3f, 0f, 9f), new Vector3(3f, 0f, 9f));
+    }
+
+    static void BuildDog(Vector3 position)
+    {
+        GameObject dog = new GameObject("Dog");
+        dog.layer = Layers.kid;
+        dog.transform.position = position;
+        dog.AddComponent<Rigidbody>().isKinematic = true;
+        CharacterController cc = dog.AddComponent<CharacterController>();
+        cc.radius = 0.2f;
+        cc.height = 0.6f;
+        cc.center = new Vector3(0f, 0.3f, 0f);
+        NPCController npc = dog.AddComponent<NPCController>();
+        npc.groundMask = (1 << Layers.ground) | (1 << Layers.obstacles) | (1 << Layers.narrowGround) | (1 << Layers.noClimb);
+        npc.feelerMask = ~((1 << Layers.kid) | (1 << Layers.kidInteraction));
+        npc.maxSpeed = 2f;
+
+        GameObject model = Child(dog, "DogModel", Vector3.zero).gameObject;
+        npc.animator = model.AddComponent<Animator>();
+        Child(model, "DogMesh", Vector3.zero).gameObject.AddComponent<SkinnedMeshRenderer>();
+        model.AddComponent<DogAnimEvents>();
+        Child(dog, "KidAttentionTarget", new Vector3(0f, 0.4f, 0f));
+        dog.AddComponent<Dog>();
+
+        NPCFollowAI follow = NPCAI<NPCFollowAI>(dog, "FollowKid");
+        follow.targetKid = true;
+        follow.continuous = true;
+        NPCPatrolAI patrol = NPCAI<NPCPatrolAI>(dog, "PatrolLogs");
+        patrol.checkpoint = new[] { Marker("DogCheckpoint_0", new Vector3(-4f, 0f, 2f)), Marker("DogCheckpoint_1", new Vector3(-4f, 0f, -2f)) };
+        patrol.pathEndReaction = NPCPatrolAI.reactionEnum.loop;
+        patrol.blockedReaction = NPCPatrolAI.reactionEnum.reverse;
+        NPCWaitAI sit = NPCAI<NPCWaitAI>(dog, "Sit");
+        sit.waitTime = 2f;
+        npc.AI = new BaseNPCAI[] { follow, patrol, sit };
+
+        // Voice: SoundGroupManager loads the dog's sound groups when the dog wakes.
+        GameObject voice = Prefab("DogSounds");
+        Object.FindObjectOfType<SoundGroupManager>().npcGroups.Add(new SoundGroupManager.NPCSoundGroup { npc = NPCType.Dog, group = voice.AddComponent<DynamicSoundGroupCreator>() });
+
+        // The level's start sequence: the dog follows the kid for good.
+        GameObject sequence = new GameObject("DogStartSequence");
+        sequence.AddComponent<ScriptedSequence>().playOnSceneStart = true;
+        GameObject group = Child(sequence, "FollowKid", Vector3.zero).gameObject;
+        group.AddComponent<ScriptedActionGroup>();
+        CharacterScriptedAction action = Child(group, "EnableFollow", Vector3.zero).gameObject.AddComponent<CharacterScriptedAction>();
+        action.npcCharacter = npc;
+        action.actionType = CharacterScriptedAction.ActionType.EnableSpecificAI;
+        action.specificAI = new CharacterScriptedAction.SpecificAI { ai = follow, untilPathEnd = false, aiEnableDuration = -1f };
+    }
+
+    /// <summary>An AI of an NPC on its own (inactive) child, with empty proximity triggers as the inspector leaves them.</summary>
+    static T NPCAI<T>(GameObject npc, string name) where T : BaseNPCAI
+    {
+        GameObject go = Child(npc, name, Vector3.zero).gameObject;
+        go.SetActive(false);
+        T ai = go.AddComponent<T>();
+        ai.activateTrigger = new BaseNPCAI.ProxTriggerClass[0];
+        ai.disableTrigger = new BaseNPCAI.ProxTriggerClass[0];
+        return ai;
+    }
+
+    static Transform Marker(string name, Vector3 position, Transform parent = null)
+    {
+        Transform t = new GameObject(name).transform;
+        t.SetParent(parent, false);
+        t.position = position;
+        return t;
+    }
+
+    static void BuildSpider(Vector3 from, Vector3 to)
+    {
+        GameObject path = new GameObject("SpiderPath");
+        path.transform.SetParent(ZoneA, false);
+        PatrolPath patrolPath = path.AddComponent<PatrolPath>();
+        patrolPath.waypoints = new[] { Marker("Waypoint", from, path.transform), Marker("Waypoint", to, path.transform) };
+        foreach (Transform w in patrolPath.waypoints) w.gameObject.AddComponent<Waypoint>();
+
+        GameObject spider = new GameObject("Spider");
+        spider.transform.SetParent(ZoneA, false);
+        spider.transform.position = from;
+        spider.AddComponent<Rigidbody>();
+        BoxCollider body = spider.AddComponent<BoxCollider>();
+        body.center = new Vector3(0f, 0.3f, 0f);
+        body.size = new Vector3(1f, 0.6f, 1f);
+        Child(spider, "SpiderModel", Vector3.zero).gameObject.AddComponent<Animator>();
+        spider.AddComponent<EnemyAnim>();
+        SpiderController controller = spider.AddComponent<SpiderController>();
+        controller.maxMovementSpeed = 2f;
+        controller.acceleration = 4f;
+        controller.deceleration = 4f;
+        Enemy enemy = spider.AddComponent<Enemy>();
+        enemy.npcType = NPCType.Spider;
+        enemy.startingState = Enemy.State.Patrol;
+        enemy.patrolPath = patrolPath;
+        enemy.minPauseTime = 0.5f;
+        enemy.maxPauseTime = 1f;
+        enemy._wallCheckMask = 1 << Layers.obstacles;
+    }
+}
