@@ -9,7 +9,7 @@ public static partial class LevelScene
     static partial void BuildNPCs()
     {
         BuildDog(new Vector3(-1.5f, 0f, -1f));
-        BuildSpider(new Vector3(-3f, 0f, 9f), new Vector3(3f, 0f, 9f));
+        BuildSpider(new Vector3(-3f, 0f, 7f), new Vector3(3f, 0f, 7f));
     }
 
     static void BuildDog(Vector3 position)

@@ -58,6 +58,7 @@ public static class Commands
                 Frames(1);
                 break;
             case "select": Select(line.Substring(line.IndexOf(' ') + 1)); Frames(1); break;
+            case "slide": Slide(w[1], Number(w[2])); Frames(1); break;
             case "tree": foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>()) if (t.parent == null) Print(t, ""); break;
             default: throw new ArgumentException("unknown command: " + w[0]);
         }
@@ -88,6 +89,23 @@ public static class Commands
             }
         }
         throw new ArgumentException("no active button named " + name);
+    }
+
+    /// <summary>Drags the active slider of that name to a value, as the pointer's drag on it would.</summary>
+    public static void Slide(string name, float value)
+    {
+        foreach (UnityEngine.UI.Slider slider in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Slider>())
+        {
+            if (slider.name == name && slider.isActiveAndEnabled)
+            {
+                UnityEngine.EventSystems.PointerEventData pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+                UnityEngine.EventSystems.ExecuteEvents.Execute(slider.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+                slider.value = value;
+                UnityEngine.EventSystems.ExecuteEvents.Execute(slider.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);
+                return;
+            }
+        }
+        throw new ArgumentException("no active slider named " + name);
     }
 
     /// <summary>Prints an object and its active children, one a line, indented.</summary>

@@ -19,8 +19,8 @@ public class NPCTests
         var spider = GameObject.Find("Spider").transform;
         play.Seconds(1);
         foreach (var a in new string[0]) { Commands.Run("aim "+a); play.Frames(2); _out.WriteLine(a+" reticle "+ReticleManager.instance.transform.position+" rig "+PrineVia.TBCameraRig.instance.transform.position+" cam "+ThirdPersonFollowCamera.instance.transform.position); }
-        foreach (var a in new[] { "0 -10", "0 -8" }) { Commands.Run("aim " + a); Commands.Run("click"); Commands.Run("release"); play.Seconds(3); }
-        for (int i = 0; i < 30; i++)
+        Commands.Run("aim 0 -10"); Commands.Run("click");
+        for (int i = 0; i < 20; i++)
         {
             play.Seconds(0.5f);
             _out.WriteLine($"t={Time.time:F1} kid={Kid.instance.transform.position} emo={KidEmotionController.GetCurrentEmotion()} dog={dog.position} spider={spider.position} fwd={spider.forward}");
