@@ -18,14 +18,15 @@ public static partial class LevelScene
 
         new GameObject("CameraZoneManager").AddComponent<CameraZoneManager>();
 
-        // Zone A: the start, along +z from the kid. Its trigger at z 14 leads to zone B.
+        // Zone A: the start, along +z from the kid. Its trigger at the far left (x -8, z 14) leads
+        // to zone B.
         CameraZone a = Zone("CameraZone_A", Vector3.zero, true);
         ZoneA = a.transform;
         // Zone B: off to the side at x 40, with its own ground.
         CameraZone b = Zone("CameraZone_B", new Vector3(40f, 0f, 0f), false);
         ZoneB = b.transform;
         Ground("Ground_B", new Vector3(40f, -0.5f, 10f), new Vector3(20f, 1f, 40f), ZoneB);
-        CameraZoneTrigger toB = ZoneTrigger("ZoneTrigger_AtoB", a, new Vector3(0f, 1f, 14f), new Vector3(0f, 0f, 16.5f), new Vector3(0f, 0f, 11.5f));
+        CameraZoneTrigger toB = ZoneTrigger("ZoneTrigger_AtoB", a, new Vector3(-8f, 1f, 14f), new Vector3(-8f, 0f, 16.5f), new Vector3(-8f, 0f, 11.5f));
         CameraZoneTrigger toA = ZoneTrigger("ZoneTrigger_BtoA", b, new Vector3(40f, 1f, 6f), new Vector3(40f, 0f, 3.5f), new Vector3(40f, 0f, 8.5f));
         toB.pairedZoneTrigger = toA;
         toA.pairedZoneTrigger = toB;
@@ -38,7 +39,7 @@ public static partial class LevelScene
         ladder.transform.rotation = Quaternion.LookRotation(Vector3.right);
         BoxCollider box = ladder.AddComponent<BoxCollider>();
         box.center = new Vector3(0f, 1.5f, 0f);
-        box.size = new Vector3(0.8f, 3f, 0.8f);
+        box.size = new Vector3(1.4f, 3f, 0.8f);
         ladder.AddComponent<Ladder>();
 
         // A step 0.8 high (a medium climb) right of the start, and a pillar across a 2 wide gap
@@ -46,8 +47,8 @@ public static partial class LevelScene
         Ground("Step", new Vector3(7f, 0.4f, -1f), new Vector3(1.5f, 0.8f, 1.5f), ZoneA);
         Ground("Pillar", new Vector3(13f, -0.5f, 2f), new Vector3(2f, 1f, 2f), ZoneA);
 
-        // A low raft ahead on the left: standing on it raises its events and carries the kid.
-        GameObject raft = Ground("Raft", new Vector3(-2f, 0.1f, 9f), new Vector3(2f, 0.2f, 2f), ZoneA);
+        // A low raft ahead on the right: standing on it raises its events and carries the kid.
+        GameObject raft = Ground("Raft", new Vector3(3f, 0.1f, 9.5f), new Vector3(2f, 0.2f, 2f), ZoneA);
         raft.isStatic = false;
         KidStandingOnPlatformEvent stand = raft.AddComponent<KidStandingOnPlatformEvent>();
         stand.OnKidStandOnObject = new KidStandingOnPlatformEvent.GroundedEvent();

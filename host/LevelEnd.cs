@@ -1,10 +1,10 @@
-// Stands in for the level-end part of a level's scene file: the trigger zone at the far end of the level with
-// the point the kid walks off to, and the level's story panels, one per kid type.
+// Stands in for the level-end part of a level's scene file: the trigger zone at the far end of the level (the back
+// of camera zone B) with the point the kid walks off to, and the level's story panels, one per kid type.
 using UnityEngine;
 
 public static class LevelEnd
 {
-    public static readonly Vector3 Position = new Vector3(0f, 1f, 12f);
+    public static readonly Vector3 Position = new Vector3(40f, 1f, 20f);
 
     public static void Build()
     {

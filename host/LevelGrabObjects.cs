@@ -91,7 +91,7 @@ public static partial class LevelScene
         Transform gateGroup = GrabGroup("GateGroup", new Vector3(4f, 0f, 1f));
         GameObject gateGo = GrabBody("Gate", gateGroup, new Vector3(0f, 0.75f, 0f), new Vector3(2f, 1.5f, 0.2f));
         Gate = gateGo.AddComponent<PlayerMover>();
-        Gate.movementParameters = new MovementParameters { movementAxis = Axis.Y, movementSpace = Space.Self, distanceLimit = 1.5f };
+        Gate.movementParameters = new MovementParameters { movementAxis = Axis.Y, movementSpace = Space.Self, distanceLimit = 1.5f, interactionPlane = InteractionPlane.Vertical };
         Gate.positionSettledEvents = new PlayerMover.PositionSettledDef[0];
         Gate.dangerZones = new List<DangerZone>();
         GrabHandle(gateGo, PlayerInteractiveObject.Type.Mover, skin, new Vector3(0f, 0f, -0.15f));
@@ -127,8 +127,8 @@ public static partial class LevelScene
         Barrel.dangerZones = new List<DangerZone>();
         GrabHandle(barrelGo, PlayerInteractiveObject.Type.Mover, skin, new Vector3(0f, 0.45f, 0f));
 
-        // The nudge spot below the ledge: pulling up nudges the kid.
-        GameObject nudgeGo = GrabBody("NudgeSpot", null, new Vector3(1.5f, 0.5f, 0f), new Vector3(0.6f, 0.6f, 0.6f));
+        // The nudge spot at the foot of the ledge: pulling up nudges the kid.
+        GameObject nudgeGo = GrabBody("NudgeSpot", null, new Vector3(4.2f, 0.3f, 3.5f), new Vector3(0.6f, 0.6f, 0.6f));
         NudgeSpot = nudgeGo.AddComponent<Nudge>();
         NudgeSpot.dangerZones = new List<DangerZone>();
         GrabHandle(nudgeGo, PlayerInteractiveObject.Type.Kid, skin, new Vector3(0f, 0.35f, 0f));

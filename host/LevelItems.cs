@@ -1,4 +1,4 @@
-// Stands in for the items part of a level's scene file: a torch and a key lying on the path, the
+// Stands in for the items part of a level's scene file: the item icons, a torch and a key lying on the path, the
 // lock that lets the gate sequence open the gate, the inventory and its HUD, the level's
 // treasure (the roster's for this level) with its notification, and the imaginary items manager
 // with a horn spot, wired as the inspector would.
@@ -8,15 +8,30 @@ public static partial class LevelScene
 {
     static partial void BuildItems()
     {
-        LevelItem("Torch", Item.Types.Torch, new Vector3(0.5f, 0.2f, 3f));
-        LevelItem("Key", Item.Types.Key, new Vector3(-5f, 0.2f, 5f));
+        InteractionIconManager icons = Object.FindObjectOfType<GameManagers>().gameObject.AddComponent<InteractionIconManager>();
+        icons.interactionSets = new InteractionIconManager.InteractionSpriteSet[0];
+        GameObject iconPrefab = Prefab("InteractionIcon");
+        iconPrefab.layer = Layers.kidInteraction;
+        iconPrefab.AddComponent<SphereCollider>().isTrigger = true;
+        icons.interactionIconPrefab = iconPrefab.AddComponent<InteractionIcon>();
+        icons.interactionIconPrefab.actionIconRenderer = Child(iconPrefab, "ActionIcon", Vector3.zero).gameObject.AddComponent<SpriteRenderer>();
+        icons.interactionIconPrefab.nodeRenderer = Child(iconPrefab, "Node", Vector3.zero).gameObject.AddComponent<SpriteRenderer>();
+        icons.itemSets = new[]
+        {
+            new InteractionIconManager.ItemSpriteSet { itemType = Item.Types.Torch, sprite = Blank("icon_torch") },
+            new InteractionIconManager.ItemSpriteSet { itemType = Item.Types.Key, sprite = Blank("icon_key") }
+        };
 
-        GameObject lockObject = new GameObject("GateLock");
+        LevelItem("Torch", Item.Types.Torch, new Vector3(0.5f, 0.2f, 3f));
+        LevelItem("Key", Item.Types.Key, new Vector3(-0.5f, 0.2f, 5f));
+
+        GameObject lockObject = new GameObject("KeyLock");
         lockObject.layer = Layers.kidInteraction;
-        lockObject.transform.position = new Vector3(-7f, 0.5f, 7.5f);
+        lockObject.transform.position = new Vector3(3f, 0.5f, 7f);
         lockObject.AddComponent<BoxCollider>().size = Vector3.one * 0.4f;
         KidButton gateLock = lockObject.AddComponent<KidButton>();
         gateLock.itemRequirement = Item.Types.Key;
+        gateLock.interactionLocation = Child(lockObject, "KidSpot", new Vector3(0f, -0.5f, -0.9f));
         gateLock.interactionAnimation = KidInteractiveObject.Animations.PickUpAndStash;
         gateLock.toggleOnEvents = new ObjectEvent();
         gateLock.toggleOnEvents.AddListener(GateSequence.PlayNextActionGroup);
@@ -32,7 +47,7 @@ public static partial class LevelScene
             slots.slots[i].gameObject.SetActive(false);
         }
 
-        BuildTreasure(new Vector3(-8f, 0.3f, 3f));
+        BuildTreasure(new Vector3(2f, 0.3f, 5f));
 
         GameObject notification = new GameObject("TreasureNotification");
         notification.transform.SetParent(Object.FindObjectOfType<PrineVia.TBCameraRig>().transform, false);
@@ -48,7 +63,7 @@ public static partial class LevelScene
         imaginary.imaginaryItemDefs = new[] { new ImaginaryItemsManager.ImaginaryItemDef { prefab = horn, itemType = ImaginaryItem.Type.Horn } };
         GameObject spot = new GameObject("HornSpot");
         spot.layer = Layers.kidInteraction;
-        spot.transform.position = new Vector3(-8f, 0.3f, 10f);
+        spot.transform.position = new Vector3(-6f, 0.3f, 11f);
         spot.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
         spot.AddComponent<KidImaginaryItemLocation>().itemType = ImaginaryItem.Type.Horn;
         if (Object.FindObjectOfType<Player>() == null) new GameObject("Player").AddComponent<Player>();
@@ -91,6 +106,7 @@ public static partial class LevelScene
         KidTreasure treasure = go.AddComponent<KidTreasure>();
         treasure.model = model;
         treasure.completable = true;
+        treasure.interactionLocation = Child(go, "KidSpot", new Vector3(0f, -0.3f, -0.6f));
         _iconTutorial.displayPositions[0].transform = go.transform;
     }
 }

@@ -1,6 +1,7 @@
 // Stands in for the NPC part of a level scene file: the dog (its AIs, its animator with the
 // animation-event receivers, the start sequence that sets it following the kid) and, in the first
-// camera zone, a spider patrolling a two-waypoint path across the way ahead.
+// camera zone, a spider patrolling a two-waypoint path along the left edge; a crow perched on the
+// stone slab, which flies off when the slab is grabbed.
 using DarkTonic.MasterAudio;
 using UnityEngine;
 
@@ -9,7 +10,37 @@ public static partial class LevelScene
     static partial void BuildNPCs()
     {
         BuildDog(new Vector3(-1.5f, 0f, -1f));
-        BuildSpider(new Vector3(-3f, 0f, 7f), new Vector3(3f, 0f, 7f));
+        BuildSpider(new Vector3(-8.5f, 0f, 9f), new Vector3(-8.5f, 0f, 16f));
+        BuildCrow(Slab);
+    }
+
+    static void BuildCrow(PlayerInteractiveObject perch)
+    {
+        GameObject crow = new GameObject("Crow");
+        crow.transform.SetParent(perch.transform, false);
+        crow.transform.localPosition = new Vector3(0.4f, 0.5f, 0.3f);
+        GameObject model = Child(crow, "CrowModel", Vector3.zero).gameObject;
+        model.AddComponent<Animation>();
+        model.AddComponent<BirdAnimEvents>().beak = Child(model, "Beak", new Vector3(0f, 0.2f, 0.15f));
+        BirdLegacyAnim anim = crow.AddComponent<BirdLegacyAnim>();
+        string[] clips = { "walk", "idle_peck", "perch_idle", "takeoff", "fly_off", "squawk", "threat" };
+        anim.animationDefs = new LegacyAnim.AnimationDef[clips.Length];
+        for (int i = 0; i < clips.Length; i++)
+        {
+            AnimationClip clip = new AnimationClip { name = clips[i], legacy = true };
+            clip.SetCurve("", typeof(Transform), "localPosition.y", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1.5f, 0f)));
+            anim.animationDefs[i] = new LegacyAnim.AnimationDef { animName = clips[i], animClip = clip };
+        }
+        anim.animationGroups = new[]
+        {
+            new LegacyAnim.AnimGroup { groupName = "Idle", anims = new[] { "idle_peck" } },
+            new LegacyAnim.AnimGroup { groupName = "PerchIdle", anims = new[] { "perch_idle" } },
+            new LegacyAnim.AnimGroup { groupName = "FlyAway", anims = new[] { "takeoff", "fly_off" } },
+            new LegacyAnim.AnimGroup { groupName = "Squawk", anims = new[] { "squawk" } },
+            new LegacyAnim.AnimGroup { groupName = "Threat", anims = new[] { "threat" } },
+        };
+        AmbientBird bird = crow.AddComponent<AmbientBird>();
+        bird.reactionInteractiveObjects = new[] { new AmbientBird.ReactionInteractiveObject { interactiveObject = perch, reactOnMove = true } };
     }
 
     static void BuildDog(Vector3 position)
@@ -98,8 +129,9 @@ public static partial class LevelScene
         spider.AddComponent<EnemyAnim>();
         SpiderController controller = spider.AddComponent<SpiderController>();
         controller.maxMovementSpeed = 2f;
-        controller.acceleration = 4f;
-        controller.deceleration = 4f;
+        controller.acceleration = 8f;
+        controller.deceleration = 8f;
+        controller.hardStopDistance = 0f;
         Enemy enemy = spider.AddComponent<Enemy>();
         enemy.npcType = NPCType.Spider;
         enemy.startingState = Enemy.State.Patrol;

@@ -15,7 +15,7 @@ public static partial class LevelScene
         BuildTutorialBubble();
 
         KeyGate = new GameObject("KeyGate");
-        KeyGate.transform.position = new Vector3(-7f, 1f, 8.5f);
+        KeyGate.transform.position = new Vector3(4.2f, 1f, 8f);
         KeyGate.AddComponent<BoxCollider>().size = new Vector3(3f, 2f, 0.2f);
 
         GameObject seq = new GameObject("GateSequence");
@@ -32,7 +32,7 @@ public static partial class LevelScene
         CharacterScriptedAction toGate = Action<CharacterScriptedAction>(wait, "DogToGate");
         toGate.npcCharacter = dog;
         toGate.actionType = CharacterScriptedAction.ActionType.MoveToPoint;
-        toGate.moveToPoint = new CharacterScriptedAction.MoveToPoint { destinationLocation = Marker("DogGateSpot", new Vector3(-6f, 0f, 7.5f)) };
+        toGate.moveToPoint = new CharacterScriptedAction.MoveToPoint { destinationLocation = Marker("DogGateSpot", new Vector3(2.5f, 0f, 7.5f)) };
         GenericScriptedAction bark = Action<GenericScriptedAction>(wait, "Bark");
         bark.actionType = GenericScriptedAction.ActionType.PlaySound;
         bark.delay = 1f;
@@ -61,9 +61,9 @@ public static partial class LevelScene
         again.specificAI = new CharacterScriptedAction.SpecificAI { ai = dog.GetComponentInChildren<NPCFollowAI>(true), untilPathEnd = false, aiEnableDuration = 2f };
 
         GameObject zone = new GameObject("GateSequenceTrigger");
-        zone.transform.position = new Vector3(-7f, 1.1f, 6.5f);
+        zone.transform.position = new Vector3(2.5f, 1.1f, 6.4f);
         zone.AddComponent<BoxCollider>().isTrigger = true;
-        zone.GetComponent<BoxCollider>().size = new Vector3(2f, 1.8f, 1f);
+        zone.GetComponent<BoxCollider>().size = new Vector3(2f, 1.8f, 0.6f);
         TriggerVolume volume = zone.AddComponent<TriggerVolume>();
         volume.requiredTag = "";
         volume.OnEnter = new ObjectEvent();
@@ -85,13 +85,13 @@ public static partial class LevelScene
         iconTutorial.sequence = TutorialSequences.Sequence.InteractionIconUsage;
         iconTutorial.displayPositions = new TutorialSequences.DisplayPositions[2];
         iconTutorial.displayPositions[0] = new TutorialSequences.DisplayPositions();
-        iconTutorial.displayPositions[1] = new TutorialSequences.DisplayPositions { transform = Marker("IconTutorialBubble", new Vector3(-7f, 2f, 3f), iconTutorial.transform) };
+        iconTutorial.displayPositions[1] = new TutorialSequences.DisplayPositions { transform = Marker("IconTutorialBubble", new Vector3(1f, 2f, 5f), iconTutorial.transform) };
         _iconTutorial = iconTutorial;
         GameObject trigger = new GameObject("IconTutorialTrigger");
-        trigger.transform.position = new Vector3(-5f, 0.6f, 3.5f);
+        trigger.transform.position = new Vector3(0.5f, 0.6f, 4f);
         BoxCollider box = trigger.AddComponent<BoxCollider>();
         box.isTrigger = true;
-        box.size = new Vector3(4f, 1f, 0.5f);
+        box.size = new Vector3(3f, 1f, 0.4f);
         TutorialTrigger tutorialTrigger = trigger.AddComponent<TutorialTrigger>();
         tutorialTrigger.sequenceToStart = iconTutorial;
         tutorialTrigger.sequenceToEnd = movement;

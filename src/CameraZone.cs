@@ -85,6 +85,7 @@ public class CameraZone : MonoBehaviour
 	private void OnDisable()
 	{
 		CameraZoneManager.OnZoneChanged -= OnZoneChanged;
+		Kid.OnFail -= OnKidFail;
 	}
 	
 	private void OnZoneChanged(CameraZone zone)

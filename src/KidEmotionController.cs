@@ -19,6 +19,9 @@ public class KidEmotionController : MonoBehaviour {
 	/// </summary>
 	private static KidEmotionController.Emotions _defaultEmotion;
 
+	// A new kid's animator starts without emotion layers, so the state starts over with it.
+	void Awake() { _currentEmotion = Emotions.Normal; _defaultEmotion = Emotions.Normal; }
+
 	public static void SetEmotion(Emotions emotion, float blendTime = -1f) {
 		// Repeats return early, which also skips the animator call and its blend time.
 		if(_currentEmotion == emotion) {

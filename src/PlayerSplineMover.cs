@@ -437,11 +437,10 @@ public class PlayerSplineMover : PlayerInteractiveObject
         if (!hardOverride)
         {
             // The step from the last applied progress is capped at lerpSpeed * deltaTime. At 1.4
-            // and 60 fps that is about 0.023 alpha per frame. The capped delta is then added on
-            // top of the new value.
+            // and 60 fps that is about 0.023 alpha per frame.
             _clampedDeltaSplineProgress = Mathf.Clamp(_splineProgress - _lastSplineProgress, -(lerpSpeed * Time.deltaTime), (lerpSpeed * Time.deltaTime));
 
-            _splineProgress += _clampedDeltaSplineProgress;
+            _splineProgress = _lastSplineProgress + _clampedDeltaSplineProgress;
             _splineProgress = Mathf.Clamp01(_splineProgress);
         }
 

@@ -6,7 +6,8 @@ using DarkTonic.MasterAudio;
 /// <summary>
 /// Base of the objects that play forward and back when triggered (scene events, levers, plates,
 /// other scripts). PlayForward/PlayReverse (optionally delayed) stop whatever is running and start
-/// the subclass's loop; when it ends, CompleteForward/CompleteReverse raise the completion events.
+/// the subclass's loop; when it ends, CompleteForward raises OnForwardComplete and CompleteReverse
+/// is the subclasses' hook.
 /// Also carries riders and the movement sound / MoverFX hooks.
 /// </summary>
 public abstract class TriggeredObject : MonoBehaviour
@@ -17,9 +18,8 @@ public abstract class TriggeredObject : MonoBehaviour
     public TriggerEvent OnPlayReverse;
     public TriggerEvent OnBounce;
 
-    [Tooltip("Scene wiring: invoked when a forward / reverse movement has finished.")]
+    [Tooltip("Scene wiring: invoked when a forward movement has finished (e.g. a crane's return).")]
     public ObjectEvent OnForwardComplete;
-    public ObjectEvent OnReverseComplete;
 
     [Header("Audio & VFX Settings")]
     public ObjectMovementFX.SubstanceType movementSounds;
@@ -179,10 +179,6 @@ public abstract class TriggeredObject : MonoBehaviour
 
     protected virtual void CompleteReverse()
     {
-        if (OnReverseComplete != null)
-        {
-            OnReverseComplete.Invoke();
-        }
     }
 
     public virtual void ResetObject()

@@ -3,24 +3,39 @@ using System.Collections.Generic;
 using System.Globalization;
 using PrineVia;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
 /// Issue 8: the objects the player grabs in the level (host/LevelGrabObjects.cs), played with the
-/// controller: aim at a handle, click, move the aim, release.
+/// controller as the player does: aim at a handle, click, move the aim, release.
 /// </summary>
-public class GrabTests
+public class GrabTests : IDisposable
 {
     readonly List<string> _log = new List<string>();
+    Play _play;
+
+    void OnLog(string message, string stack, LogType type) { _log.Add(message); }
 
     Play Level()
     {
-        Play play = new Play();
-        Application.logMessageReceived += (m, s, t) => _log.Add(t == LogType.Exception ? m + s : m);
-        play.Load("Forest01");
-        play.Seconds(2.5f);
-        return play;
+        _play = new Play();
+        Application.logMessageReceived += OnLog;
+        _play.Load("Forest01");
+        _play.Seconds(2.5f);
+        return _play;
+    }
+
+    /// <summary>
+    /// Unloads the level as a scene change would (OnDisable unhooks the game's static events), as
+    /// Engine.Reset destroys objects without sending it.
+    /// </summary>
+    public void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+            if (t.parent == null) UnityEngine.Object.Destroy(t.gameObject);
+        _play.Frames(1);
+        _play.Dispose();
     }
 
     /// <summary>Points the controller at a world point; the arm model moves the ray's origin with the aim, so twice.</summary>
@@ -35,65 +50,335 @@ public class GrabTests
         }
     }
 
-    static Vector3 HandleOf(PlayerInteractiveObject o) { return o.GetComponentInChildren<Handle>().transform.position; }
+    static Handle HandleOf(PlayerInteractiveObject o) { return o.GetComponentInChildren<Handle>(); }
 
-    /// <summary>Aims at the object's handle and presses the click button.</summary>
-    static void Grab(Play play, PlayerInteractiveObject o)
+    /// <summary>Aims at the object's handle, clicks, then holds the aim at handle + offset for a while.</summary>
+    static void Drag(Play play, PlayerInteractiveObject o, Vector3 offset, float seconds)
     {
-        Aim(HandleOf(o));
-        play.Frames(2);
+        Vector3 h = HandleOf(o).transform.position;
+        Aim(h);
+        play.Frames(5);
         Commands.Run("click");
         play.Frames(2);
-    }
-
-    /// <summary>Moves the aim to handle + offset and holds it there.</summary>
-    static void Drag(Play play, Vector3 handleStart, Vector3 offset, float seconds)
-    {
-        Aim(handleStart + offset);
+        Aim(h + offset);
         play.Seconds(seconds);
     }
 
-    int Count(string line) { return _log.FindAll(l => l == line).Count; }
+    static void Release(Play play, float seconds = 1.5f)
+    {
+        Commands.Run("release");
+        play.Seconds(seconds);
+    }
+
+    bool Logged(string line) { return _log.Contains(line); }
 
     [Fact]
     public void Probe()
     {
-        using Play play = Level();
-        PlayerMover slab = LevelScene.Slab;
-        Vector3 h = HandleOf(slab);
-        Grab(play, slab);
-        Drag(play, h, Vector3.right * 3f, 2f);
-        Console.WriteLine("slab " + slab.transform.position + " crate " + GameObject.Find("Crate").transform.position + " bridge " + GameObject.Find("Bridge").transform.position);
-        Commands.Run("release");
-        play.Seconds(2f);
-        Console.WriteLine("slab " + slab.transform.position);
-
-        PlayerRotator crank = LevelScene.Crank;
-        h = HandleOf(crank);
-        Grab(play, crank);
-        Console.WriteLine("selected " + ReticleManager.instance.GetSelectedInteractiveObject());
-        Drag(play, h, Vector3.right * 1.5f, 1f);
-        Console.WriteLine("crank " + crank.GetRotationAmount() + " " + crank.transform.eulerAngles + " gear " + GameObject.Find("Gear").transform.eulerAngles);
-        Drag(play, h, Vector3.right * 1.5f + Vector3.forward * 1.5f, 1f);
-        Console.WriteLine("crank " + crank.GetRotationAmount() + " " + crank.transform.eulerAngles + " gear " + GameObject.Find("Gear").transform.eulerAngles);
-        Commands.Run("release");
-        play.Seconds(2f);
-        Console.WriteLine("crank " + crank.GetRotationAmount() + " " + crank.transform.eulerAngles + " gate selectable " + LevelScene.Gate.CanBeSelected());
-
+        Play play = Level();
+        PlayerGroundMover barrel = LevelScene.Barrel;
+        Vector3 start = barrel.transform.position;
+        Drag(play, barrel, new Vector3(1.5f, 0f, 1f), 0.1f);
+        for (int i = 0; i < 5; i++) { Console.WriteLine("DBG barrel " + barrel.transform.position + " sel " + ReticleManager.instance.GetSelectedInteractiveObject() + " reticle " + ReticleManager.instance.transform.position + " closest " + barrel.GetClosestHandle()); play.Seconds(0.3f); }
+        Release(play);
+        Animator kidAnimator = Kid.instance.GetComponentInChildren<Animator>();
+        Drag(play, LevelScene.NudgeSpot, Vector3.up * 1.5f, 0.5f);
+        Console.WriteLine("DBG nudge sel " + ReticleManager.instance.GetSelectedInteractiveObject() + " reticle " + ReticleManager.instance.transform.position + " anim " + kidAnimator + " " + kidAnimator.gameObject.name);
+        Aim(HandleOf(LevelScene.NudgeSpot).transform.position + Vector3.up * 3.5f);
+        play.Seconds(0.5f);
+        Console.WriteLine("DBG nudge sel " + ReticleManager.instance.GetSelectedInteractiveObject() + " reticle " + ReticleManager.instance.transform.position + " trig " + string.Join(",", kidAnimator.standInTriggersSet) + " want " + KidAnimHashIDs.nudgeTrigger);
+        Release(play);
         PlayerSplineMover cart = LevelScene.Cart;
-        h = HandleOf(cart);
-        Console.WriteLine("cart " + cart.transform.position + " " + cart.GetSplineProgress());
-        Grab(play, cart);
-        Console.WriteLine("selected " + ReticleManager.instance.GetSelectedInteractiveObject());
-        for (int i = 0; i < 8; i++)
-        {
-            Aim(HandleOf(cart) + new Vector3(1.5f, 0f, 0.3f * i));
-            play.Seconds(0.5f);
-            Console.WriteLine("cart " + cart.transform.position + " " + cart.GetSplineProgress() + " track " + cart.GetCurrentTrack().index);
-        }
-        Commands.Run("release");
+        Drag(play, cart, Vector3.zero, 0.1f);
+        Aim(new Vector3(4f, 0.55f, -1.5f));
+        for (int i = 0; i < 12; i++) { play.Seconds(0.25f); Console.WriteLine("DBG cart " + cart.GetSplineProgress() + " " + cart.GetCurrentTrack().index + " reticle " + ReticleManager.instance.transform.position); if (cart.GetCurrentTrack().index == 1) Aim(new Vector3(6f, 0.55f, 1.5f)); }
+    }
+
+    [Fact]
+    public void HoveringAHandleHighlightsItAndTurnsTheReticleIntoTheHand()
+    {
+        Play play = Level();
+        PlayerMover slab = LevelScene.Slab;
+        MeshRenderer handle = HandleOf(slab).GetComponent<MeshRenderer>();
+        Material normal = handle.sharedMaterial;
+        HandleArt art = HandleOf(slab).GetComponentInChildren<HandleArt>(true);
+        Assert.False(art.gameObject.activeSelf);
+
+        Aim(HandleOf(slab).transform.position);
+        play.Seconds(0.5f);
+        Assert.Same(slab, ReticleManager.instance.GetHoveredInteractiveObject());
+        Assert.Same(HandleOf(slab), slab.GetClosestHandle());
+        Assert.Equal(Reticle.ReticleInteractionType.Hand, ReticleManager.instance.GetActiveReticleType());
+        Assert.True(art.gameObject.activeSelf);
+        Assert.NotSame(normal, handle.sharedMaterial);
+        Assert.Equal(1f, handle.sharedMaterial.GetFloat(HandAnimHashIDs.shaderEmissiveProperty), 2);
+
+        Aim(new Vector3(0f, 0f, 20f));
+        for (int i = 0; i < 6; i++) { System.Console.WriteLine("DBG hovered " + ReticleManager.instance.GetHoveredObject() + " hio " + ReticleManager.instance.GetHoveredInteractiveObject() + " em " + handle.sharedMaterial.GetFloat(HandAnimHashIDs.shaderEmissiveProperty) + " same " + (handle.sharedMaterial == normal) + " sel " + ReticleManager.instance.GetSelectedInteractiveObject() + " ts " + Time.timeScale); play.Frames(5); }
+        Assert.Null(slab.GetClosestHandle());
+        Assert.Same(normal, handle.sharedMaterial);
+    }
+
+    [Fact]
+    public void DraggingTheSlabMovesItAlongItsAxisToItsLimitAndCompletesIt()
+    {
+        Play play = Level();
+        PlayerMover slab = LevelScene.Slab;
+        Vector3 start = slab.transform.position;
+        int completed = 0;
+        slab.OnInteractionComplete += () => completed++;
+
+        Drag(play, slab, new Vector3(4f, 0f, 1f), 3f);
+        Assert.Equal(start + Vector3.right * 2f, slab.transform.position);
+        Assert.True(Logged("MasterAudio: play 'mvr_stone_loop' following StoneSlab"));
+        Assert.Equal(1, completed);
+
+        Release(play);
+        Assert.True(Logged("MasterAudio: play 'mvr_stone_stop' at StoneSlab"));
+        Assert.Null(ReticleManager.instance.GetSelectedInteractiveObject());
+        Assert.True(slab.CanBeSelected());
+        Assert.Equal(1, completed);
+    }
+
+    [Fact]
+    public void TheSlabStaysBetweenItsEndsAndSettlesOnTheNearerOne()
+    {
+        Play play = Level();
+        PlayerMover slab = LevelScene.Slab;
+        Vector3 start = slab.transform.position;
+        Drag(play, slab, Vector3.left * 3f, 1f);
+        Assert.Equal(start, slab.transform.position);
+
+        // A short pull leaves it nearer the start: on release it slides back, incomplete.
+        Aim(HandleOf(slab).transform.position + Vector3.right * 0.8f);
+        play.Seconds(1f);
+        float moved = slab.transform.position.x - start.x;
+        Assert.InRange(moved, 0.3f, 0.99f);
+        Assert.Equal(moved / 2f, slab.GetComponent<Goal>().GetProgress(0), 2);
+        Release(play);
+        Assert.Equal(start, slab.transform.position);
+        Assert.Equal(0f, slab.GetComponent<Goal>().GetProgress(0));
+    }
+
+    [Fact]
+    public void TheBridgeFollowsTheSlabsProgressAndTheCrateAndTheKidRideOnIt()
+    {
+        Play play = Level();
+        PlayerMover slab = LevelScene.Slab;
+        Transform crate = GameObject.Find("Crate").transform, bridge = GameObject.Find("Bridge").transform;
+        Transform kid = Kid.instance.transform;
+        kid.position = slab.transform.position + new Vector3(-0.45f, 0.25f, 0.45f);
+        play.Seconds(0.5f);
+        Assert.Same(slab.gameObject, Kid.instance.Controller.GetCurrentGroundObject());
+        Vector3 kidStart = kid.position, crateStart = crate.position, slabStart = slab.transform.position;
+
+        Drag(play, slab, Vector3.right * 0.8f, 0.5f);
+        float moved = slab.transform.position.x - slabStart.x;
+        Assert.InRange(moved, 0.2f, 1.9f);
+        Assert.Equal(-0.5f + 0.5f * moved / 2f, bridge.localPosition.y, 3);
+        Assert.Equal(crateStart.x + moved, crate.position.x, 3);
+        Assert.Equal(kidStart.x + moved, kid.position.x, 3);
+        Assert.Same(slab.transform, crate.parent);
+
+        Release(play);
+        Assert.Same(LevelScene.ZoneA, crate.parent);
+        Assert.Null(kid.parent);
+        Assert.Equal(-0.5f, bridge.localPosition.y, 3);
+    }
+
+    [Fact]
+    public void TheCrankTurnsOnlyWithinItsRangeCompletesAndTurnsTheGear()
+    {
+        Play play = Level();
+        PlayerRotator crank = LevelScene.Crank;
+        Transform gear = GameObject.Find("Gear").transform;
+        // The handle sits on the crank's near side; pulling it right would turn below the minimum 0.
+        Drag(play, crank, Vector3.right * 1.5f, 1f);
+        Assert.Equal(0f, crank.GetRotationAmount());
+
+        Aim(HandleOf(crank).transform.position + Vector3.left * 1.5f + Vector3.forward * 1.5f);
+        play.Seconds(1.5f);
+        Assert.Equal(90f, crank.GetRotationAmount(), 1);
+        Assert.Equal(90f, crank.transform.eulerAngles.y, 1);
+        Assert.Equal(180f, gear.eulerAngles.z, 1);
+        Assert.True(Logged("MasterAudio: play 'mvr_wood_loop' following Crank"));
+        Release(play);
+        Assert.True(Logged("Locked into place!"));
+        Assert.Equal(90f, crank.transform.eulerAngles.y, 2);
+    }
+
+    [Fact]
+    public void ReleasedPartWayTheCrankSettlesOnTheNearestStop()
+    {
+        Play play = Level();
+        PlayerRotator crank = LevelScene.Crank;
+        Drag(play, crank, Vector3.left * 0.4f, 0.5f);
+        Assert.InRange(crank.GetRotationAmount(), 5f, 44f);
+        Release(play);
+        Assert.Equal(0f, crank.GetRotationAmount(), 2);
+        Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, crank.transform.rotation), 1);
+    }
+
+    [Fact]
+    public void TheLockedGateCannotBeGrabbedUntilTheCrankUnlocksIt()
+    {
+        Play play = Level();
+        PlayerMover gate = LevelScene.Gate;
+        Vector3 start = gate.transform.position;
+        Assert.False(gate.CanBeSelected());
+        Drag(play, gate, Vector3.up * 1f, 1f);
+        Assert.Null(ReticleManager.instance.GetSelectedInteractiveObject());
+        Assert.Equal(start, gate.transform.position);
+        Release(play, 0.2f);
+
+        Drag(play, LevelScene.Crank, Vector3.left * 1.5f + Vector3.forward * 1.5f, 1.5f);
+        Release(play);
+        Assert.True(gate.CanBeSelected());
+        Assert.True(Logged("MasterAudio: play 'handle_wood_unlocking' at Gate"));
+        Drag(play, gate, Vector3.up * 1f, 1f);
+        Assert.True(gate.transform.position.y > start.y + 0.3f);
+    }
+
+    [Fact]
+    public void TheKidStandingInTheLockZoneLocksTheSlab()
+    {
+        Play play = Level();
+        Aim(new Vector3(-1f, 0f, -2f));
+        Commands.Run("click");
+        play.Seconds(2.5f);
+        Release(play, 0.5f);
+        Assert.True(Logged("StoneSlab locked"));
+        Assert.False(LevelScene.Slab.CanBeSelected());
+        Drag(play, LevelScene.Slab, Vector3.right, 0.5f);
+        Assert.Null(ReticleManager.instance.GetSelectedInteractiveObject());
+        Release(play, 0.2f);
+
+        Aim(new Vector3(0.5f, 0f, 0f));
+        Commands.Run("click");
         play.Seconds(2f);
-        Console.WriteLine("cart " + cart.transform.position + " " + cart.GetSplineProgress() + " track " + cart.GetCurrentTrack().index);
-        foreach (string l in _log) Console.WriteLine("LOG " + l);
+        Release(play, 0.5f);
+        Assert.True(Logged("StoneSlab unlocked"));
+        Assert.True(LevelScene.Slab.CanBeSelected());
+    }
+
+    [Fact]
+    public void TheCartRunsAlongItsTrackOntoTheNextAndSettlesAtTheEnd()
+    {
+        Play play = Level();
+        PlayerSplineMover cart = LevelScene.Cart;
+        int settled = 0;
+        cart.lockableLocations[0].OnPositionSettled += () => settled++;
+        Drag(play, cart, Vector3.zero, 0.1f);
+        Aim(new Vector3(4f, 0.55f, -1.5f));
+        play.Seconds(3f);
+        Assert.Equal(1, cart.GetCurrentTrack().index);
+        Assert.InRange(cart.GetSplineProgress(), 0.83f, 0.999f);
+        Release(play);
+        Assert.Equal(1f, cart.GetSplineProgress());
+        Assert.Equal(new Vector3(2f, 0f, -2.5f), cart.transform.position);
+        Assert.Equal(1, settled);
+    }
+
+    [Fact]
+    public void TheCartIsDraggedAtTheDragSpeedAndStaysWhereReleasedOutsideALockWindow()
+    {
+        Play play = Level();
+        PlayerSplineMover cart = LevelScene.Cart;
+        // With the reticle 5 or more ahead the drag is at full speed: 1.75 units a second on a 4-unit track.
+        Drag(play, cart, Vector3.zero, 0.1f);
+        Aim(new Vector3(4f, 0.55f, -4.5f));
+        float before = cart.GetSplineProgress();
+        play.Seconds(0.5f);
+        Assert.Equal(1.75f * 0.5f / 4f, cart.GetSplineProgress() - before, 2);
+        Release(play);
+        Assert.Equal(0, cart.GetCurrentTrack().index);
+        Assert.InRange(cart.GetSplineProgress(), 0.4f, 0.7f);
+    }
+
+    [Fact]
+    public void TheBarrelIsDraggedOnTheGroundAndDroppedBackToItsHeight()
+    {
+        Play play = Level();
+        PlayerGroundMover barrel = LevelScene.Barrel;
+        Vector3 start = barrel.transform.position;
+        Drag(play, barrel, new Vector3(1.5f, 0f, 1f), 1.5f);
+        Vector3 moved = barrel.transform.position - start;
+        Assert.True(moved.x > 0.5f && moved.z > 0.3f);
+        Assert.False(barrel.GetComponent<Rigidbody>().isKinematic);
+        Release(play);
+        Assert.True(barrel.GetComponent<Rigidbody>().isKinematic);
+        Assert.Equal(start.y, barrel.transform.position.y, 3);
+        Assert.True(barrel.CanBeSelected());
+    }
+
+    [Fact]
+    public void PullingTheNudgeHandleUpNudgesTheKid()
+    {
+        Play play = Level();
+        Animator kidAnimator = Kid.instance.GetComponentInChildren<Animator>();
+        Drag(play, LevelScene.NudgeSpot, Vector3.up * 1.5f, 0.5f);
+        Assert.DoesNotContain(KidAnimHashIDs.nudgeTrigger, kidAnimator.standInTriggersSet);
+        Aim(HandleOf(LevelScene.NudgeSpot).transform.position + Vector3.up * 3.5f);
+        play.Seconds(0.5f);
+        Assert.Contains(KidAnimHashIDs.nudgeTrigger, kidAnimator.standInTriggersSet);
+    }
+
+    [Fact]
+    public void TheKidFailingPutsAMovedObjectBackAtItsStart()
+    {
+        Play play = Level();
+        PlayerMover slab = LevelScene.Slab;
+        Vector3 start = slab.transform.position;
+        Drag(play, slab, Vector3.right * 3f, 0.3f);
+        Release(play, 0.1f);
+        Assert.NotEqual(start, slab.transform.position);
+        Kid.instance.Fail();
+        play.Seconds(3f);
+        Assert.Equal(start, slab.transform.position);
+    }
+
+    [Fact]
+    public void AGrabWithTheWrongHandleTypeOrNoPowerLeftDoesNothing()
+    {
+        Play play = Level();
+        PlayerMover slab = LevelScene.Slab;
+        Vector3 start = slab.transform.position;
+        HandleOf(slab).handleType = PlayerInteractiveObject.Type.Rotator;
+        Drag(play, slab, Vector3.right * 2f, 0.5f);
+        Assert.Null(ReticleManager.instance.GetSelectedInteractiveObject());
+        Release(play, 0.2f);
+
+        HandleOf(slab).handleType = PlayerInteractiveObject.Type.Mover;
+        ImaginationPower.instance.unlimited = false;
+        Drag(play, slab, Vector3.right * 2f, 0.5f);
+        Assert.Null(ReticleManager.instance.GetSelectedInteractiveObject());
+        Assert.Equal(start, slab.transform.position);
+        Assert.False(Logged("MasterAudio: play 'mvr_stone_start' at StoneSlab"));
+        Release(play, 0.2f);
+
+        ImaginationPower.instance.power = 1;
+        Drag(play, slab, Vector3.right * 2f, 0.5f);
+        Assert.Same(slab, ReticleManager.instance.GetSelectedInteractiveObject());
+        Assert.Equal(0, ImaginationPower.instance.power);
+    }
+
+    [Fact]
+    public void CompletionIsRaisedForEveryBuddyOnlyOnceAllAreComplete()
+    {
+        Play play = Level();
+        PlayerMover slab = LevelScene.Slab;
+        PlayerRotator crank = LevelScene.Crank;
+        slab.completionBuddies = new InteractiveObject[] { crank };
+        crank.completionBuddies = new InteractiveObject[] { slab };
+        int slabDone = 0, crankDone = 0;
+        slab.OnInteractionComplete += () => slabDone++;
+        crank.OnInteractionComplete += () => crankDone++;
+
+        Drag(play, slab, Vector3.right * 4f, 3f);
+        Release(play);
+        Assert.Equal((0, 0), (slabDone, crankDone));
+        Drag(play, crank, Vector3.left * 1.5f + Vector3.forward * 1.5f, 1.5f);
+        Release(play);
+        Assert.Equal((1, 1), (slabDone, crankDone));
     }
 }

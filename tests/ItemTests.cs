@@ -1,17 +1,18 @@
-using System;
 using System.Collections.Generic;
+using System.IO;
+using MiniGame;
 using PrineVia;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>
+/// Items, the level's treasure, the treasure viewer and the handheld mini-game (issue 13).
+/// </summary>
 public class ItemTests
 {
-    readonly ITestOutputHelper _out;
-    public ItemTests(ITestOutputHelper o) { _out = o; }
-
-    static void Aim(Vector3 target)
+    /// <summary>Points the controller at a spot, as the player turning the pointer would.</summary>
+    public static void Aim(Vector3 target)
     {
         for (int i = 0; i < 3; i++)
         {
@@ -21,27 +22,316 @@ public class ItemTests
         }
     }
 
+    /// <summary>Points at the object and clicks on it: the kid is sent there.</summary>
+    public static void Send(GameObject target)
+    {
+        Aim(target.transform.position);
+        Commands.Run("click");
+        Commands.Run("release");
+    }
+
     [Fact]
-    public void Explore()
+    public void TheKidFetchesTheTorchRaisesItAndOnlyTheKeyOpensTheLock()
     {
         using var play = new Play();
-        var log = new List<string>();
-        Application.LogCallback cb = (m, s, t) => log.Add(t + ": " + m);
-        Application.logMessageReceived += cb;
-        try
+        play.Load("Forest02");
+        play.Seconds(0.5f);
+        Item torch = GameObject.Find("Torch").GetComponent<Item>();
+        Send(torch.gameObject);
+        play.Seconds(8f);
+        Assert.Same(torch, Kid.instance.GetEquippedItem());
+        Assert.Same(Kid.instance.GetHand(false), torch.transform.parent);
+        Assert.True(torch.gameObject.activeSelf);
+        Assert.True(Inventory.instance.HasItemOfType(Item.Types.Torch));
+        Assert.True(InventoryUI.instance.slots[0].gameObject.activeSelf);
+        Assert.Equal(1f, Kid.instance.GetComponentInChildren<Animator>().GetLayerWeight(KidAnimHashIDs.RightArmLayer), 2);
+
+        // The lock wants the key: with the torch the kid shakes his head and the gate stays.
+        GameObject gateLock = GameObject.Find("KeyLock");
+        Send(gateLock);
+        play.Seconds(8f);
+        Assert.True(gateLock.GetComponent<KidButton>().CanBeSelected());
+        Assert.Equal(1f, LevelScene.KeyGate.transform.position.y, 2);
+
+        Send(GameObject.Find("Key"));
+        play.Seconds(6f);
+        Assert.Equal(Item.Types.Key, Kid.instance.GetEquippedItem().type);
+        Assert.True(InventoryUI.instance.slots[1].gameObject.activeSelf);
+        Send(gateLock);
+        play.Seconds(5f);
+        Assert.Equal(3f, LevelScene.KeyGate.transform.position.y, 2);
+    }
+
+    static SceneLookup.SceneSaveData SavedLevel(Play play, SceneLookup.ImaginaryFriendScene level)
+    {
+        SaveData data = JsonUtility.FromJson<SaveData>(File.ReadAllText(play.DataFile("SaveData_Slot0.json")));
+        return data.sceneSaveDataList.Find(d => d.scene == level);
+    }
+
+    [Fact]
+    public void TheKidCollectsTheLevelsTreasureAndASecondVisitFindsItGone()
+    {
+        using var play = new Play();
+        play.Load("Forest02");
+        play.Seconds(0.5f);
+        KidTreasure treasure = Object.FindObjectOfType<KidTreasure>();
+        Assert.Equal(TreasureRoster.TreasureType.SparklePen, treasure.model.treasureType);
+        Assert.NotNull(treasure.transform.Find("Treasure-Aura-VFX"));
+        Assert.False(SavedLevel(play, SceneLookup.ImaginaryFriendScene.Forest02).treasureCollected);
+
+        Send(treasure.gameObject);
+        play.Seconds(10f);
+        Assert.True(treasure == null);
+        Assert.True(SavedLevel(play, SceneLookup.ImaginaryFriendScene.Forest02).treasureCollected);
+        Assert.False(SavedLevel(play, SceneLookup.ImaginaryFriendScene.Forest03).treasureCollected);
+        Assert.True(GameObject.Find("TreasureFound").activeSelf);
+
+        play.Load("Forest02");
+        play.Frames(2);
+        Assert.Null(Object.FindObjectOfType<KidTreasure>());
+    }
+
+    [Fact]
+    public void ATreasureTheRosterAssignsElsewhereIsRemovedWithAnError()
+    {
+        using var play = new Play();
+        var errors = new List<string>();
+        Application.LogCallback onLog = (m, s, t) => { if (t == LogType.Error) errors.Add(m); };
+        Application.logMessageReceived += onLog;
+        Engine.BuildScene = scene =>
         {
-            play.Load("Forest02");
-            play.Seconds(1f);
-            Item torch = GameObject.Find("Torch").GetComponent<Item>();
-            Aim(torch.transform.position);
- var pi = PlayerInput.instance.transform; RaycastHit h; bool ok = Physics.Raycast(pi.position, TBDaydreamArmModel.instance.transform.forward, out h, 50f, ReticleManager.instance.layerMask);
-            _out.WriteLine("src " + pi.position + " fwd " + TBDaydreamArmModel.instance.transform.forward + " want " + (torch.transform.position - pi.position).normalized + " hit " + ok + " " + (ok ? h.collider.name + h.point : "") + " any " + Physics.Raycast(pi.position, TBDaydreamArmModel.instance.transform.forward, out h, 50f) + (h.collider != null ? h.collider.name : "") + " torchcol " + torch.GetComponent<Collider>().bounds + torch.gameObject.activeInHierarchy);
-            _out.WriteLine("mask " + ReticleManager.instance.layerMask.value + " layer " + torch.gameObject.layer + " bounds " + torch.GetComponent<Collider>().bounds + " en " + torch.GetComponent<Collider>().enabled + " ray " + torch.GetComponent<Collider>().Raycast(new Ray(pi.position, TBDaydreamArmModel.instance.transform.forward), out h, 50f));
-            _out.WriteLine("hover " + ReticleManager.instance.GetHoveredObject());
-            DeviceInput.ClickButton = true; play.Frames(2); DeviceInput.ClickButton = false;
-            for (int k = 0; k < 10; k++) { play.Seconds(1f); _out.WriteLine("t" + k + " kid " + Kid.instance.transform.position + " torch " + torch.transform.position + " " + torch.gameObject.activeSelf); }
-            _out.WriteLine("kid " + Kid.instance.transform.position + " eq " + Kid.instance.GetEquippedItem() + " parent " + torch.transform.parent);
+            Scenes.Build(scene);
+            Object.FindObjectOfType<TreasureModel>().treasureType = TreasureRoster.TreasureType.GameKid;
+        };
+        play.Load("Forest02");
+        play.Frames(2);
+        Application.logMessageReceived -= onLog;
+        Assert.Null(Object.FindObjectOfType<KidTreasure>());
+        Assert.Contains("Treasure GameKid is assigned to scene Forest01 in the TreasureRoster. Removing!", errors);
+    }
+
+    /// <summary>The room holding the treasure viewer, as its scene would carry it: the rig, the session,
+    /// the shelf with its slots, the view point and the tooltip.</summary>
+    static TreasureCollection TreasureRoom(Play play, params SceneLookup.ImaginaryFriendScene[] collected)
+    {
+        Engine.BuildScene = scene =>
+        {
+            Scenes.CameraRig();
+            Scenes.MasterAudioObject();
+            GameObject session = new GameObject("SessionManager");
+            session.AddComponent<SessionManager>();
+            session.AddComponent<SaveManager>();
+            session.AddComponent<DirectPlaySession>();
+        };
+        play.Load("TreasureRoom");
+        foreach (SceneLookup.ImaginaryFriendScene level in collected) SessionManager.instance.SetTreasureCollected(level);
+        TreasureCollection viewer = null;
+        Engine.Loading(() =>
+        {
+            GameObject shelf = new GameObject("TreasureShelf");
+            viewer = shelf.AddComponent<TreasureCollection>();
+            viewer.shelfSlots = new Transform[3];
+            for (int i = 0; i < 3; i++) viewer.shelfSlots[i] = Spot("Slot" + i, shelf.transform, new Vector3(i - 1f, 1f, 2f));
+            viewer.viewPoint = Spot("ViewPoint", shelf.transform, new Vector3(0f, 1.5f, 1f));
+            viewer.tooltipText = Spot("Tooltip", shelf.transform, new Vector3(0f, 1.2f, 1f)).gameObject.AddComponent<TextMesh>();
+        });
+        play.Seconds(1f);
+        return viewer;
+    }
+
+    static Transform Spot(string name, Transform parent, Vector3 position)
+    {
+        Transform t = new GameObject(name).transform;
+        t.SetParent(parent, false);
+        t.localPosition = position;
+        return t;
+    }
+
+    [Fact]
+    public void TheViewerShowsTheCollectedTreasuresAndTheSelectedOneReactsToTheButton()
+    {
+        using var play = new Play();
+        var sounds = new List<string>();
+        Application.LogCallback onLog = (m, st, t) => sounds.Add(m);
+        // The models' prefabs carry their behaviours.
+        GameObject ball = Resources.Load<TreasureModel>("uni-collectible-soccerBall-pfb").gameObject;
+        ball.AddComponent<TreasureSoccerBallBehavior>().soccerBallModel = ball.transform;
+        GameObject sock = Resources.Load<TreasureModel>("uni-collectible-sockPuppet-pfb").gameObject;
+        TreasureSockPuppetBehavior puppet = sock.AddComponent<TreasureSockPuppetBehavior>();
+        puppet.sockPuppetAnim = sock.AddComponent<Animator>();
+
+        TreasureCollection viewer = TreasureRoom(play, SceneLookup.ImaginaryFriendScene.Caves01, SceneLookup.ImaginaryFriendScene.Junkyard01);
+        Application.logMessageReceived += onLog;
+        TreasureModel shown = viewer.GetSelectedModel();
+        Assert.Equal(2, Object.FindObjectsOfType<TreasureModel>().Length);
+        Assert.Same(viewer.viewPoint, shown.transform.parent);
+        Assert.True(shown.GetComponent<TreasureSoccerBallBehavior>().enabled);
+        Assert.Equal(I2.Loc.ScriptLocalization.Get("TreasureInteraction_Spin"), viewer.tooltipText.text);
+        Commands.Run("click");
+        Commands.Run("release");
+        play.Seconds(1.2f);
+        Assert.Contains(sounds, m => m.Contains("treasure_soccer_kick"));
+        Assert.Equal(300f, shown.transform.localEulerAngles.y, 0);
+
+        Commands.Run("swipe right");
+        play.Seconds(1f);
+        Assert.Same(viewer.shelfSlots[0], shown.transform.parent);
+        Assert.False(shown.GetComponent<TreasureSoccerBallBehavior>().enabled);
+        TreasureSockPuppetBehavior shownPuppet = viewer.GetSelectedModel().GetComponent<TreasureSockPuppetBehavior>();
+        Assert.True(shownPuppet.enabled);
+        Commands.Run("click");
+        Assert.False(shownPuppet.sockPuppetAnim.GetBool("openBool"));
+        Commands.Run("release");
+        Application.logMessageReceived -= onLog;
+        Assert.True(shownPuppet.sockPuppetAnim.GetBool("openBool"));
+        Assert.Contains(sounds, m => m.Contains("treasure_sockPuppet_squeak"));
+        Assert.Equal(I2.Loc.ScriptLocalization.Get("TreasureInteraction_Open"), viewer.tooltipText.text);
+    }
+
+    /// <summary>The GameKid treasure's handheld game, as the treasure's prefab carries it: the game with its
+    /// spawner, the runner with its animator, sprite and 2D body, and the pooled spikes and score trigger.</summary>
+    static GameboyGame HandheldGame(out TreasureGameKidBehavior gameKid)
+    {
+        GameboyGame game = null;
+        TreasureGameKidBehavior behavior = null;
+        Engine.Loading(() =>
+        {
+            GameObject root = new GameObject("GameKid");
+            GameObject screen = new GameObject("GameboyGame");
+            screen.transform.SetParent(root.transform, false);
+            GameboySpawnManager spawner = screen.AddComponent<GameboySpawnManager>();
+            spawner.topAndBottomSpike = Piece<GameboySpike>("Spike", new Vector2(0.6f, 1f));
+            spawner.middleSpike = Piece<GameboySpike>("MiddleSpike", new Vector2(0.6f, 1f));
+            spawner.scoreTrigger = Piece<GameboyScoreTrigger>("ScoreTrigger", new Vector2(0.2f, 20f));
+            spawner.bottomSpawnLocation = new Vector3(10f, 1f, 0f);
+            spawner.topSpawnLocation = new Vector3(10f, 8f, 0f);
+            spawner.scoreTriggerSpawnLocation = new Vector3(10.5f, 4.5f, 0f);
+            game = screen.AddComponent<GameboyGame>();
+            game.readyText = Spot("Ready", screen.transform, Vector3.zero).gameObject;
+            game.gameOverText = Spot("GameOver", screen.transform, Vector3.zero).gameObject;
+            game.scoreText = Spot("Score", screen.transform, Vector3.zero).gameObject.AddComponent<TextMesh>();
+            GameObject runner = Spot("Runner", screen.transform, new Vector3(0f, 1f, 0f)).gameObject;
+            runner.AddComponent<Animator>();
+            Spot("Sprite", runner.transform, Vector3.zero).gameObject.AddComponent<SpriteRenderer>();
+            runner.AddComponent<Rigidbody2D>().isKinematic = true;
+            runner.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+            GameboyCharacter character = runner.AddComponent<GameboyCharacter>();
+            character.bottomPosition = new Vector3(0f, 1f, 0f);
+            character.topPosition = new Vector3(0f, 8f, 0f);
+            behavior = root.AddComponent<TreasureGameKidBehavior>();
+            behavior.game = game;
+            behavior.enabled = false;
+        });
+        Commands.Frames(2);
+        gameKid = behavior;
+        return game;
+    }
+
+    static Transform Piece<T>(string name, Vector2 size) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+        box.isTrigger = true;
+        box.size = size;
+        go.AddComponent<T>();
+        go.SetActive(true);
+        go.transform.position = new Vector3(0f, -100f, 0f);
+        return go.transform;
+    }
+
+    static int Score(GameboyGame game) { return int.Parse(game.scoreText.text); }
+
+    [Fact]
+    public void TheHandheldGameRunsFromTheButtonScoresPassedSpikesEndsOnAHitAndResets()
+    {
+        using var play = new Play();
+        Scenes.CameraRig();
+        Random.InitState(int.Parse(System.Environment.GetEnvironmentVariable("SEED") ?? "7"));
+        GameboyGame game = HandheldGame(out TreasureGameKidBehavior gameKid);
+        Assert.False(game.gameObject.activeSelf);
+        gameKid.enabled = true;
+        play.Frames(1);
+        Assert.True(game.readyText.activeSelf);
+
+        Commands.Run("click");
+        Commands.Run("release");
+        Assert.False(game.readyText.activeSelf);
+        // The player jumps whenever a spike nears the runner in its lane, until one cannot be escaped.
+        Transform runner = GameboyCharacter.instance.transform;
+        int best = 0;
+        for (int i = 0; i < 60 * 30 && !game.gameOverText.activeSelf; i++)
+        {
+            bool danger = false;
+            foreach (GameboySpike spike in Object.FindObjectsOfType<GameboySpike>())
+            {
+                float dx = spike.transform.position.x - runner.position.x;
+                danger |= dx > 1f && dx < 4f && Mathf.Abs(spike.transform.position.y - runner.position.y) < 1.5f;
+            }
+            bool settled = Mathf.Abs(runner.localPosition.y - 1f) < 0.01f || Mathf.Abs(runner.localPosition.y - 8f) < 0.01f;
+            DeviceInput.ClickButton = danger && settled && !DeviceInput.Last.ClickButton;
+            play.Frames(1);
+            best = Mathf.Max(best, Score(game));
         }
-        finally { Application.logMessageReceived -= cb; foreach (var l in log) _out.WriteLine(l); }
+        DeviceInput.ClickButton = false;
+        play.Frames(1);
+        Assert.True(best > 0);
+        Assert.True(game.gameOverText.activeSelf);
+        Vector3 stopped = runner.position;
+        play.Seconds(0.5f);
+        Assert.Equal(stopped, runner.position);
+
+        Commands.Run("click");
+        Commands.Run("release");
+        Assert.True(game.readyText.activeSelf);
+        Assert.False(game.gameOverText.activeSelf);
+        Assert.Equal(0, Score(game));
+        Assert.Empty(Object.FindObjectsOfType<GameboySpike>());
+    }
+
+    [Fact]
+    public void AScoreTriggerCountsOncePerSpawn()
+    {
+        using var play = new Play();
+        GameboyGame game = HandheldGame(out TreasureGameKidBehavior gameKid);
+        gameKid.enabled = true;
+        play.Frames(1);
+        Transform trigger = Object.FindObjectOfType<GameboySpawnManager>().scoreTrigger;
+        Vector3 runner = GameboyCharacter.instance.transform.position;
+        foreach (Vector3 at in new[] { runner, runner + Vector3.right * 5f, runner })
+        {
+            trigger.position = at;
+            play.Frames(2);
+        }
+        Assert.Equal(1, Score(game));
+        trigger.position = runner + Vector3.right * 5f;
+        trigger.gameObject.SetActive(false);
+        trigger.gameObject.SetActive(true);
+        play.Frames(2);
+        trigger.position = runner;
+        play.Frames(2);
+        Assert.Equal(2, Score(game));
+    }
+
+    [Fact]
+    public void InventoryKeepsEachItemOnceInItsSlotAndAnswersByType()
+    {
+        using var play = new Play();
+        GameObject hud = new GameObject("Inventory");
+        Inventory inventory = hud.AddComponent<Inventory>();
+        InventoryUI ui = hud.AddComponent<InventoryUI>();
+        ui.slots = new[] { new GameObject("Slot0").AddComponent<SpriteRenderer>(), new GameObject("Slot1").AddComponent<SpriteRenderer>() };
+        ui.slots[1].gameObject.SetActive(false);
+        Item key = new GameObject("Key").AddComponent<Item>();
+        key.type = Item.Types.Key;
+        play.Frames(1);
+
+        Assert.False(inventory.HasItemOfType(Item.Types.Key));
+        inventory.AddItem(key);
+        inventory.AddItem(key);
+        Assert.True(inventory.HasItemOfType(Item.Types.Key));
+        Assert.False(inventory.HasItemOfType(Item.Types.Torch));
+        Assert.False(ui.slots[1].gameObject.activeSelf);
+        Assert.Same(key, ItemsManager.GetItemOfType(Item.Types.Key));
     }
 }

@@ -1,29 +1,168 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using PrineVia;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>
+/// Issue 11: the level's NPCs (host/LevelNPCs.cs): the dog, the patrolling spider, the crow.
+/// </summary>
 public class NPCTests
 {
-    readonly ITestOutputHelper _out;
-    public NPCTests(ITestOutputHelper o) { _out = o; }
+    readonly List<string> _log = new List<string>();
+
+    Play Level()
+    {
+        Play play = new Play();
+        Application.logMessageReceived += (m, s, t) => _log.Add(m);
+        play.Load("Forest01");
+        return play;
+    }
+
+    static Transform Find(string name) { return GameObject.Find(name).transform; }
+    static float Flat(Vector3 a, Vector3 b) { a.y = b.y = 0f; return Vector3.Distance(a, b); }
+    static bool Scared() { return KidEmotionController.GetCurrentEmotion() == KidEmotionController.Emotions.Scared; }
+
+    /// <summary>Runs frames until the condition holds or the time is up; returns the condition.</summary>
+    static bool Until(Play play, Func<bool> condition, float seconds)
+    {
+        for (float t = 0f; t < seconds && !condition(); t += 0.1f) play.Seconds(0.1f);
+        return condition();
+    }
+
+    /// <summary>Points the controller at a world point; the arm model moves the ray's origin with the aim, so twice.</summary>
+    static void Aim(Vector3 target)
+    {
+        for (int i = 0; i < 2; i++)
+        {
+            Vector3 d = Quaternion.Inverse(TBCameraRig.instance.transform.rotation) * (target - PlayerInput.instance.transform.position);
+            Commands.Run(string.Format(CultureInfo.InvariantCulture, "aim {0} {1}", Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg, Mathf.Atan2(d.y, new Vector2(d.x, d.z).magnitude) * Mathf.Rad2Deg));
+        }
+    }
 
     [Fact]
-    public void Scratch()
+    public void DogFollowsTheKid()
     {
-        using var play = new Play();
-        Application.logMessageReceived += (m, s, t) => { if (t != LogType.Log || m.Contains("Fade") || m.Contains("fail")) _out.WriteLine(t + " " + m + " " + s); };
-        play.Load("Forest01");
-        var dog = GameObject.Find("Dog").transform;
-        var spider = GameObject.Find("Spider").transform;
-        play.Seconds(1);
-        foreach (var a in new string[0]) { Commands.Run("aim "+a); play.Frames(2); _out.WriteLine(a+" reticle "+ReticleManager.instance.transform.position+" rig "+PrineVia.TBCameraRig.instance.transform.position+" cam "+ThirdPersonFollowCamera.instance.transform.position); }
-        Commands.Run("aim 0 -10"); Commands.Run("click");
-        for (int i = 0; i < 20; i++)
+        using Play play = Level();
+        Transform dog = Find("Dog");
+        Assert.True(Until(play, () => Flat(dog.position, Kid.instance.transform.position) < 1f, 2f));
+        Commands.Run("aim 0 -12");
+        Commands.Run("click");
+        play.Seconds(3f);
+        Assert.True(Kid.instance.transform.position.z > 1f);
+        Assert.True(Flat(dog.position, Kid.instance.transform.position) < 1f);
+    }
+
+    [Fact]
+    public void SpiderSeesChasesAndCatchesTheKidWhoRespawns()
+    {
+        using Play play = Level();
+        Enemy spider = UnityEngine.Object.FindObjectOfType<Enemy>();
+        Vector3 start = spider.transform.position;
+        play.Seconds(1f);
+        Assert.True(spider.transform.position.z > start.z + 0.2f);          // patrolling toward waypoint 1
+        Aim(new Vector3(-7f, 0f, 12.5f));                                   // the player walks the kid up to its path
+        Commands.Run("click");
+        Assert.True(Until(play, Scared, 20f));
+        Animator animator = spider.GetComponentInChildren<Animator>();
+        Assert.True(Until(play, () => animator.GetBool(EnemyAnimHashIDs.attackingBool), 5f));
+        Commands.Run("release");
+        Assert.True(Until(play, () => Kid.instance.transform.position == Vector3.zero, 4f));
+        Assert.True(Flat(start, spider.transform.position) < 0.3f);
+        Assert.False(animator.GetBool(EnemyAnimHashIDs.attackingBool));
+        play.Seconds(2f);
+        Assert.False(Scared());
+        Assert.True(spider.transform.position.z > start.z + 0.2f);          // patrolling again
+    }
+
+    [Fact]
+    public void DetectionConeLineOfSightAndHearing()
+    {
+        // Each case: where the kid stands relative to the spider (x right, z ahead along its path), whether a wall stands between, chased?
+        var cases = new (Vector3 offset, bool wall, bool chased)[]
         {
-            play.Seconds(0.5f);
-            _out.WriteLine($"t={Time.time:F1} kid={Kid.instance.transform.position} emo={KidEmotionController.GetCurrentEmotion()} dog={dog.position} spider={spider.position} fwd={spider.forward}");
+            (new Vector3(1f, 0f, 3f), false, true),      // in the cone, in sight
+            (new Vector3(1f, 0f, 3f), true, false),      // in the cone, behind a wall
+            (new Vector3(4f, 0f, 0f), false, false),     // beside: outside the cone, out of hearing
+            (new Vector3(0f, 0f, -1.5f), false, true),   // behind, within hearing
+            (new Vector3(0f, 0f, -3f), false, false),    // behind, beyond hearing
+        };
+        foreach (var c in cases)
+        {
+            using Play play = Level();
+            Transform spider = UnityEngine.Object.FindObjectOfType<Enemy>().transform;
+            play.Frames(1);
+            Vector3 offset = spider.rotation * c.offset;
+            Kid.instance.transform.position = spider.position + offset;
+            if (c.wall)
+            {
+                GameObject wall = new GameObject("Wall");
+                wall.transform.position = spider.position + offset * 0.5f + Vector3.up;
+                wall.AddComponent<BoxCollider>().size = new Vector3(3f, 2f, 3f) - offset.normalized * 2.8f;
+            }
+            play.Seconds(0.6f);
+            Assert.True(c.chased == Scared(), c.offset + (c.wall ? " wall" : ""));
         }
+    }
+
+    [Fact]
+    public void SpiderWhoseStartIndexIsPastThePathStartsOnTheLastWaypoint()
+    {
+        using Play play = Level();
+        Enemy spider = UnityEngine.Object.FindObjectOfType<Enemy>();
+        spider.startingWaypointIndex = 5;
+        play.Frames(1);
+        Assert.True(Flat(spider.patrolPath.waypoints[1].position, spider.transform.position) < 0.05f);
+    }
+
+    [Fact]
+    public void DogPatrolLoopsOrStopsAtThePathEnd()
+    {
+        using Play play = Level();
+        NPCController dog = Dog.instance.dogController;
+        NPCPatrolAI patrol = dog.GetComponentInChildren<NPCPatrolAI>(true);
+        play.Seconds(0.5f);                                                 // the start sequence has set the dog following
+        dog.EnableAI(1);                                                    // as the level's UnityEvent would
+        bool disabled = false;
+        patrol.AIDisabled += () => disabled = true;
+        foreach (int i in new[] { 0, 1, 0 })                                // loop: back to the first checkpoint
+            Assert.True(Until(play, () => Flat(dog.transform.position, patrol.checkpoint[i].position) < 0.3f, 6f), "checkpoint " + i);
+        patrol.pathEndReaction = NPCPatrolAI.reactionEnum.disable;
+        Assert.True(Until(play, () => disabled, 6f));
+        Assert.False(patrol.gameObject.activeSelf);
+        Vector3 stop = dog.transform.position;
+        play.Seconds(1f);
+        Assert.True(Flat(stop, dog.transform.position) < 0.05f);
+    }
+
+    [Fact]
+    public void DogPlaysKidInteractionsAndBarksFromItsClipEvents()
+    {
+        using Play play = Level();
+        play.Seconds(1f);
+        Kid.instance.GetComponent<KidAnim>().PlayDogInteraction(2);
+        Animator dogAnimator = Dog.instance.dogController.animator;
+        Assert.Equal(Animator.StringToHash("KidInteraction 2"), dogAnimator.GetCurrentAnimatorStateInfo(0).shortNameHash);
+        dogAnimator.SendMessage("PlayKidInteractionSound", 2);             // the clip's events
+        dogAnimator.SendMessage("MedAngryBark");
+        Assert.Contains(_log, l => l.StartsWith("MasterAudio: play 'dog_kidInteraction_2'"));
+        Assert.Contains(_log, l => l.StartsWith("MasterAudio: play 'dog_bark_med'"));
+    }
+
+    [Fact]
+    public void CrowFliesAwayWhenItsPerchIsGrabbed()
+    {
+        using Play play = Level();
+        play.Seconds(2.5f);
+        Animation crow = Find("CrowModel").GetComponent<Animation>();
+        Assert.True(crow.IsPlaying("perch_idle"));
+        Aim(LevelScene.Slab.GetComponentInChildren<Handle>().transform.position);
+        play.Frames(2);
+        Commands.Run("click");
+        play.Frames(2);
+        Assert.True(crow.IsPlaying("takeoff"));
+        play.Seconds(1.6f);
+        Assert.True(crow.IsPlaying("fly_off"));
     }
 }

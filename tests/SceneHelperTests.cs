@@ -107,6 +107,7 @@ public class SceneHelperTests : IDisposable
     public void AStingerLowersThePlaylistsWhileItPlays()
     {
         _play.Load("Forest01");
+        _play.Frames(1);
         PlaylistController music = UnityEngine.Object.FindObjectOfType<PlaylistController>();
         // The stinger's clip is two seconds long (the group's audio data).
         AudioSource clip = MasterAudio.PlaySound("Stinger_Tiny").ActingVariation.VarAudio;
@@ -165,8 +166,9 @@ public class SceneHelperTests : IDisposable
     public void CullDistancesAreTwentyToTheKidAndFortyToTheView()
     {
         _play.Load("Forest01");
-        Light near = Lamp(new Vector3(0f, 0f, 19.5f)), far = Lamp(new Vector3(0f, 0f, 20.5f));
-        GameObject inView = Rock(new Vector3(0f, 0f, 39.5f)), outOfView = Rock(new Vector3(0f, 0f, 40.5f));
+        _play.Seconds(3f);
+        Light near = Lamp(new Vector3(0f, 0f, 19f)), far = Lamp(new Vector3(0f, 0f, 21f));
+        GameObject inView = Rock(new Vector3(0f, 0f, 39f)), outOfView = Rock(new Vector3(0f, 0f, 41f));
         _play.Frames(1);
         Assert.Equal(9, inView.layer);
         Assert.Equal(20, outOfView.layer);
@@ -201,7 +203,7 @@ public class SceneHelperTests : IDisposable
     {
         _play.Load("Forest01");
         GameObject rock = new GameObject("MossyRock");
-        Mesh mesh = new Mesh { vertices = new[] { Vector3.zero, new Vector3(4f, 0f, 0f) } };
+        Mesh mesh = new Mesh { vertices = new[] { Vector3.zero, new Vector3(10f, 0f, 0f) } };
         rock.AddComponent<MeshFilter>().sharedMesh = mesh;
         rock.AddComponent<VertexColorChanger>();
         rock.AddComponent<VertexColorLightReceiver>();

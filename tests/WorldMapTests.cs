@@ -101,7 +101,7 @@ public class WorldMapTests
             Commands.Run("swipe left");
             play.Seconds(1f);
             Assert.Equal(WorldMapController.World.Forest, ActiveWorld());
-            Assert.False(GameObject.Find("NextButton") != null);
+            Assert.Null(GameObject.Find("NextButton"));
         }
         using (Play play = OpenMap(Scene.Forest01, Scene.Forest02, Scene.Forest03, Scene.Forest04, Scene.Forest05))
         {
@@ -133,7 +133,7 @@ public class WorldMapTests
         play.Seconds(1f);
         Assert.Equal(Scene.Forest02, LevelDefinitions.instance.levelID);
 
-        Kid.instance.transform.position = LevelEnd.Position;
+        Kid.instance.transform.position = new Vector3(LevelEnd.Position.x, 0f, LevelEnd.Position.z);
         play.Frames(2);
         string saved = File.ReadAllText(play.DataFile("SaveData_Slot0.json"));
         SaveData data = JsonUtility.FromJson<SaveData>(saved);

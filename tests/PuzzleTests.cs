@@ -1,0 +1,232 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Objects the kid operates, triggered objects, conditions, charges and lamps (issue 9).</summary>
+public class PuzzleTests
+{
+    public static Play Level(string scene)
+    {
+        Play play = new Play();
+        play.Load(scene);
+        play.Seconds(0.5f);
+        return play;
+    }
+
+    /// <summary>The player points at the object's icon and clicks: the kid walks there and uses it.</summary>
+    public static void Use(Play play, KidInteractiveObject o, float seconds)
+    {
+        KidCoreTests.Aim(o.GetInteractionIcon().transform.position);
+        Commands.Run("click");
+        Commands.Run("release");
+        play.Seconds(seconds);
+    }
+
+    /// <summary>The player holds the click by the kid and leads him to spot.</summary>
+    static void Walk(Play play, Vector3 spot, float seconds)
+    {
+        Vector3 kid = Kid.instance.transform.position;
+        KidCoreTests.Aim(kid + Vector3.ClampMagnitude(spot - kid, 1.5f));
+        Commands.Run("click");
+        KidCoreTests.Aim(spot);
+        play.Seconds(seconds);
+        Commands.Run("release");
+        play.Seconds(0.5f);
+    }
+
+    static float Y(Component c) => c.transform.position.y;
+
+    [Fact]
+    public void TheKidSentToTheLeverPullsItTheDoorOpensAndPulledAgainItCloses()
+    {
+        using Play play = Level("Forest01");
+        List<string> log = KidCoreTests.Log();
+        KidLever lever = LevelScene.DoorLever;
+        Use(play, lever, 4f);
+        Assert.False(lever.GetInteractionIcon().gameObject.activeSelf);
+        play.Seconds(5f);
+        Assert.True(Vector3.Distance(lever.interactionLocation.position, Kid.instance.transform.position) < 0.01f);
+        Assert.Contains("MasterAudio: play 'lever_activate' at DoorLever", log);
+        Assert.Contains("MasterAudio: play 'mvr_stone_loop' following Door", log);
+        Assert.Equal(3f, Y(LevelScene.Door), 3);
+        Assert.True(lever.GetInteractionIcon().gameObject.activeSelf);
+
+        Use(play, lever, 3.5f);
+        Assert.Equal((int)KidInteractiveObject.Animations.UseLeverReverse, Kid.instance.Anim.GetAnimator().GetInteger(KidAnimHashIDs.interactionIndexInt));
+        Assert.Equal(2, log.FindAll(l => l == "MasterAudio: play 'lever_activate' at DoorLever").Count);
+        Assert.Equal(1f, Y(LevelScene.Door), 3);
+    }
+
+    [Fact]
+    public void PlatesSinkUnderTheKidTheToggleOneTurnsTheBridgeAndThePairChargesTheCounterWhenBothArePressed()
+    {
+        using Play play = Level("Forest01");
+        List<string> log = KidCoreTests.Log();
+        Quaternion bridgeStart = LevelScene.Bridge.transform.rotation;
+        Walk(play, LevelScene.TogglePlate.transform.position, 5f);
+        play.Seconds(2f);
+        Assert.Contains("MasterAudio: play 'floor_button_down' at TogglePlate", log);
+        Assert.Equal(0f, Y(LevelScene.TogglePlate), 3);
+        Assert.Equal(90f, Quaternion.Angle(bridgeStart, LevelScene.Bridge.transform.rotation), 1);
+
+        // Off the toggle plate onto the first of the pair: the toggle plate rises and the bridge turns back.
+        Walk(play, LevelScene.PlateA.transform.position, 2f);
+        play.Seconds(2f);
+        Assert.Contains("MasterAudio: play 'floor_button_up' at TogglePlate", log);
+        Assert.Equal(0.1f, Y(LevelScene.TogglePlate), 3);
+        Assert.Equal(0f, Quaternion.Angle(bridgeStart, LevelScene.Bridge.transform.rotation), 1);
+        Assert.Equal(0f, Y(LevelScene.PlateA), 3);
+        Assert.Equal(0, LevelScene.Counter.GetCurrentCharge());
+
+        // The second of the pair completes both; the first stays down though the kid has left it.
+        Walk(play, LevelScene.PlateB.transform.position, 2f);
+        Assert.Equal(1, LevelScene.Counter.GetCurrentCharge());
+        Assert.Equal(Color.green, LevelScene.Lamps[0].GetComponent<Light>().color);
+        Assert.Equal(0f, Y(LevelScene.PlateA), 3);
+    }
+
+    [Fact]
+    public void TheKidTurnsTheCrankUntilItsRotationGoalIsMetAndItChargesTheCounter()
+    {
+        using Play play = Level("Forest01");
+        KidRotator wheel = LevelScene.Wheel;
+        Use(play, wheel, 5f);
+        Assert.Equal((int)KidInteractiveObject.Animations.CrankVertical, Kid.instance.Anim.GetAnimator().GetInteger(KidAnimHashIDs.interactionIndexInt));
+        Assert.Equal(0, LevelScene.Counter.GetCurrentCharge());
+        play.Seconds(3f);
+        Assert.InRange(wheel.GetComponent<RotationAmountGoal>().GetRotationAmount(), 360f, 370f);
+        Assert.Equal(1, LevelScene.Counter.GetCurrentCharge());
+        Assert.False(wheel.CanBeSelected());
+        Assert.False(Kid.instance.HasTargetObject());
+    }
+
+    [Fact]
+    public void TheFullCounterLightsItsLampsTintsThePillarsAndSendsThePlatformAlongItsPath()
+    {
+        using Play play = Level("Forest01");
+        MultiInputTrigger counter = LevelScene.Counter;
+        Condition full = counter.GetComponent<Condition>();
+        Material stone = LevelScene.Pillars[0].GetComponent<Renderer>().sharedMaterial;
+        counter.AddCharge();
+        Assert.False(full.IsMet());
+        Assert.Equal(Color.black, LevelScene.Lamps[1].GetComponent<Light>().color);
+        counter.AddCharge();
+        play.Seconds(2.5f);
+        Assert.True(full.IsMet());
+        Assert.Equal("LampOn", LevelScene.Lamps[1].GetComponent<MeshFilter>().mesh.name);
+        Material tinted = LevelScene.Pillars[1].GetComponent<Renderer>().sharedMaterial;
+        Assert.Same(tinted, LevelScene.Pillars[0].GetComponent<Renderer>().sharedMaterial);
+        Assert.NotSame(stone, tinted);
+        Assert.Equal(new Color(0.2f, 0.9f, 0.3f, 1f), tinted.color);
+        Assert.True(Vector3.Distance(new Vector3(-5.5f, 0.1f, -5.5f), LevelScene.Platform.transform.position) < 0.01f);
+    }
+
+    [Fact]
+    public void TheClampLeverClosesTheClampWhichGrabsTheCrateOnlyOnceTheCounterIsFullAndLetsGo()
+    {
+        using Play play = Level("Forest01");
+        KidLever lever = LevelScene.ClampLever;
+        Transform crate = GameObject.Find("ClampCrate").transform;
+        Use(play, lever, 7.5f);
+        Assert.False(lever.CanBeSelected());
+        play.Seconds(1.5f);
+        Assert.Same(LevelScene.ZoneA.Find("KidPuzzles"), crate.parent);
+        Assert.True(lever.CanBeSelected());
+
+        LevelScene.Counter.AddCharges(2);
+        Use(play, lever, 5f);
+        Assert.Same(LevelScene.Clamp.transform, crate.parent);
+        Use(play, lever, 4f);
+        Assert.Same(LevelScene.ZoneA.Find("KidPuzzles"), crate.parent);
+        Assert.Equal(0.6f, LevelScene.Clamp.clampArms[0].transform.localPosition.x, 3);
+    }
+
+    [Fact]
+    public void TheKidsFailureReturnsThePiecesOfTheZoneToTheirStart()
+    {
+        using Play play = Level("Forest01");
+        Use(play, LevelScene.DoorLever, 9f);
+        Assert.Equal(3f, Y(LevelScene.Door), 3);
+        Kid.instance.Fail();
+        play.Seconds(3f);
+        Assert.Equal(1f, Y(LevelScene.Door), 3);
+        Use(play, LevelScene.DoorLever, 9f);
+        Assert.Equal(3f, Y(LevelScene.Door), 3);
+    }
+
+    [Fact]
+    public void APieceNeedingAnItemTheKidHasNotEquippedIsNotUsed()
+    {
+        using Play play = Level("Forest01");
+        List<string> log = KidCoreTests.Log();
+        KidButton gateLock = System.Array.Find(Object.FindObjectsOfType<KidButton>(), k => k.itemRequirement == Item.Types.Key);
+        Use(play, gateLock, 7f);
+        Assert.Equal((int)KidInteractiveObject.Animations.WrongItem, Kid.instance.Anim.GetAnimator().GetInteger(KidAnimHashIDs.interactionIndexInt));
+        play.Seconds(2f);
+        Assert.DoesNotContain("MasterAudio: play 'floor_button_down' at GateLock", log);
+        Assert.True(gateLock.CanBeSelected());
+        Assert.False(Kid.instance.HasTargetObject());
+    }
+
+    [Fact]
+    public void ChargesClampToTheirRangeCompleteOnceAndTheirProgressEventsFollowTheCount()
+    {
+        using Play play = Level("Forest01");
+        MultiInputTrigger counter = LevelScene.Counter;
+        Light lamp0 = LevelScene.Lamps[0].GetComponent<Light>();
+        int completed = 0;
+        counter.OnComplete.AddListener(() => completed++);
+        counter.RemoveCharge();
+        Assert.Equal(0, counter.GetCurrentCharge());
+        counter.AddCharge();
+        Assert.Equal(Color.green, lamp0.color);
+        counter.RemoveCharge();
+        Assert.Equal(Color.black, lamp0.color);
+        counter.AddCharges(5);
+        Assert.Equal(2, counter.GetCurrentCharge());
+        Assert.True(counter.GetComponent<Condition>().IsMet());
+        counter.RemoveCharge();
+        Assert.False(counter.GetComponent<Condition>().IsMet());
+        counter.AddCharge();
+        Assert.Equal(1, completed);
+    }
+
+    [Fact]
+    public void ARotatorReversedMidTurnGoesBackOnlyWhatItTurned()
+    {
+        using Play play = Level("Forest01");
+        RotatorTriggeredObject bridge = LevelScene.Bridge;
+        Quaternion start = bridge.transform.rotation;
+        bridge.PlayForward();
+        play.Seconds(1f);
+        float turned = Quaternion.Angle(start, bridge.transform.rotation);
+        Assert.InRange(turned, 10f, 80f);
+        bridge.PlayReverse();
+        play.Seconds(2.5f);
+        Assert.Equal(0f, Quaternion.Angle(start, bridge.transform.rotation), 1);
+        bridge.PlayForward();
+        play.Seconds(2.5f);
+        Assert.Equal(90f, Quaternion.Angle(start, bridge.transform.rotation), 1);
+    }
+
+    [Fact]
+    public void APlateOfAPairRaisesCompletionForBothOnlyWhenItsBuddyIsDownToo()
+    {
+        using Play play = Level("Forest01");
+        int a = 0, b = 0;
+        LevelScene.PlateA.OnInteractionComplete += () => a++;
+        LevelScene.PlateB.OnInteractionComplete += () => b++;
+        BaseCharacterController kid = Kid.instance.Controller;
+        kid.OnStandingOnObject(LevelScene.PlateB.gameObject);
+        play.Seconds(0.5f);
+        Assert.Equal(0, a + b);
+        kid.OnLeaveObject(LevelScene.PlateB.gameObject);
+        kid.OnStandingOnObject(LevelScene.PlateA.gameObject);
+        play.Seconds(0.5f);
+        kid.OnStandingOnObject(LevelScene.PlateA.gameObject);
+        play.Seconds(0.5f);
+        Assert.Equal(1, a);
+        Assert.Equal(1, b);
+        Assert.Equal(1, LevelScene.Counter.GetCurrentCharge());
+    }
+}
