@@ -31,24 +31,25 @@ public static partial class LevelScene
         toB.pairedZoneTrigger = toA;
         toA.pairedZoneTrigger = toB;
 
-        // A ledge 3 high (above a jump) on the right, climbed by the ladder on its near face.
-        Ground("Ledge", new Vector3(7f, 1.5f, 6f), new Vector3(4f, 3f, 4f), ZoneA);
+        // Far ahead (z 18 on), away from the puzzles: a ledge 3 high (above a jump) on the right,
+        // climbed by the ladder on its near face.
+        Ground("Ledge", new Vector3(7f, 1.5f, 27f), new Vector3(4f, 3f, 4f), ZoneA);
         GameObject ladder = new GameObject("Ladder");
         ladder.transform.SetParent(ZoneA, false);
-        ladder.transform.position = new Vector3(5f, 0f, 6f);
+        ladder.transform.position = new Vector3(5f, 0f, 27f);
         ladder.transform.rotation = Quaternion.LookRotation(Vector3.right);
         BoxCollider box = ladder.AddComponent<BoxCollider>();
         box.center = new Vector3(0f, 1.5f, 0f);
         box.size = new Vector3(1.4f, 3f, 0.8f);
         ladder.AddComponent<Ladder>();
 
-        // A step 0.8 high (a medium climb) right of the start, and a pillar across a 2 wide gap
-        // past the ground's right edge.
-        Ground("Step", new Vector3(7f, 0.4f, -1f), new Vector3(1.5f, 0.8f, 1.5f), ZoneA);
-        Ground("Pillar", new Vector3(13f, -0.5f, 2f), new Vector3(2f, 1f, 2f), ZoneA);
+        // A step 0.8 high (a medium climb), and a pillar across a 2 wide gap past the ground's
+        // right edge.
+        Ground("Step", new Vector3(4f, 0.4f, 20f), new Vector3(1.5f, 0.8f, 1.5f), ZoneA);
+        Ground("Pillar", new Vector3(13f, -0.5f, 23f), new Vector3(2f, 1f, 2f), ZoneA);
 
-        // A low raft ahead on the right: standing on it raises its events and carries the kid.
-        GameObject raft = Ground("Raft", new Vector3(3f, 0.1f, 9.5f), new Vector3(2f, 0.2f, 2f), ZoneA);
+        // A low raft: standing on it raises its events and carries the kid.
+        GameObject raft = Ground("Raft", new Vector3(0f, 0.1f, 20f), new Vector3(2f, 0.2f, 2f), ZoneA);
         raft.isStatic = false;
         KidStandingOnPlatformEvent stand = raft.AddComponent<KidStandingOnPlatformEvent>();
         stand.OnKidStandOnObject = new KidStandingOnPlatformEvent.GroundedEvent();

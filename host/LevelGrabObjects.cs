@@ -123,12 +123,12 @@ public static partial class LevelScene
         // A barrel dragged about on the ground.
         GameObject barrelGo = GrabBody("Barrel", null, new Vector3(-2f, 0.4f, -5.5f), new Vector3(0.6f, 0.8f, 0.6f));
         Barrel = barrelGo.AddComponent<PlayerGroundMover>();
-        Barrel.objectWeight = PlayerGroundMover.Weight.Light;
+        Barrel.objectWeight = PlayerGroundMover.Weight.Medium;
         Barrel.dangerZones = new List<DangerZone>();
         GrabHandle(barrelGo, PlayerInteractiveObject.Type.Mover, skin, new Vector3(0f, 0.45f, 0f));
 
-        // The nudge spot at the foot of the ledge: pulling up nudges the kid.
-        GameObject nudgeGo = GrabBody("NudgeSpot", null, new Vector3(4.2f, 0.3f, 3.5f), new Vector3(0.6f, 0.6f, 0.6f));
+        // A nudge spot: pulling its handle up nudges the kid.
+        GameObject nudgeGo = GrabBody("NudgeSpot", null, new Vector3(-5f, 0.3f, 2f), new Vector3(0.6f, 0.6f, 0.6f));
         NudgeSpot = nudgeGo.AddComponent<Nudge>();
         NudgeSpot.dangerZones = new List<DangerZone>();
         GrabHandle(nudgeGo, PlayerInteractiveObject.Type.Kid, skin, new Vector3(0f, 0.35f, 0f));

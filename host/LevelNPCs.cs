@@ -1,6 +1,6 @@
 // Stands in for the NPC part of a level scene file: the dog (its AIs, its animator with the
 // animation-event receivers, the start sequence that sets it following the kid) and, in the first
-// camera zone, a spider patrolling a two-waypoint path along the left edge; a crow perched on the
+// camera zone, a spider patrolling a two-waypoint path along the right edge, beyond the ledge; a crow perched on the
 // stone slab, which flies off when the slab is grabbed.
 using DarkTonic.MasterAudio;
 using UnityEngine;
@@ -10,7 +10,7 @@ public static partial class LevelScene
     static partial void BuildNPCs()
     {
         BuildDog(new Vector3(-1.5f, 0f, -1f));
-        BuildSpider(new Vector3(-8.5f, 0f, 9f), new Vector3(-8.5f, 0f, 16f));
+        BuildSpider(new Vector3(8.5f, 0f, 11f), new Vector3(8.5f, 0f, 18f));
         BuildCrow(Slab);
     }
 

@@ -122,8 +122,8 @@ public class CameraTests
     public void TheKidWalksToTheLadderAndClimbsItToTheTop()
     {
         using Play play = Level();
-        Place(new Vector3(3f, 0f, 6f), Vector3.right);
-        WalkTo(new Vector3(7.5f, 3f, 6f));
+        Place(new Vector3(3f, 0f, 27f), Vector3.right);
+        WalkTo(new Vector3(7.5f, 3f, 27f));
         bool onLadder = false;
         for (int i = 0; i < 60 * 12; i++)
         {
@@ -142,8 +142,8 @@ public class CameraTests
         using Play play = Level();
         Animator anim = Kid.instance.GetComponent<Animator>();
         // The step is 0.8 high: a medium climb.
-        Place(new Vector3(7f, 0f, -4f), Vector3.forward);
-        WalkTo(new Vector3(7f, 0.8f, -1f));
+        Place(new Vector3(4f, 0f, 17f), Vector3.forward);
+        WalkTo(new Vector3(4f, 0.8f, 20f));
         play.Seconds(5f);
         Assert.Equal((int)ClimbHeights.Medium, anim.GetInteger(KidAnimHashIDs.climbHeightInt));
         Assert.Equal(0.8f, Kid.instance.transform.position.y, 1);
@@ -158,14 +158,14 @@ public class CameraTests
         int stood = 0, left = 0;
         events.OnKidStandOnObject.AddListener(() => stood++);
         events.OnKidLeaveObject.AddListener(() => left++);
-        Place(new Vector3(3f, 0f, 6.5f), Vector3.forward);
-        WalkTo(new Vector3(3f, 0.2f, 9.5f));
+        Place(new Vector3(0f, 0f, 17f), Vector3.forward);
+        WalkTo(new Vector3(0f, 0.2f, 20f));
         play.Seconds(4f);
         Assert.Equal(1, stood);
         Assert.Same(raft.transform, Kid.instance.transform.parent);
         raft.transform.position += Vector3.right;
-        Assert.Equal(4f, Kid.instance.transform.position.x, 1);
-        WalkTo(new Vector3(4f, 0f, 13f));
+        Assert.Equal(1f, Kid.instance.transform.position.x, 1);
+        WalkTo(new Vector3(1f, 0f, 23.5f));
         play.Seconds(4f);
         Assert.Equal(1, left);
     }
@@ -174,8 +174,8 @@ public class CameraTests
     public void AGapTheFeelersMarkAsALedgeStopsTheKidAtTheEdge()
     {
         using Play play = Level();
-        Place(new Vector3(8f, 0f, 2f), Vector3.right);
-        WalkTo(new Vector3(13f, 0f, 2f));
+        Place(new Vector3(8f, 0f, 23f), Vector3.right);
+        WalkTo(new Vector3(13f, 0f, 23f));
         play.Seconds(5f);
         Assert.InRange(Kid.instance.transform.position.x, 9f, 10f);
         Assert.Equal(0f, Kid.instance.transform.position.y, 2);
@@ -195,18 +195,18 @@ public class CameraTests
             f.GetType().GetMethod("UpdateFeeler").Invoke(f, null);
             return f.GetType().GetProperty("state").GetValue(f).ToString();
         }
-        Assert.Equal("normal", Ahead(Vector3.zero, Vector3.forward));
-        Assert.Equal("jump", Ahead(new Vector3(7f, 0f, -2.05f), Vector3.forward));
-        Assert.Equal("wall", Ahead(new Vector3(4.8f, 0f, 6f), Vector3.right));
-        Assert.Equal("ledge", Ahead(new Vector3(9.8f, 0f, 2f), Vector3.right));
-        Assert.Equal("drop", Ahead(new Vector3(7f, 0.8f, -0.5f), Vector3.forward));
+        Assert.Equal("normal", Ahead(new Vector3(0f, 0f, 16f), Vector3.forward));
+        Assert.Equal("jump", Ahead(new Vector3(4f, 0f, 18.95f), Vector3.forward));
+        Assert.Equal("wall", Ahead(new Vector3(4.8f, 0f, 27f), Vector3.right));
+        Assert.Equal("ledge", Ahead(new Vector3(9.8f, 0f, 23f), Vector3.right));
+        Assert.Equal("drop", Ahead(new Vector3(4f, 0.8f, 20.5f), Vector3.forward));
         GameObject step = GameObject.Find("Step");
         step.layer = LevelScene.NoWalkLayer;
-        Assert.Equal("ledge", Ahead(new Vector3(7f, 0f, -2.05f), Vector3.forward));
+        Assert.Equal("ledge", Ahead(new Vector3(4f, 0f, 18.95f), Vector3.forward));
         step.layer = Layers.noClimb;
-        Assert.Equal("wall", Ahead(new Vector3(7f, 0f, -2.05f), Vector3.forward));
+        Assert.Equal("wall", Ahead(new Vector3(4f, 0f, 18.95f), Vector3.forward));
         step.layer = Layers.obstacles;
-        Assert.Equal("jump", Ahead(new Vector3(7f, 0f, -2.05f), Vector3.forward));
+        Assert.Equal("jump", Ahead(new Vector3(4f, 0f, 18.95f), Vector3.forward));
     }
 
     [Fact]

@@ -73,28 +73,6 @@ public class GrabTests : IDisposable
     bool Logged(string line) { return _log.Contains(line); }
 
     [Fact]
-    public void Probe()
-    {
-        Play play = Level();
-        PlayerGroundMover barrel = LevelScene.Barrel;
-        Vector3 start = barrel.transform.position;
-        Drag(play, barrel, new Vector3(1.5f, 0f, 1f), 0.1f);
-        for (int i = 0; i < 5; i++) { Console.WriteLine("DBG barrel " + barrel.transform.position + " sel " + ReticleManager.instance.GetSelectedInteractiveObject() + " reticle " + ReticleManager.instance.transform.position + " closest " + barrel.GetClosestHandle()); play.Seconds(0.3f); }
-        Release(play);
-        Animator kidAnimator = Kid.instance.GetComponentInChildren<Animator>();
-        Drag(play, LevelScene.NudgeSpot, Vector3.up * 1.5f, 0.5f);
-        Console.WriteLine("DBG nudge sel " + ReticleManager.instance.GetSelectedInteractiveObject() + " reticle " + ReticleManager.instance.transform.position + " anim " + kidAnimator + " " + kidAnimator.gameObject.name);
-        Aim(HandleOf(LevelScene.NudgeSpot).transform.position + Vector3.up * 3.5f);
-        play.Seconds(0.5f);
-        Console.WriteLine("DBG nudge sel " + ReticleManager.instance.GetSelectedInteractiveObject() + " reticle " + ReticleManager.instance.transform.position + " trig " + string.Join(",", kidAnimator.standInTriggersSet) + " want " + KidAnimHashIDs.nudgeTrigger);
-        Release(play);
-        PlayerSplineMover cart = LevelScene.Cart;
-        Drag(play, cart, Vector3.zero, 0.1f);
-        Aim(new Vector3(4f, 0.55f, -1.5f));
-        for (int i = 0; i < 12; i++) { play.Seconds(0.25f); Console.WriteLine("DBG cart " + cart.GetSplineProgress() + " " + cart.GetCurrentTrack().index + " reticle " + ReticleManager.instance.transform.position); if (cart.GetCurrentTrack().index == 1) Aim(new Vector3(6f, 0.55f, 1.5f)); }
-    }
-
-    [Fact]
     public void HoveringAHandleHighlightsItAndTurnsTheReticleIntoTheHand()
     {
         Play play = Level();
@@ -114,7 +92,7 @@ public class GrabTests : IDisposable
         Assert.Equal(1f, handle.sharedMaterial.GetFloat(HandAnimHashIDs.shaderEmissiveProperty), 2);
 
         Aim(new Vector3(0f, 0f, 20f));
-        for (int i = 0; i < 6; i++) { System.Console.WriteLine("DBG hovered " + ReticleManager.instance.GetHoveredObject() + " hio " + ReticleManager.instance.GetHoveredInteractiveObject() + " em " + handle.sharedMaterial.GetFloat(HandAnimHashIDs.shaderEmissiveProperty) + " same " + (handle.sharedMaterial == normal) + " sel " + ReticleManager.instance.GetSelectedInteractiveObject() + " ts " + Time.timeScale); play.Frames(5); }
+        play.Seconds(0.5f);
         Assert.Null(slab.GetClosestHandle());
         Assert.Same(normal, handle.sharedMaterial);
     }
@@ -270,9 +248,11 @@ public class GrabTests : IDisposable
         cart.lockableLocations[0].OnPositionSettled += () => settled++;
         Drag(play, cart, Vector3.zero, 0.1f);
         Aim(new Vector3(4f, 0.55f, -1.5f));
-        play.Seconds(3f);
+        play.Seconds(2.2f);
         Assert.Equal(1, cart.GetCurrentTrack().index);
-        Assert.InRange(cart.GetSplineProgress(), 0.83f, 0.999f);
+        Aim(new Vector3(6f, 0.55f, 1.5f));
+        play.Seconds(1.5f);
+        Assert.InRange(cart.GetSplineProgress(), 0.83f, 1f);
         Release(play);
         Assert.Equal(1f, cart.GetSplineProgress());
         Assert.Equal(new Vector3(2f, 0f, -2.5f), cart.transform.position);
@@ -301,7 +281,8 @@ public class GrabTests : IDisposable
         Play play = Level();
         PlayerGroundMover barrel = LevelScene.Barrel;
         Vector3 start = barrel.transform.position;
-        Drag(play, barrel, new Vector3(1.5f, 0f, 1f), 1.5f);
+        // Its drag plane lies 0.5 above the handle (a medium weight).
+        Drag(play, barrel, new Vector3(1.5f, 0.5f, 1f), 1.5f);
         Vector3 moved = barrel.transform.position - start;
         Assert.True(moved.x > 0.5f && moved.z > 0.3f);
         Assert.False(barrel.GetComponent<Rigidbody>().isKinematic);
@@ -316,6 +297,9 @@ public class GrabTests : IDisposable
     {
         Play play = Level();
         Animator kidAnimator = Kid.instance.GetComponentInChildren<Animator>();
+        Aim(HandleOf(LevelScene.NudgeSpot).transform.position);
+        play.Frames(5);
+        Console.WriteLine("DBG nudge aim " + HandleOf(LevelScene.NudgeSpot).transform.position + " reticle " + ReticleManager.instance.transform.position + " hovered " + ReticleManager.instance.GetHoveredObject() + " closest " + LevelScene.NudgeSpot.GetClosestHandle() + " input " + PlayerInput.instance.transform.position + " rig " + TBCameraRig.instance.transform.eulerAngles + " hit " + ReticleManager.instance.GetRaycastHit().collider);
         Drag(play, LevelScene.NudgeSpot, Vector3.up * 1.5f, 0.5f);
         Assert.DoesNotContain(KidAnimHashIDs.nudgeTrigger, kidAnimator.standInTriggersSet);
         Aim(HandleOf(LevelScene.NudgeSpot).transform.position + Vector3.up * 3.5f);

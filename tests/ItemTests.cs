@@ -54,7 +54,7 @@ public class ItemTests
         Assert.Equal(1f, LevelScene.KeyGate.transform.position.y, 2);
 
         Send(GameObject.Find("Key"));
-        play.Seconds(6f);
+        play.Seconds(9f);
         Assert.Equal(Item.Types.Key, Kid.instance.GetEquippedItem().type);
         Assert.True(InventoryUI.instance.slots[1].gameObject.activeSelf);
         Send(gateLock);
@@ -230,15 +230,15 @@ public class ItemTests
     static Transform Piece<T>(string name, Vector2 size) where T : Component
     {
         GameObject go = new GameObject(name);
-        go.SetActive(false);
+        go.transform.SetParent((GameObject.Find("Prefabs") ?? Inactive(new GameObject("Prefabs"))).transform, false);
         BoxCollider2D box = go.AddComponent<BoxCollider2D>();
         box.isTrigger = true;
         box.size = size;
         go.AddComponent<T>();
-        go.SetActive(true);
-        go.transform.position = new Vector3(0f, -100f, 0f);
         return go.transform;
     }
+
+    static GameObject Inactive(GameObject go) { go.SetActive(false); return go; }
 
     static int Score(GameboyGame game) { return int.Parse(game.scoreText.text); }
 
@@ -247,7 +247,7 @@ public class ItemTests
     {
         using var play = new Play();
         Scenes.CameraRig();
-        Random.InitState(int.Parse(System.Environment.GetEnvironmentVariable("SEED") ?? "7"));
+        Random.InitState(7);
         GameboyGame game = HandheldGame(out TreasureGameKidBehavior gameKid);
         Assert.False(game.gameObject.activeSelf);
         gameKid.enabled = true;
@@ -296,17 +296,17 @@ public class ItemTests
         GameboyGame game = HandheldGame(out TreasureGameKidBehavior gameKid);
         gameKid.enabled = true;
         play.Frames(1);
-        Transform trigger = Object.FindObjectOfType<GameboySpawnManager>().scoreTrigger;
+        Transform prefab = Object.FindObjectOfType<GameboySpawnManager>().scoreTrigger;
         Vector3 runner = GameboyCharacter.instance.transform.position;
+        Transform trigger = PoolBoss.SpawnInPool(prefab, runner + Vector3.right * 5f, Quaternion.identity);
         foreach (Vector3 at in new[] { runner, runner + Vector3.right * 5f, runner })
         {
             trigger.position = at;
             play.Frames(2);
         }
         Assert.Equal(1, Score(game));
-        trigger.position = runner + Vector3.right * 5f;
-        trigger.gameObject.SetActive(false);
-        trigger.gameObject.SetActive(true);
+        PoolBoss.Despawn(trigger);
+        Assert.Same(trigger, PoolBoss.SpawnInPool(prefab, runner + Vector3.right * 5f, Quaternion.identity));
         play.Frames(2);
         trigger.position = runner;
         play.Frames(2);

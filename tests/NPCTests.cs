@@ -62,12 +62,12 @@ public class NPCTests
         Vector3 start = spider.transform.position;
         play.Seconds(1f);
         Assert.True(spider.transform.position.z > start.z + 0.2f);          // patrolling toward waypoint 1
-        Aim(new Vector3(-7f, 0f, 12.5f));                                   // the player walks the kid up to its path
-        Commands.Run("click");
+        Transform spot = new GameObject("Spot").transform;                  // the kid is walked up to its path
+        spot.position = new Vector3(7f, 0f, 14.5f);
+        Kid.instance.Controller.SetDestinationTransform(spot, false, 0.2f);
         Assert.True(Until(play, Scared, 20f));
         Animator animator = spider.GetComponentInChildren<Animator>();
         Assert.True(Until(play, () => animator.GetBool(EnemyAnimHashIDs.attackingBool), 5f));
-        Commands.Run("release");
         Assert.True(Until(play, () => Kid.instance.transform.position == Vector3.zero, 4f));
         Assert.True(Flat(start, spider.transform.position) < 0.3f);
         Assert.False(animator.GetBool(EnemyAnimHashIDs.attackingBool));

@@ -92,9 +92,11 @@ namespace UnityEngine.StandIn
             DeviceInput.Snapshot();
         }
 
-        // Destroys every object (DontDestroyOnLoad ones too) without messages and resets time, scenes, PlayerPrefs and input.
+        // Destroys every object (DontDestroyOnLoad ones too) and resets time, scenes, PlayerPrefs and input.
         public static void Reset()
         {
+            // As when the player quits: every object gets OnDisable and OnDestroy, so static events let go of it.
+            foreach (var go in s_Objects.ToArray()) if (!go.m_Destroyed && go.transform.parent == null) DestroyNow(go);
             foreach (var go in s_Objects)
             {
                 go.m_Destroyed = true;
