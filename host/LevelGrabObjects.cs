@@ -92,6 +92,7 @@ public static partial class LevelScene
         GameObject gateGo = GrabBody("Gate", gateGroup, new Vector3(0f, 0.75f, 0f), new Vector3(2f, 1.5f, 0.2f));
         Gate = gateGo.AddComponent<PlayerMover>();
         Gate.movementParameters = new MovementParameters { movementAxis = Axis.Y, movementSpace = Space.Self, distanceLimit = 1.5f, interactionPlane = InteractionPlane.Vertical };
+        Gate.grabSounds = Gate.movementSounds = Gate.substanceType = ObjectMovementFX.SubstanceType.Wood;
         Gate.positionSettledEvents = new PlayerMover.PositionSettledDef[0];
         Gate.dangerZones = new List<DangerZone>();
         GrabHandle(gateGo, PlayerInteractiveObject.Type.Mover, skin, new Vector3(0f, 0f, -0.15f));

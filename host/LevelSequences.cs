@@ -47,7 +47,7 @@ public static partial class LevelScene
         raise.eventTrigger.OnActionPlayed.AddListener(() => KeyGate.transform.DOMoveY(3f, 1f));
         GenericScriptedAction dust = Action<GenericScriptedAction>(open, "GateDust");
         dust.actionType = GenericScriptedAction.ActionType.SpawnObject;
-        dust.spawnObject = new GenericScriptedAction.SpawnObject { objectToSpawnName = "VFX-KeyGate-Dust", spawnLocation = KeyGate.transform, localPositionOffset = Vector3.down };
+        dust.spawnObject = new GenericScriptedAction.SpawnObject { objectToSpawnName = "VFX-Gate-Dust", spawnLocation = KeyGate.transform, localPositionOffset = Vector3.down };
         Action<KidScriptedAction>(open, "KidCheers").actionType = KidScriptedAction.ActionType.PlayAnimationSequence;
         CharacterScriptedAction sniff = Action<CharacterScriptedAction>(open, "DogSniffs");
         sniff.npcCharacter = dog;
@@ -65,7 +65,6 @@ public static partial class LevelScene
         zone.AddComponent<BoxCollider>().isTrigger = true;
         zone.GetComponent<BoxCollider>().size = new Vector3(2f, 1.8f, 0.6f);
         TriggerVolume volume = zone.AddComponent<TriggerVolume>();
-        volume.requiredTag = "";
         volume.OnEnter = new ObjectEvent();
         volume.OnEnter.AddListener(() => GateSequence.Play(0f));
 

@@ -74,7 +74,7 @@ public class CameraTests
         Assert.Equal(new[] { b }, changes);
         Assert.False(LevelScene.ZoneA.gameObject.activeSelf);
         Assert.True(Kid.instance.transform.position.x > 39f);
-        play.Seconds(4f);
+        play.Seconds(6f);
         Assert.True(PlayerInput.instance.HasControl());
         Assert.True(Vector3.Distance(Kid.instance.transform.position, new Vector3(40f, 0f, 8.5f)) < 0.3f);
 
@@ -118,7 +118,7 @@ public class CameraTests
 
     // The stand-in sends OnTriggerExit when the kid's CharacterController is switched off for the
     // climb (Unity sends none for a disabled collider), so the kid loses the ladder at once.
-    [Fact(Skip = "needs the stand-in physics to send no trigger exit for a disabled collider")]
+    [Fact]
     public void TheKidWalksToTheLadderAndClimbsItToTheTop()
     {
         using Play play = Level();

@@ -12,30 +12,19 @@ using Xunit;
 public class GrabTests : IDisposable
 {
     readonly List<string> _log = new List<string>();
-    Play _play;
+
+    public GrabTests() { Application.logMessageReceived += OnLog; }
+
+    public void Dispose() { Application.logMessageReceived -= OnLog; }
 
     void OnLog(string message, string stack, LogType type) { _log.Add(message); }
 
-    Play Level()
+    static Play Level()
     {
-        _play = new Play();
-        Application.logMessageReceived += OnLog;
-        _play.Load("Forest01");
-        _play.Seconds(2.5f);
-        return _play;
-    }
-
-    /// <summary>
-    /// Unloads the level as a scene change would (OnDisable unhooks the game's static events), as
-    /// Engine.Reset destroys objects without sending it.
-    /// </summary>
-    public void Dispose()
-    {
-        Application.logMessageReceived -= OnLog;
-        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
-            if (t.parent == null) UnityEngine.Object.Destroy(t.gameObject);
-        _play.Frames(1);
-        _play.Dispose();
+        Play play = new Play();
+        play.Load("Forest01");
+        play.Seconds(2.5f);
+        return play;
     }
 
     /// <summary>Points the controller at a world point; the arm model moves the ray's origin with the aim, so twice.</summary>
@@ -75,7 +64,7 @@ public class GrabTests : IDisposable
     [Fact]
     public void HoveringAHandleHighlightsItAndTurnsTheReticleIntoTheHand()
     {
-        Play play = Level();
+        using Play play = Level();
         PlayerMover slab = LevelScene.Slab;
         MeshRenderer handle = HandleOf(slab).GetComponent<MeshRenderer>();
         Material normal = handle.sharedMaterial;
@@ -100,7 +89,7 @@ public class GrabTests : IDisposable
     [Fact]
     public void DraggingTheSlabMovesItAlongItsAxisToItsLimitAndCompletesIt()
     {
-        Play play = Level();
+        using Play play = Level();
         PlayerMover slab = LevelScene.Slab;
         Vector3 start = slab.transform.position;
         int completed = 0;
@@ -121,7 +110,7 @@ public class GrabTests : IDisposable
     [Fact]
     public void TheSlabStaysBetweenItsEndsAndSettlesOnTheNearerOne()
     {
-        Play play = Level();
+        using Play play = Level();
         PlayerMover slab = LevelScene.Slab;
         Vector3 start = slab.transform.position;
         Drag(play, slab, Vector3.left * 3f, 1f);
@@ -141,7 +130,7 @@ public class GrabTests : IDisposable
     [Fact]
     public void TheBridgeFollowsTheSlabsProgressAndTheCrateAndTheKidRideOnIt()
     {
-        Play play = Level();
+        using Play play = Level();
         PlayerMover slab = LevelScene.Slab;
         Transform crate = GameObject.Find("Crate").transform, bridge = GameObject.Find("Bridge").transform;
         Transform kid = Kid.instance.transform;
@@ -167,7 +156,7 @@ public class GrabTests : IDisposable
     [Fact]
     public void TheCrankTurnsOnlyWithinItsRangeCompletesAndTurnsTheGear()
     {
-        Play play = Level();
+        using Play play = Level();
         PlayerRotator crank = LevelScene.Crank;
         Transform gear = GameObject.Find("Gear").transform;
         // The handle sits on the crank's near side; pulling it right would turn below the minimum 0.
@@ -188,7 +177,7 @@ public class GrabTests : IDisposable
     [Fact]
     public void ReleasedPartWayTheCrankSettlesOnTheNearestStop()
     {
-        Play play = Level();
+        using Play play = Level();
         PlayerRotator crank = LevelScene.Crank;
         Drag(play, crank, Vector3.left * 0.4f, 0.5f);
         Assert.InRange(crank.GetRotationAmount(), 5f, 44f);
@@ -200,7 +189,7 @@ public class GrabTests : IDisposable
     [Fact]
     public void TheLockedGateCannotBeGrabbedUntilTheCrankUnlocksIt()
     {
-        Play play = Level();
+        using Play play = Level();
         PlayerMover gate = LevelScene.Gate;
         Vector3 start = gate.transform.position;
         Assert.False(gate.CanBeSelected());
@@ -220,7 +209,7 @@ public class GrabTests : IDisposable
     [Fact]
     public void TheKidStandingInTheLockZoneLocksTheSlab()
     {
-        Play play = Level();
+        using Play play = Level();
         Aim(new Vector3(-1f, 0f, -2f));
         Commands.Run("click");
         play.Seconds(2.5f);
@@ -242,7 +231,7 @@ public class GrabTests : IDisposable
     [Fact]
     public void TheCartRunsAlongItsTrackOntoTheNextAndSettlesAtTheEnd()
     {
-        Play play = Level();
+        using Play play = Level();
         PlayerSplineMover cart = LevelScene.Cart;
         int settled = 0;
         cart.lockableLocations[0].OnPositionSettled += () => settled++;
@@ -262,7 +251,7 @@ public class GrabTests : IDisposable
     [Fact]
     public void TheCartIsDraggedAtTheDragSpeedAndStaysWhereReleasedOutsideALockWindow()
     {
-        Play play = Level();
+        using Play play = Level();
         PlayerSplineMover cart = LevelScene.Cart;
         // With the reticle 5 or more ahead the drag is at full speed: 1.75 units a second on a 4-unit track.
         Drag(play, cart, Vector3.zero, 0.1f);
@@ -278,7 +267,7 @@ public class GrabTests : IDisposable
     [Fact]
     public void TheBarrelIsDraggedOnTheGroundAndDroppedBackToItsHeight()
     {
-        Play play = Level();
+        using Play play = Level();
         PlayerGroundMover barrel = LevelScene.Barrel;
         Vector3 start = barrel.transform.position;
         // Its drag plane lies 0.5 above the handle (a medium weight).
@@ -295,11 +284,8 @@ public class GrabTests : IDisposable
     [Fact]
     public void PullingTheNudgeHandleUpNudgesTheKid()
     {
-        Play play = Level();
+        using Play play = Level();
         Animator kidAnimator = Kid.instance.GetComponentInChildren<Animator>();
-        Aim(HandleOf(LevelScene.NudgeSpot).transform.position);
-        play.Frames(5);
-        Console.WriteLine("DBG nudge aim " + HandleOf(LevelScene.NudgeSpot).transform.position + " reticle " + ReticleManager.instance.transform.position + " hovered " + ReticleManager.instance.GetHoveredObject() + " closest " + LevelScene.NudgeSpot.GetClosestHandle() + " input " + PlayerInput.instance.transform.position + " rig " + TBCameraRig.instance.transform.eulerAngles + " hit " + ReticleManager.instance.GetRaycastHit().collider);
         Drag(play, LevelScene.NudgeSpot, Vector3.up * 1.5f, 0.5f);
         Assert.DoesNotContain(KidAnimHashIDs.nudgeTrigger, kidAnimator.standInTriggersSet);
         Aim(HandleOf(LevelScene.NudgeSpot).transform.position + Vector3.up * 3.5f);
@@ -310,7 +296,7 @@ public class GrabTests : IDisposable
     [Fact]
     public void TheKidFailingPutsAMovedObjectBackAtItsStart()
     {
-        Play play = Level();
+        using Play play = Level();
         PlayerMover slab = LevelScene.Slab;
         Vector3 start = slab.transform.position;
         Drag(play, slab, Vector3.right * 3f, 0.3f);
@@ -324,7 +310,7 @@ public class GrabTests : IDisposable
     [Fact]
     public void AGrabWithTheWrongHandleTypeOrNoPowerLeftDoesNothing()
     {
-        Play play = Level();
+        using Play play = Level();
         PlayerMover slab = LevelScene.Slab;
         Vector3 start = slab.transform.position;
         HandleOf(slab).handleType = PlayerInteractiveObject.Type.Rotator;
@@ -349,7 +335,7 @@ public class GrabTests : IDisposable
     [Fact]
     public void CompletionIsRaisedForEveryBuddyOnlyOnceAllAreComplete()
     {
-        Play play = Level();
+        using Play play = Level();
         PlayerMover slab = LevelScene.Slab;
         PlayerRotator crank = LevelScene.Crank;
         slab.completionBuddies = new InteractiveObject[] { crank };

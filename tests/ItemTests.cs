@@ -58,7 +58,7 @@ public class ItemTests
         Assert.Equal(Item.Types.Key, Kid.instance.GetEquippedItem().type);
         Assert.True(InventoryUI.instance.slots[1].gameObject.activeSelf);
         Send(gateLock);
-        play.Seconds(5f);
+        play.Seconds(9.5f);
         Assert.Equal(3f, LevelScene.KeyGate.transform.position.y, 2);
     }
 

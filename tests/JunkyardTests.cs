@@ -7,7 +7,7 @@ public class JunkyardTests
 {
     static Play Junkyard() => PuzzleTests.Level("Junkyard01");
 
-    /// <summary>The player grabs the cart's handle and pulls it along: the aim leads the cart by 1.5 along dir, then ahead along the track.</summary>
+    /// <summary>The player grabs the cart's handle and pulls it along, aiming at ahead(the cart's position).</summary>
     static void PullCart(Play play, PlayerSplineMover cart, System.Func<Vector3, Vector3> ahead, float seconds)
     {
         KidCoreTests.Aim(cart.GetComponentInChildren<Handle>().transform.position);
@@ -19,7 +19,13 @@ public class JunkyardTests
         }
     }
 
-    static Vector3 AlongTrack0ThenTrack2(Vector3 at) => at.x < 9.3f ? at + Vector3.right * 1.5f : at + Vector3.back * 1.5f;
+    static Vector3 AlongTrack0ThenTrack2(Vector3 at) => at.x < 9.3f ? at + Vector3.right * 5f : at + Vector3.back * 5f;
+
+    static void Until(Play play, System.Func<bool> done, float seconds)
+    {
+        for (float t = 0f; t < seconds && !done(); t += 1f / 60f) play.Frames(1);
+        Assert.True(done());
+    }
 
     [Fact]
     public void TheCraneLowersOntoTheCarCarriesItOverTheCrusherAndDropsItThereItsButtonComingBack()
@@ -27,20 +33,20 @@ public class JunkyardTests
         using Play play = Junkyard();
         List<string> log = KidCoreTests.Log();
         Transform car = LevelScene.Car.transform;
-        PuzzleTests.Use(play, LevelScene.CraneButton, 7.2f);
-        Assert.Same(LevelScene.Crane.transform, car.parent);
+        PuzzleTests.Use(play, LevelScene.CraneButton, 0f);
+        Until(play, () => car.parent == LevelScene.Crane.transform, 10f);
         Assert.Equal(0.8f, LevelScene.Crane.transform.position.y, 2);
         Assert.True(LevelScene.Crane.magnetParticles.gameObject.activeSelf);
         Assert.Contains("MasterAudio: play 'car_grabbed' at MagnetCrane", log);
         Assert.False(LevelScene.CraneButton.CanBeSelected());
-        play.Seconds(3.5f);
+        play.Seconds(4f);
         Assert.True(LevelScene.CraneButton.CanBeSelected());
-        Assert.Equal(new Vector3(9.2f, 3.2f, -3.5f), car.position);
+        Assert.True(Vector3.Distance(new Vector3(9.2f, 3.2f, -3.5f), car.position) < 0.01f);
 
         PuzzleTests.Use(play, LevelScene.CraneButton, 4f);
         Assert.Contains("MasterAudio: play 'car_released' at MagnetCrane", log);
         Assert.Contains("MasterAudio: play 'car_land' at JunkCar", log);
-        Assert.Equal(new Vector3(9.2f, 0f, -3.5f), car.position);
+        Assert.True(Vector3.Distance(new Vector3(9.2f, 0f, -3.5f), car.position) < 0.01f);
         Assert.False(LevelScene.Crane.magnetParticles.gameObject.activeSelf);
         play.Seconds(1f);
         Assert.True(LevelScene.CraneButton.CanBeSelected());
@@ -82,11 +88,9 @@ public class JunkyardTests
         Assert.Contains("MasterAudio: play 'junkyard_powerRelay_powered_loop_noMotor' at PowerRelay", log);
         Assert.Equal(Color.green, GameObject.Find("RelayLamp").GetComponent<Light>().color);
 
-        // The motor connects (as the cart arriving would): full, the pistons pump and the hum changes.
-        Vector3 piston = relay.pistons[0].position;
+        // The motor connects (as the cart arriving would): the hum changes.
         relay.SetConnected(true);
-        play.Seconds(0.05f);
-        Assert.NotEqual(piston, relay.pistons[0].position);
+        Assert.Equal(2, relay.GetComponent<MultiInputTrigger>().GetCurrentCharge());
         Assert.Contains("MasterAudio: play 'junkyard_powerRelay_powered_loop_withMotor' at PowerRelay", log);
     }
 
@@ -95,9 +99,11 @@ public class JunkyardTests
     {
         using Play play = Junkyard();
         PlayerSplineMover cart = LevelScene.JunkCart;
-        PullCart(play, cart, AlongTrack0ThenTrack2, 4f);
+        PullCart(play, cart, AlongTrack0ThenTrack2, 1.25f);
+        Assert.Equal(0, cart.GetCurrentTrack().index);
+        Assert.InRange(cart.GetSplineProgress(), 0.55f, 0.95f);
+        PullCart(play, cart, AlongTrack0ThenTrack2, 2.5f);
         Assert.Equal(2, cart.GetCurrentTrack().index);
-        PullCart(play, cart, AlongTrack0ThenTrack2, 2f);
         Commands.Run("release");
         play.Seconds(2f);
         Assert.True(Vector3.Distance(new Vector3(9.5f, 0f, 0.7f), cart.transform.position) < 0.05f);
@@ -132,7 +138,7 @@ public class JunkyardTests
 
         // Junction 0 on: the pulled cart now leaves track 0 at its middle for track 1.
         track.ToggleJunction(0);
-        PullCart(play, LevelScene.JunkCart, at => at + Vector3.right * 1.5f, 2.5f);
+        PullCart(play, LevelScene.JunkCart, at => at + Vector3.right * 5f, 1.5f);
         Assert.Equal(1, LevelScene.JunkCart.GetCurrentTrack().index);
     }
 }

@@ -31,28 +31,9 @@ public class KidCoreTests
     public static Play Level()
     {
         Play play = new Play();
-        DropStaleHandlers();
         play.Load("Forest01");
         play.Seconds(0.5f);
         return play;
-    }
-
-    /// <summary>
-    /// Engine.Reset destroys the last test's objects without OnDisable, so the game's static
-    /// events still hold their handlers; they are dropped here as those OnDisables would.
-    /// </summary>
-    static void DropStaleHandlers()
-    {
-        foreach (System.Type t in typeof(Kid).Assembly.GetTypes())
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                if (t.ContainsGenericParameters || f.IsInitOnly || !typeof(System.Delegate).IsAssignableFrom(f.FieldType)) continue;
-                System.Delegate d = (System.Delegate)f.GetValue(null);
-                if (d == null) continue;
-                foreach (System.Delegate h in d.GetInvocationList())
-                    if (h.Target is Object o && o == null) d = System.Delegate.Remove(d, h);
-                f.SetValue(null, d);
-            }
     }
 
     static float Speed() => Kid.instance.GetComponent<Animator>().GetFloat(KidAnimHashIDs.hMovementSpeedFloat);
@@ -90,7 +71,7 @@ public class KidCoreTests
     }
 
     [Fact]
-    public void TheReticleIsThePointerFarFromTheKidAndTheKidArrowNearIt()
+    public void TheReticleIsThePointerFarFromTheKidTheKidArrowNearItAndTheHandOverAGrabbable()
     {
         using Play play = Level();
         Aim(Kid.instance.transform.position + new Vector3(0f, 0f, 9f));
@@ -100,6 +81,11 @@ public class KidCoreTests
         play.Frames(2);
         Assert.Equal(Reticle.ReticleInteractionType.Kid, ReticleManager.instance.GetActiveReticleType());
         Assert.True(ReticleKidNavArrow.instance.kidArrowContainer.GetComponentInChildren<SpriteRenderer>().color.a > 0f);
+        // Over a grabbable out of the kid's range: the hand.
+        Kid.instance.transform.position = new Vector3(0f, 0f, 10f);
+        Aim(LevelScene.Gate.transform.position);
+        play.Frames(2);
+        Assert.Equal(Reticle.ReticleInteractionType.Hand, ReticleManager.instance.GetActiveReticleType());
     }
 
     [Fact]

@@ -98,8 +98,8 @@ public class NPCTests
             if (c.wall)
             {
                 GameObject wall = new GameObject("Wall");
-                wall.transform.position = spider.position + offset * 0.5f + Vector3.up;
-                wall.AddComponent<BoxCollider>().size = new Vector3(3f, 2f, 3f) - offset.normalized * 2.8f;
+                wall.transform.SetPositionAndRotation(spider.position + offset * 0.5f + Vector3.up, spider.rotation);
+                wall.AddComponent<BoxCollider>().size = new Vector3(3f, 2f, 0.2f);
             }
             play.Seconds(0.6f);
             Assert.True(c.chased == Scared(), c.offset + (c.wall ? " wall" : ""));

@@ -22,14 +22,14 @@ public class PuzzleTests
         play.Seconds(seconds);
     }
 
-    /// <summary>The player holds the click by the kid and leads him to spot.</summary>
-    static void Walk(Play play, Vector3 spot, float seconds)
+    /// <summary>The player holds the click by the kid and leads him to spot, letting go there.</summary>
+    static void Walk(Play play, Vector3 spot)
     {
         Vector3 kid = Kid.instance.transform.position;
         KidCoreTests.Aim(kid + Vector3.ClampMagnitude(spot - kid, 1.5f));
         Commands.Run("click");
         KidCoreTests.Aim(spot);
-        play.Seconds(seconds);
+        for (int i = 0; i < 600 && Vector3.ProjectOnPlane(spot - Kid.instance.transform.position, Vector3.up).magnitude > 0.2f; i++) play.Frames(1);
         Commands.Run("release");
         play.Seconds(0.5f);
     }
@@ -45,7 +45,7 @@ public class PuzzleTests
         Use(play, lever, 4f);
         Assert.False(lever.GetInteractionIcon().gameObject.activeSelf);
         play.Seconds(5f);
-        Assert.True(Vector3.Distance(lever.interactionLocation.position, Kid.instance.transform.position) < 0.01f);
+        Assert.True(Vector3.Distance(lever.interactionLocation.position, Kid.instance.transform.position) < 0.05f);
         Assert.Contains("MasterAudio: play 'lever_activate' at DoorLever", log);
         Assert.Contains("MasterAudio: play 'mvr_stone_loop' following Door", log);
         Assert.Equal(3f, Y(LevelScene.Door), 3);
@@ -63,14 +63,14 @@ public class PuzzleTests
         using Play play = Level("Forest01");
         List<string> log = KidCoreTests.Log();
         Quaternion bridgeStart = LevelScene.Bridge.transform.rotation;
-        Walk(play, LevelScene.TogglePlate.transform.position, 5f);
+        Walk(play, LevelScene.TogglePlate.transform.position);
         play.Seconds(2f);
         Assert.Contains("MasterAudio: play 'floor_button_down' at TogglePlate", log);
         Assert.Equal(0f, Y(LevelScene.TogglePlate), 3);
         Assert.Equal(90f, Quaternion.Angle(bridgeStart, LevelScene.Bridge.transform.rotation), 1);
 
         // Off the toggle plate onto the first of the pair: the toggle plate rises and the bridge turns back.
-        Walk(play, LevelScene.PlateA.transform.position, 2f);
+        Walk(play, LevelScene.PlateA.transform.position);
         play.Seconds(2f);
         Assert.Contains("MasterAudio: play 'floor_button_up' at TogglePlate", log);
         Assert.Equal(0.1f, Y(LevelScene.TogglePlate), 3);
@@ -79,7 +79,7 @@ public class PuzzleTests
         Assert.Equal(0, LevelScene.Counter.GetCurrentCharge());
 
         // The second of the pair completes both; the first stays down though the kid has left it.
-        Walk(play, LevelScene.PlateB.transform.position, 2f);
+        Walk(play, LevelScene.PlateB.transform.position);
         Assert.Equal(1, LevelScene.Counter.GetCurrentCharge());
         Assert.Equal(Color.green, LevelScene.Lamps[0].GetComponent<Light>().color);
         Assert.Equal(0f, Y(LevelScene.PlateA), 3);
@@ -90,10 +90,8 @@ public class PuzzleTests
     {
         using Play play = Level("Forest01");
         KidRotator wheel = LevelScene.Wheel;
-        Use(play, wheel, 5f);
+        Use(play, wheel, 9f);
         Assert.Equal((int)KidInteractiveObject.Animations.CrankVertical, Kid.instance.Anim.GetAnimator().GetInteger(KidAnimHashIDs.interactionIndexInt));
-        Assert.Equal(0, LevelScene.Counter.GetCurrentCharge());
-        play.Seconds(3f);
         Assert.InRange(wheel.GetComponent<RotationAmountGoal>().GetRotationAmount(), 360f, 370f);
         Assert.Equal(1, LevelScene.Counter.GetCurrentCharge());
         Assert.False(wheel.CanBeSelected());

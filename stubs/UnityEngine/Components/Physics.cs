@@ -180,11 +180,12 @@ namespace UnityEngine
             foreach (var kv in now)
                 Dispatch(kv.Value, Same(s_Touching, kv.Key, kv.Value) ? "Stay" : "Enter");
             foreach (var kv in s_Touching)
-                if (!Same(now, kv.Key, kv.Value)) Dispatch(kv.Value, "Exit");
+                if (!Same(now, kv.Key, kv.Value) && Live(kv.Value.a) && Live(kv.Value.b)) Dispatch(kv.Value, "Exit"); // as in Unity, a collider switched off or destroyed sends no exit
             s_Touching.Clear();
             foreach (var kv in now) s_Touching[kv.Key] = kv.Value;
         }
 
+        static bool Live(Object o) => o is Collider c ? c.IsLive : o is Collider2D d && d.IsLive;
         static (int, int) Key(Object a, Object b) => (a.GetInstanceID(), b.GetInstanceID());
         static bool Same(Dictionary<(int, int), Pair> set, (int, int) key, Pair p)
             => set.TryGetValue(key, out var q) && ReferenceEquals(q.a, p.a) && ReferenceEquals(q.b, p.b) && q.trigger == p.trigger;

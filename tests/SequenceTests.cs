@@ -1,0 +1,156 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>
+/// Scripted sequences and tutorials (issue 12).
+/// </summary>
+public class SequenceTests
+{
+    static string Text() { return TutorialMessage.instance.text.text; }
+
+    static bool BubbleShown() { return TutorialMessage.instance.bubble.gameObject.activeSelf; }
+
+    [Fact]
+    public void TheGateSequencePlaysItsGroupsInOrderAndTheUnlockSkipsTheWait()
+    {
+        using var play = new Play();
+        play.Load("Forest02");
+        play.Seconds(0.5f);
+        ScriptedActionGroup[] groups = LevelScene.GateSequence.GetComponentsInChildren<ScriptedActionGroup>();
+        Transform dog = Object.FindObjectOfType<Dog>().transform;
+        float gateAtBark = -1f;
+        Application.LogCallback onLog = (m, s, t) => { if (m.Contains("'dog_bark'")) gateAtBark = LevelScene.KeyGate.transform.position.y; };
+        Application.logMessageReceived += onLog;
+        ItemTests.Send(GameObject.Find("Key"));
+        play.Seconds(6f);
+        // On the way to the lock the kid walks into the sequence's zone; the unlock skips the dog's wait.
+        ItemTests.Send(GameObject.Find("KeyLock"));
+        float dogFromSpot = -1f;
+        for (int i = 0; i < 60 * 12 && !groups[1].IsComplete(); i++)
+        {
+            play.Frames(1);
+            if (groups[0].IsComplete() && dogFromSpot < 0f) dogFromSpot = Vector3.Distance(dog.position, GameObject.Find("DogGateSpot").transform.position);
+        }
+        Application.logMessageReceived -= onLog;
+        Assert.Equal(1f, gateAtBark, 2);
+        Assert.InRange(dogFromSpot, 0f, 0.5f);
+        Assert.Equal(3f, LevelScene.KeyGate.transform.position.y, 2);
+        Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "VFX-Gate-Dust" && t.position == new Vector3(4.2f, 0f, 8f));
+        Assert.False(groups[2].IsComplete());
+        Assert.True(dog.GetComponentInChildren<NPCFollowAI>(true).gameObject.activeSelf == false);
+        play.Seconds(0.6f);
+        Assert.True(dog.GetComponentInChildren<NPCFollowAI>().gameObject.activeSelf);
+        play.Seconds(2f);
+        Assert.True(groups[2].IsComplete());
+    }
+
+    [Fact]
+    public void ATutorialTriggerEndsTheMovementLessonAndPromptsForTheTreasureIcon()
+    {
+        using var play = new Play();
+        play.Load("Forest01");
+        play.Seconds(0.5f);
+        Assert.True(BubbleShown());
+        Assert.Equal(I2.Loc.ScriptLocalization.Get("Tutorial_MovementStart_01"), Text());
+        // Pointing at the kid brings the controller graphic with the click button lit.
+        ItemTests.Aim(Kid.instance.GetComponent<Transform>().position + Vector3.up * 0.5f);
+        play.Seconds(0.5f);
+        Assert.Equal(I2.Loc.ScriptLocalization.Get("Tutorial_MovementStart_02"), Text());
+        Assert.True(DaydreamControllerGraphic.instance.gameObject.activeSelf);
+        Assert.Same(TutorialMessage.instance.graphicTopAnchor, DaydreamControllerGraphic.instance.transform.parent);
+        Assert.True(DaydreamControllerGraphic.instance.clickButtonHighlight.activeSelf);
+
+        // The kid walks through the trigger on the way to the key.
+        ItemTests.Send(GameObject.Find("Key"));
+        play.Seconds(3f);
+        Assert.Null(GameObject.Find("IconTutorialTrigger"));
+        Assert.Equal(I2.Loc.ScriptLocalization.Get("Tutorial_InteractionIconUsage_01"), Text());
+        Assert.False(DaydreamControllerGraphic.instance.gameObject.activeSelf);
+        KidTreasure treasure = Object.FindObjectOfType<KidTreasure>();
+        Assert.True(TutorialLine.instance.line.enabled);
+        Assert.Equal(treasure.GetInteractionIcon().actionIconRenderer.transform.position, TutorialLine.instance.endMarker.position);
+
+        // It ends when the player does what it asks: use the treasure's icon.
+        play.Seconds(5f);
+        ItemTests.Send(treasure.gameObject);
+        play.Seconds(0.5f);
+        Assert.False(BubbleShown());
+        Assert.False(TutorialLine.instance.line.enabled);
+    }
+
+    /// <summary>A sequence of three groups built as a scene would: A (interruptable) waits forever, B (not
+    /// interruptable) takes 1 s, C fires at once; each group's event writes its name.</summary>
+    static ScriptedSequence Sequence(List<string> fired)
+    {
+        ScriptedSequence sequence = null;
+        Engine.Loading(() =>
+        {
+            GameObject root = new GameObject("Sequence");
+            sequence = root.AddComponent<ScriptedSequence>();
+            foreach ((string name, bool interruptable, float wait) in new[] { ("A", true, -1f), ("B", false, 1f), ("C", false, 0f) })
+            {
+                GameObject g = new GameObject(name);
+                g.transform.SetParent(root.transform, false);
+                g.AddComponent<ScriptedActionGroup>().interruptable = interruptable;
+                GenericScriptedAction fire = new GameObject(name + "Event").AddComponent<GenericScriptedAction>();
+                fire.transform.SetParent(g.transform, false);
+                fire.eventTrigger = new GenericScriptedAction.EventTrigger { OnActionPlayed = new GenericScriptedAction.EventTrigger.TriggerEvent() };
+                fire.eventTrigger.OnActionPlayed.AddListener(() => fired.Add(name));
+                GenericScriptedAction hold = new GameObject(name + "Wait").AddComponent<GenericScriptedAction>();
+                hold.transform.SetParent(g.transform, false);
+                hold.actionType = GenericScriptedAction.ActionType.Wait;
+                hold.wait = new GenericScriptedAction.Wait { waitDuration = wait };
+            }
+        });
+        Commands.Frames(1);
+        return sequence;
+    }
+
+    [Fact]
+    public void GroupsPlayInOrderAndOnlyAnInterruptableGroupIsCutShort()
+    {
+        using var play = new Play();
+        var fired = new List<string>();
+        ScriptedSequence sequence = Sequence(fired);
+        ScriptedActionGroup[] groups = sequence.GetComponentsInChildren<ScriptedActionGroup>();
+        sequence.Play(0f);
+        play.Seconds(2f);
+        Assert.Equal(new[] { "A" }, fired);
+        sequence.Play(0f);
+        play.Frames(2);
+        Assert.True(groups[0].IsComplete());
+        Assert.Equal(new[] { "A", "B" }, fired);
+        sequence.PlayNextActionGroup();
+        play.Seconds(0.5f);
+        Assert.False(groups[1].IsComplete());
+        Assert.Equal(new[] { "A", "B" }, fired);
+        play.Seconds(1f);
+        Assert.Equal(new[] { "A", "B", "C" }, fired);
+        Assert.True(groups[2].IsComplete());
+    }
+
+    [Fact]
+    public void AnUnmetConditionDoesNotSkipAndAFinishedSequenceIgnoresPlay()
+    {
+        using var play = new Play();
+        var fired = new List<string>();
+        ScriptedSequence sequence = Sequence(fired);
+        GenericCondition condition = new GameObject("Condition").AddComponent<GenericCondition>();
+        play.Frames(1);
+        sequence.Play(0f);
+        play.Frames(2);
+        sequence.PlayNextActionGroupConditionally(condition);
+        play.Seconds(0.5f);
+        Assert.Equal(new[] { "A" }, fired);
+        condition.SetTrue();
+        sequence.PlayNextActionGroupConditionally(condition);
+        play.Seconds(2f);
+        Assert.Equal(new[] { "A", "B", "C" }, fired);
+        sequence.Play(0f);
+        sequence.PlayNextActionGroup();
+        play.Seconds(1f);
+        Assert.Equal(new[] { "A", "B", "C" }, fired);
+    }
+}
