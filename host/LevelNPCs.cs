@@ -1,5 +1,6 @@
 // Stands in for the NPC part of a level scene file: the dog (its AIs, its animator with the
-// animation-event receivers, the start sequence that sets it following the kid) and, in the first
+// animation-event receivers, the start sequence that sets it following the kid), a danger zone where
+// the kid's path crosses the cart's track and, in the first
 // camera zone, a spider patrolling a two-waypoint path along the right edge, beyond the ledge; a crow perched on the
 // stone slab, which flies off when the slab is grabbed.
 using DarkTonic.MasterAudio;
@@ -12,6 +13,21 @@ public static partial class LevelScene
         BuildDog(new Vector3(-1.5f, 0f, -1f));
         BuildSpider(new Vector3(8.5f, 0f, 11f), new Vector3(8.5f, 0f, 18f));
         BuildCrow(Slab);
+        BuildTrackDangerZone(Cart);
+    }
+
+    /// <summary>Where the kid's path crosses the cart's track: while the cart is held the kid is sent off the rails, and the cart waits for it.</summary>
+    static void BuildTrackDangerZone(PlayerInteractiveObject cart)
+    {
+        GameObject zone = new GameObject("TrackDangerZone");
+        zone.transform.SetParent(ZoneA, false);
+        zone.transform.position = new Vector3(-1f, 0.5f, -4.5f);
+        BoxCollider box = zone.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(1.5f, 1f, 1.2f);
+        DangerZone danger = zone.AddComponent<DangerZone>();
+        danger.safeZone = new[] { Marker("SafeSpot_North", new Vector3(-1f, 0f, -3.3f), zone.transform), Marker("SafeSpot_South", new Vector3(-1f, 0f, -5.7f), zone.transform) };
+        cart.dangerZones.Add(danger);
     }
 
     static void BuildCrow(PlayerInteractiveObject perch)
@@ -74,7 +90,26 @@ public static partial class LevelScene
         patrol.blockedReaction = NPCPatrolAI.reactionEnum.reverse;
         NPCWaitAI sit = NPCAI<NPCWaitAI>(dog, "Sit");
         sit.waitTime = 2f;
-        npc.AI = new BaseNPCAI[] { follow, patrol, sit };
+        // North of the start: sniffing about a spot, roaming between three spots, keeping to the spot nearest the kid.
+        NPCWanderAI sniff = NPCAI<NPCWanderAI>(dog, "Sniff");
+        sniff.target = Marker("SniffSpot", new Vector3(1f, 0f, 4f));
+        sniff.radius = 1.5f;
+        Transform[] spots = { Marker("DogSpot_0", new Vector3(-1f, 0f, 3f)), Marker("DogSpot_1", new Vector3(1.5f, 0f, 4.5f)), Marker("DogSpot_2", new Vector3(-1f, 0f, 6f)) };
+        NPCNearestNodeAI roam = NPCAI<NPCNearestNodeAI>(dog, "Roam");
+        roam.checkpoint = spots;
+        NPCNearestNodeToTargetAI keep = NPCAI<NPCNearestNodeToTargetAI>(dog, "KeepNearKid");
+        keep.checkpoint = spots;
+        keep.targetKid = true;
+        keep.pathEndReaction = keep.blockedReaction = NPCNearestNodeToTargetAI.reactionEnum.keepMoving;
+        // Told to flip a lever (its clip's FlipLever event flips the dog's target lever), then back to the kid.
+        NPCPlayAnimationAI pull = NPCAI<NPCPlayAnimationAI>(dog, "PullLever");
+        pull.parameter = "PullLever";
+        pull.waitTime = 1.5f;
+        NPCEnableAIAI back = NPCAI<NPCEnableAIAI>(dog, "BackToKid");
+        back.AI = new BaseNPCAI[] { follow };
+        back.disableSelf = true;
+        back.waitTime = 1f;
+        npc.AI = new BaseNPCAI[] { follow, patrol, sit, sniff, roam, keep, pull, back };
 
         // Voice: SoundGroupManager loads the dog's sound groups when the dog wakes.
         GameObject voice = Prefab("DogSounds");

@@ -51,6 +51,8 @@ public class NPCController : BaseCharacterController {
             if(AI[i]) {
                 // Every AI in the list gets this controller before any of them runs.
                 AI[i].Controller = this;
+                BaseNPCAI ai = AI[i];
+                ai.AIEnabled += () => _currentAI = ai;
             }
         }
     }

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 11: the level's NPCs (host/LevelNPCs.cs): the dog, the patrolling spider, the crow.
+/// Issue 11: the level's NPCs (host/LevelNPCs.cs): the dog, the patrolling spider, the crow, the track's danger zone.
 /// </summary>
 public class NPCTests
 {
@@ -164,5 +164,106 @@ public class NPCTests
         Assert.True(crow.IsPlaying("takeoff"));
         play.Seconds(1.6f);
         Assert.True(crow.IsPlaying("fly_off"));
+    }
+
+    [Fact]
+    public void SpiderEndsTheChaseAfterTwoSecondsOutOfSight()
+    {
+        using Play play = Level();
+        Transform spider = UnityEngine.Object.FindObjectOfType<Enemy>().transform;
+        play.Frames(1);
+        Kid.instance.transform.position = spider.position + spider.rotation * new Vector3(1f, 0f, 3f);
+        Assert.True(Until(play, Scared, 0.6f));
+        Kid.instance.transform.position = new Vector3(0f, 0f, 2f);          // gone behind a wall
+        GameObject wall = new GameObject("Wall");
+        wall.transform.SetPositionAndRotation((spider.position + Kid.instance.transform.position) / 2f + Vector3.up, Quaternion.LookRotation(spider.position - Kid.instance.transform.position));
+        wall.AddComponent<BoxCollider>().size = new Vector3(10f, 3f, 0.2f);
+        play.Seconds(1.5f);
+        Assert.True(Scared());
+        Assert.True(Until(play, () => !Scared(), 1.5f));
+    }
+
+    [Fact]
+    public void DogWaitsWandersAndIsHandedBackToFollowing()
+    {
+        using Play play = Level();
+        NPCController dog = Dog.instance.dogController;
+        play.Seconds(0.5f);
+        NPCWaitAI sit = dog.GetComponentInChildren<NPCWaitAI>(true);
+        dog.EnableAI(sit);
+        play.Seconds(1.5f);
+        Assert.True(sit.gameObject.activeSelf);
+        play.Seconds(0.7f);
+        Assert.False(sit.gameObject.activeSelf);
+        NPCWanderAI sniff = dog.GetComponentInChildren<NPCWanderAI>(true);
+        Vector3 centre = sniff.target.position;
+        dog.EnableAI(sniff);
+        var targets = new HashSet<Vector3>();
+        for (int i = 0; i < 80; i++, play.Seconds(0.1f))
+            if (Flat(dog.transform.position, sniff.target.position) < 0.3f) targets.Add(sniff.target.position);
+        Assert.True(targets.Count >= 2);                                    // reached one random spot, then another
+        Assert.All(targets, t => Assert.True(Flat(t, centre) <= 1.5f));
+        dog.EnableAI(dog.GetComponentInChildren<NPCEnableAIAI>(true));     // hands the dog back to following the kid
+        Assert.True(Until(play, () => Flat(dog.transform.position, Kid.instance.transform.position) < 1f, 6f));
+        Assert.True(dog.GetComponentInChildren<NPCFollowAI>().gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void DogGoesToTheSpotsNearestItselfOrNearestTheKid()
+    {
+        using Play play = Level();
+        NPCController dog = Dog.instance.dogController;
+        play.Seconds(0.5f);
+        NPCNearestNodeAI roam = dog.GetComponentInChildren<NPCNearestNodeAI>(true);
+        dog.EnableAI(roam);
+        foreach (int i in new[] { 0, 1, 2 })                                // nearest first, never back to one just visited
+            Assert.True(Until(play, () => Flat(dog.transform.position, roam.checkpoint[i].position) < 0.3f, 6f), "spot " + i);
+        Assert.True(Until(play, () => !roam.gameObject.activeSelf, 1f));    // none left: the path's end disables it
+        dog.EnableAI(dog.GetComponentInChildren<NPCNearestNodeToTargetAI>(true));
+        foreach (int i in new[] { 2, 1 })
+        {
+            Kid.instance.transform.position = roam.checkpoint[i].position + new Vector3(0.5f, 0f, -0.5f);
+            Assert.True(Until(play, () => Flat(dog.transform.position, roam.checkpoint[i].position) < 0.3f, 6f), "kid at " + i);
+        }
+    }
+
+    [Fact]
+    public void DogToldToFlipALeverFlipsIt()
+    {
+        using Play play = Level();
+        NPCController dog = Dog.instance.dogController;
+        NPCPlayAnimationAI pull = dog.GetComponentInChildren<NPCPlayAnimationAI>(true);
+        Dog.instance.SetTargetLever(LevelScene.DoorLever);                  // as the level's UnityEvents would
+        dog.EnableAI(pull);
+        Assert.Equal(Animator.StringToHash("PullLever"), dog.animator.GetCurrentAnimatorStateInfo(0).shortNameHash);
+        float doorY = LevelScene.Door.transform.position.y;
+        dog.animator.SendMessage("FlipLever");                              // the clip's event
+        play.Seconds(2.5f);
+        Assert.True(LevelScene.Door.transform.position.y > doorY + 0.5f);
+        Assert.False(pull.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void HoldingTheCartSendsTheKidOffTheTrackAndTheCartWaitsForIt()
+    {
+        using Play play = Level();
+        play.Seconds(2.5f);
+        DangerZone zone = Find("TrackDangerZone").GetComponent<DangerZone>();
+        Kid.instance.transform.position = new Vector3(-1f, 0f, -4.3f);
+        play.Frames(3);
+        Assert.True(zone.kidInside);
+        PlayerSplineMover cart = LevelScene.Cart;
+        float start = cart.GetSplineProgress();
+        Aim(cart.GetComponentInChildren<Handle>().transform.position);
+        play.Frames(5);
+        Commands.Run("click");
+        play.Frames(2);
+        Aim(new Vector3(4f, 0.55f, -4.5f));
+        play.Seconds(0.2f);
+        Assert.Equal(start, cart.GetSplineProgress());                      // blocked while the kid is inside
+        Assert.True(Until(play, () => Flat(Kid.instance.transform.position, Find("SafeSpot_North").position) < 0.3f, 4f));
+        Assert.False(zone.kidInside);
+        play.Seconds(0.3f);
+        Assert.True(cart.GetSplineProgress() > start);
     }
 }
