@@ -32,15 +32,16 @@ public static partial class LevelScene
         toA.pairedZoneTrigger = toB;
 
         // Far ahead (z 18 on), away from the puzzles: a ledge 3 high (above a jump) on the right,
-        // climbed by the ladder on its near face.
+        // climbed by the ladder on its near face. Its trigger stands out in front of the face, where
+        // the kid climbs (half a unit out).
         Ground("Ledge", new Vector3(7f, 1.5f, 27f), new Vector3(4f, 3f, 4f), ZoneA);
         GameObject ladder = new GameObject("Ladder");
         ladder.transform.SetParent(ZoneA, false);
         ladder.transform.position = new Vector3(5f, 0f, 27f);
         ladder.transform.rotation = Quaternion.LookRotation(Vector3.right);
         BoxCollider box = ladder.AddComponent<BoxCollider>();
-        box.center = new Vector3(0f, 1.5f, 0f);
-        box.size = new Vector3(1.4f, 3f, 0.8f);
+        box.center = new Vector3(0f, 1.5f, -0.5f);
+        box.size = new Vector3(1.4f, 3f, 1f);
         ladder.AddComponent<Ladder>();
 
         // A step 0.8 high (a medium climb), and a pillar across a 2 wide gap past the ground's

@@ -90,11 +90,11 @@ public static partial class LevelScene
         patrol.blockedReaction = NPCPatrolAI.reactionEnum.reverse;
         NPCWaitAI sit = NPCAI<NPCWaitAI>(dog, "Sit");
         sit.waitTime = 2f;
-        // North of the start: sniffing about a spot, roaming between three spots, keeping to the spot nearest the kid.
+        // The clearing ahead (z 8..12): sniffing about a spot, roaming between three spots, keeping to the spot nearest the kid.
         NPCWanderAI sniff = NPCAI<NPCWanderAI>(dog, "Sniff");
-        sniff.target = Marker("SniffSpot", new Vector3(1f, 0f, 4f));
+        sniff.target = Marker("SniffSpot", new Vector3(-1.5f, 0f, 9.5f));
         sniff.radius = 1.5f;
-        Transform[] spots = { Marker("DogSpot_0", new Vector3(-1f, 0f, 3f)), Marker("DogSpot_1", new Vector3(1.5f, 0f, 4.5f)), Marker("DogSpot_2", new Vector3(-1f, 0f, 6f)) };
+        Transform[] spots = { Marker("DogSpot_0", new Vector3(-2f, 0f, 8.5f)), Marker("DogSpot_1", new Vector3(-0.5f, 0f, 10f)), Marker("DogSpot_2", new Vector3(-2.5f, 0f, 11.5f)) };
         NPCNearestNodeAI roam = NPCAI<NPCNearestNodeAI>(dog, "Roam");
         roam.checkpoint = spots;
         NPCNearestNodeToTargetAI keep = NPCAI<NPCNearestNodeToTargetAI>(dog, "KeepNearKid");

@@ -33,9 +33,6 @@ public class CinematicFadeSphere : MonoBehaviour {
         instance = this;
         // TBCameraRig.instance must exist before this Awake runs.
         transform.MakeZeroedChildOf(TBCameraRig.instance.transform);
-        // Deactivating inside Awake skips the first OnEnable, so rotation only starts once the
-        // sphere is shown.
-        gameObject.SetActive(false);
         // This is the shared material, so fade and colour changes reach every renderer that uses
         // it.
         material = GetComponent<Renderer>().sharedMaterial;
@@ -49,6 +46,10 @@ public class CinematicFadeSphere : MonoBehaviour {
             _shapeModule.radius = 0.01f;
             _particleSystem.gameObject.SetActive(false);
         }
+
+        // Deactivating inside Awake skips the first OnEnable, so rotation only starts once the
+        // sphere is shown.
+        gameObject.SetActive(false);
 
     }
 

@@ -116,8 +116,6 @@ public class CameraTests
         Assert.True(PlayerInput.instance.HasControl());
     }
 
-    // The stand-in sends OnTriggerExit when the kid's CharacterController is switched off for the
-    // climb (Unity sends none for a disabled collider), so the kid loses the ladder at once.
     [Fact]
     public void TheKidWalksToTheLadderAndClimbsItToTheTop()
     {
@@ -129,8 +127,6 @@ public class CameraTests
         {
             play.Frames(1);
             onLadder |= Kid.instance.Controller.IsOnLadder();
-            var kc = Kid.instance.Controller; var an = Kid.instance.GetComponent<Animator>();
-            if (i % 10 == 0) System.Console.WriteLine($"DBG {i} pos={Kid.instance.transform.position} fwd={Kid.instance.transform.forward} lad={kc.IsOnLadder()} cur={(kc.currentLadder?"y":"n")} climb={kc.IsClimbing()} cc={Kid.instance.GetComponent<CharacterController>().enabled} ls={an.GetFloat(KidAnimHashIDs.ladderSpeedFloat)} hs={an.GetFloat(KidAnimHashIDs.hMovementSpeedFloat)} dest={kc.HasDestinationTransform()} par={Kid.instance.transform.parent?.name} canMove={kc.CanMove()}");
         }
         Assert.True(onLadder);
         Assert.False(Kid.instance.Controller.IsOnLadder());

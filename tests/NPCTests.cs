@@ -217,7 +217,7 @@ public class NPCTests
         NPCNearestNodeAI roam = dog.GetComponentInChildren<NPCNearestNodeAI>(true);
         dog.EnableAI(roam);
         foreach (int i in new[] { 0, 1, 2 })                                // nearest first, never back to one just visited
-            Assert.True(Until(play, () => Flat(dog.transform.position, roam.checkpoint[i].position) < 0.3f, 6f), "spot " + i);
+            Assert.True(Until(play, () => Flat(dog.transform.position, roam.checkpoint[i].position) < 0.3f, 8f), "spot " + i);
         Assert.True(Until(play, () => !roam.gameObject.activeSelf, 1f));    // none left: the path's end disables it
         dog.EnableAI(dog.GetComponentInChildren<NPCNearestNodeToTargetAI>(true));
         foreach (int i in new[] { 2, 1 })
@@ -233,6 +233,7 @@ public class NPCTests
         using Play play = Level();
         NPCController dog = Dog.instance.dogController;
         NPCPlayAnimationAI pull = dog.GetComponentInChildren<NPCPlayAnimationAI>(true);
+        play.Seconds(0.5f);
         Dog.instance.SetTargetLever(LevelScene.DoorLever);                  // as the level's UnityEvents would
         dog.EnableAI(pull);
         Assert.Equal(Animator.StringToHash("PullLever"), dog.animator.GetCurrentAnimatorStateInfo(0).shortNameHash);

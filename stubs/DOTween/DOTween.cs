@@ -97,6 +97,7 @@ namespace DG.Tweening
         /// <summary>Kills the tweens whose id or target is `targetOrId`; returns how many.</summary>
         public static int Kill(object targetOrId, bool complete = false)
         {
+            if (targetOrId == null) return 0;
             int n = 0;
             foreach (var t in _tweens.ToArray())
             {
