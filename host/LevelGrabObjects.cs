@@ -178,19 +178,10 @@ public static partial class LevelScene
         spline.knots.Add(new MegaKnot { p = from, invec = from - third, outvec = from + third });
         spline.knots.Add(new MegaKnot { p = to, invec = to - third, outvec = to + third });
         line.splines.Add(spline);
-        TrackDef def = t.AddComponent<SceneTrackDef>();
+        TrackDef def = t.AddComponent<TrackDef>();
         def.track = line;
         def.index = index;
         def.connectionPoints = new List<ConnectionPoint>();
         return def;
     }
-}
-
-/// <summary>
-/// A TrackDef as the scene file deserializes it, without running a constructor: TrackDef has only
-/// its (track, index) one, and the stand-in engine's AddComponent needs a parameterless one.
-/// </summary>
-public class SceneTrackDef : TrackDef
-{
-    public SceneTrackDef() : base(null, 0) { }
 }

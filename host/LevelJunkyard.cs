@@ -2,10 +2,9 @@
 // crane on a trolley over a junk car, worked by a kid button (it lowers onto the car, the scene's
 // event raises it, the car's grab sends the trolley over the crusher, a second press drops it);
 // the crusher with its doors (closed, the car is gone), saws, engine, intake trigger and junk-cube
-// spawner; a power relay
-// whose counter takes the power lever and the mine cart arriving at the end of its track; and the
-// mine-cart track of three pieces with two junctions (the middle one starts off), wired as the
-// inspector would. CarPhysics plays the physics engine's part for the car's fall.
+// spawner; a power relay whose counter takes the power lever and the mine cart arriving at the end
+// of its track; and the mine-cart track of three pieces with two junctions (the middle one starts
+// off), wired as the inspector would. CarPhysics plays the physics engine's part for the car's fall.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -17,7 +17,7 @@ public static class Scenes
     public static void LoadFirstScene()
     {
         SceneManager.LoadScene(FirstScene);
-        Engine.Step(0f);
+        Engine.Step(Program.FrameTime);
     }
 
     public static void Build(string scene)

@@ -31,7 +31,6 @@ public class CinematicSequence : MonoBehaviour {
             SkyboxContainer.instance.gameObject.SetActive(false);
 
         _storyPanelCameraZone = storyPanelSequence.GetComponentInParent<CameraZone>();
-        Debug.Log("DBG2 " + (_storyPanelCameraZone == null) + " " + (ThirdPersonFollowCamera.instance == null) + " " + (_storyPanelCameraZone != null && _storyPanelCameraZone.GetOrientationTransform() == null));
 
         // Snaps the camera onto the panel zone's orientation before the sequence plays.
         ThirdPersonFollowCamera.instance.transform.position = _storyPanelCameraZone.GetOrientationTransform().position;

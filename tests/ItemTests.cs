@@ -4,6 +4,7 @@ using MiniGame;
 using PrineVia;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -110,14 +111,15 @@ public class ItemTests
         Assert.Contains("Treasure GameKid is assigned to scene Forest01 in the TreasureRoster. Removing!", errors);
     }
 
-    /// <summary>The room holding the treasure viewer, as its scene would carry it: the rig, the session,
-    /// the shelf with its slots, the view point and the tooltip.</summary>
+    /// <summary>The room holding the treasure viewer, as its scene would carry it: the rig and arm model,
+    /// the session, the shelf with a slot per treasure, the view point and the tooltip.</summary>
     static TreasureCollection TreasureRoom(Play play, params SceneLookup.ImaginaryFriendScene[] collected)
     {
         Engine.BuildScene = scene =>
         {
             Scenes.CameraRig();
             Scenes.MasterAudioObject();
+            new GameObject("TBDaydreamArmModel").AddComponent<TBDaydreamArmModel>();
             GameObject session = new GameObject("SessionManager");
             session.AddComponent<SessionManager>();
             session.AddComponent<SaveManager>();
@@ -130,8 +132,8 @@ public class ItemTests
         {
             GameObject shelf = new GameObject("TreasureShelf");
             viewer = shelf.AddComponent<TreasureCollection>();
-            viewer.shelfSlots = new Transform[3];
-            for (int i = 0; i < 3; i++) viewer.shelfSlots[i] = Spot("Slot" + i, shelf.transform, new Vector3(i - 1f, 1f, 2f));
+            viewer.shelfSlots = new Transform[collected.Length];
+            for (int i = 0; i < collected.Length; i++) viewer.shelfSlots[i] = Spot("Slot" + i, shelf.transform, new Vector3(i - 3f, 1f, 2f));
             viewer.viewPoint = Spot("ViewPoint", shelf.transform, new Vector3(0f, 1.5f, 1f));
             viewer.tooltipText = Spot("Tooltip", shelf.transform, new Vector3(0f, 1.2f, 1f)).gameObject.AddComponent<TextMesh>();
         });
@@ -147,45 +149,114 @@ public class ItemTests
         return t;
     }
 
+    static GameObject Model(string name) { return Resources.Load<TreasureModel>("uni-collectible-" + name + "-pfb").gameObject; }
+
+    static void Press(bool down) { Commands.Run(down ? "click" : "release"); }
+
     [Fact]
-    public void TheViewerShowsTheCollectedTreasuresAndTheSelectedOneReactsToTheButton()
+    public void TheViewerShowsTheCollectedTreasuresAndEachSelectedOneDoesWhatItsCodeSays()
     {
         using var play = new Play();
-        var sounds = new List<string>();
-        Application.LogCallback onLog = (m, st, t) => sounds.Add(m);
-        // The models' prefabs carry their behaviours.
-        GameObject ball = Resources.Load<TreasureModel>("uni-collectible-soccerBall-pfb").gameObject;
+        var log = new List<string>();
+        Application.LogCallback onLog = (m, st, t) => log.Add(m);
+        // The models' prefabs carry their behaviours and parts.
+        GameObject robot = Model("toyRobot");
+        robot.AddComponent<TreasureToyRobotBehavior>().flickerImages = new[] { Spot("Light", robot.transform, Vector3.zero).gameObject.AddComponent<Image>() };
+        Model("tennisRacket").AddComponent<TreasureTennisRacketBehavior>();
+        GameObject ball = Model("soccerBall");
         ball.AddComponent<TreasureSoccerBallBehavior>().soccerBallModel = ball.transform;
-        GameObject sock = Resources.Load<TreasureModel>("uni-collectible-sockPuppet-pfb").gameObject;
-        TreasureSockPuppetBehavior puppet = sock.AddComponent<TreasureSockPuppetBehavior>();
-        puppet.sockPuppetAnim = sock.AddComponent<Animator>();
+        GameObject sock = Model("sockPuppet");
+        sock.AddComponent<TreasureSockPuppetBehavior>().sockPuppetAnim = sock.AddComponent<Animator>();
+        GameObject glass = Model("magnifyingGlass");
+        TreasureMagnifyingGlassBehavior glassBehavior = glass.AddComponent<TreasureMagnifyingGlassBehavior>();
+        glassBehavior.lensTransform = Spot("Lens", glass.transform, new Vector3(0f, 0.2f, 0f));
+        glassBehavior.lensTransform.gameObject.AddComponent<MeshRenderer>();
+        glassBehavior.cameraTransform = Spot("LensCamera", glass.transform, Vector3.zero);
+        GameObject teddy = Model("teddyBear");
+        teddy.AddComponent<TreasureTeddyBearBehavior>().teddyBearAnim = teddy.AddComponent<Animator>();
 
-        TreasureCollection viewer = TreasureRoom(play, SceneLookup.ImaginaryFriendScene.Caves01, SceneLookup.ImaginaryFriendScene.Junkyard01);
+        TreasureCollection viewer = TreasureRoom(play, SceneLookup.ImaginaryFriendScene.Forest04, SceneLookup.ImaginaryFriendScene.Forest05,
+            SceneLookup.ImaginaryFriendScene.Caves01, SceneLookup.ImaginaryFriendScene.Junkyard01,
+            SceneLookup.ImaginaryFriendScene.Junkyard03, SceneLookup.ImaginaryFriendScene.Junkyard04);
         Application.logMessageReceived += onLog;
+        Assert.Equal(6, Object.FindObjectsOfType<TreasureModel>().Length);
         TreasureModel shown = viewer.GetSelectedModel();
-        Assert.Equal(2, Object.FindObjectsOfType<TreasureModel>().Length);
         Assert.Same(viewer.viewPoint, shown.transform.parent);
-        Assert.True(shown.GetComponent<TreasureSoccerBallBehavior>().enabled);
-        Assert.Equal(I2.Loc.ScriptLocalization.Get("TreasureInteraction_Spin"), viewer.tooltipText.text);
-        Commands.Run("click");
-        Commands.Run("release");
-        play.Seconds(1.2f);
-        Assert.Contains(sounds, m => m.Contains("treasure_soccer_kick"));
-        Assert.Equal(300f, shown.transform.localEulerAngles.y, 0);
 
+        // Toy robot: a press flickers its lights with a sound for two seconds; presses meanwhile are ignored.
+        Image light = shown.GetComponent<TreasureToyRobotBehavior>().flickerImages[0];
+        Assert.False(light.gameObject.activeSelf);
+        Press(true); Press(false); Press(true); Press(false);
+        Assert.True(light.gameObject.activeSelf);
+        Assert.Single(log.FindAll(m => m.Contains("treasure_robot_01")));
+        play.Seconds(2.2f);
+        Assert.False(light.gameObject.activeSelf);
+        Press(true); Press(false);
+        // Put away mid-flicker, its lights go out.
+        Commands.Run("swipe right");
+        Assert.False(light.gameObject.activeSelf);
+        play.Seconds(1f);
+
+        // Tennis racket: its woosh loop swells while it is swung and fades when it rests.
+        Assert.NotNull(viewer.GetSelectedModel().GetComponent<TreasureTennisRacketBehavior>());
+        AudioSource woosh = System.Array.Find(Object.FindObjectsOfType<AudioSource>(), a => a.name == "treasure_tennisracket_loop" && a.isPlaying);
+        for (int i = 0; i < 10; i++) { viewer.viewPoint.position += Vector3.right * 0.05f; play.Frames(1); }
+        Assert.True(woosh.volume > 0.5f);
+        play.Seconds(1f);
+        Assert.True(woosh.volume < 0.05f);
+        Commands.Run("swipe right");
+        Assert.False(woosh.isPlaying);
+        play.Seconds(1f);
+
+        // Soccer ball: a press kicks it into a 300 degree spin.
+        shown = viewer.GetSelectedModel();
+        Assert.Equal(I2.Loc.ScriptLocalization.Get("TreasureInteraction_Spin"), viewer.tooltipText.text);
+        Press(true); Press(false);
+        play.Seconds(1.2f);
+        Assert.Contains(log, m => m.Contains("treasure_soccer_kick"));
+        Assert.Equal(300f, shown.transform.localEulerAngles.y, 0);
         Commands.Run("swipe right");
         play.Seconds(1f);
-        Assert.Same(viewer.shelfSlots[0], shown.transform.parent);
+        Assert.Same(viewer.shelfSlots[2], shown.transform.parent);
         Assert.False(shown.GetComponent<TreasureSoccerBallBehavior>().enabled);
-        TreasureSockPuppetBehavior shownPuppet = viewer.GetSelectedModel().GetComponent<TreasureSockPuppetBehavior>();
-        Assert.True(shownPuppet.enabled);
-        Commands.Run("click");
-        Assert.False(shownPuppet.sockPuppetAnim.GetBool("openBool"));
-        Commands.Run("release");
-        Application.logMessageReceived -= onLog;
-        Assert.True(shownPuppet.sockPuppetAnim.GetBool("openBool"));
-        Assert.Contains(sounds, m => m.Contains("treasure_sockPuppet_squeak"));
+
+        // Sock puppet: held it closes, released it opens with a squeak.
+        Animator puppet = viewer.GetSelectedModel().GetComponent<TreasureSockPuppetBehavior>().sockPuppetAnim;
+        Press(true);
+        Assert.False(puppet.GetBool("openBool"));
+        Press(false);
+        Assert.True(puppet.GetBool("openBool"));
+        Assert.Contains(log, m => m.Contains("treasure_sockPuppet_squeak"));
         Assert.Equal(I2.Loc.ScriptLocalization.Get("TreasureInteraction_Open"), viewer.tooltipText.text);
+        Commands.Run("swipe right");
+        play.Seconds(1f);
+
+        // Magnifying glass: the lens shows, the arm is centred and the lens camera sits at the lens.
+        glassBehavior = viewer.GetSelectedModel().GetComponent<TreasureMagnifyingGlassBehavior>();
+        Transform head = TBCameraRig.instance.GetTBCenter();
+        Assert.True(glassBehavior.lensTransform.GetComponent<MeshRenderer>().enabled);
+        Assert.Equal(head.position.x, TBDaydreamArmModel.instance.transform.position.x, 3);
+        Assert.Equal(glassBehavior.lensTransform.position, glassBehavior.cameraTransform.position);
+        Commands.Run("swipe right");
+        play.Seconds(1f);
+        Assert.False(glassBehavior.lensTransform.GetComponent<MeshRenderer>().enabled);
+        Assert.NotEqual(head.position.x, TBDaydreamArmModel.instance.transform.position.x, 3);
+
+        // Teddy bear: it interacts while the button is held.
+        Animator bear = viewer.GetSelectedModel().GetComponent<TreasureTeddyBearBehavior>().teddyBearAnim;
+        Press(true);
+        Assert.True(bear.GetBool("isInteractingBool"));
+        Press(false);
+        Assert.False(bear.GetBool("isInteractingBool"));
+        Assert.Equal(I2.Loc.ScriptLocalization.Get("TreasureInteraction_Interact"), viewer.tooltipText.text);
+
+        // Back round to the robot: it answers the button again.
+        Commands.Run("swipe right");
+        play.Seconds(1f);
+        Press(true); Press(false);
+        Application.logMessageReceived -= onLog;
+        Assert.True(light.gameObject.activeSelf);
+        Assert.Equal(3, log.FindAll(m => m.Contains("treasure_robot_01")).Count);
     }
 
     /// <summary>The GameKid treasure's handheld game, as the treasure's prefab carries it: the game with its

@@ -88,9 +88,11 @@ public class JunkyardTests
         Assert.Contains("MasterAudio: play 'junkyard_powerRelay_powered_loop_noMotor' at PowerRelay", log);
         Assert.Equal(Color.green, GameObject.Find("RelayLamp").GetComponent<Light>().color);
 
-        // The motor connects (as the cart arriving would): the hum changes.
+        // The motor connects (as the cart arriving would): full, the pistons pump and the hum changes.
+        Vector3 piston = relay.pistons[0].position;
         relay.SetConnected(true);
-        Assert.Equal(2, relay.GetComponent<MultiInputTrigger>().GetCurrentCharge());
+        play.Seconds(0.05f);
+        Assert.NotEqual(piston, relay.pistons[0].position);
         Assert.Contains("MasterAudio: play 'junkyard_powerRelay_powered_loop_withMotor' at PowerRelay", log);
     }
 

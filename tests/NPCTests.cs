@@ -216,9 +216,8 @@ public class NPCTests
         play.Seconds(0.5f);
         NPCNearestNodeAI roam = dog.GetComponentInChildren<NPCNearestNodeAI>(true);
         dog.EnableAI(roam);
-        foreach (int i in new[] { 0, 1, 2 })                                // nearest first, never back to one just visited
+        foreach (int i in new[] { 0, 1, 2, 0 })                             // nearest first, never back to one of the last two
             Assert.True(Until(play, () => Flat(dog.transform.position, roam.checkpoint[i].position) < 0.3f, 8f), "spot " + i);
-        Assert.True(Until(play, () => !roam.gameObject.activeSelf, 1f));    // none left: the path's end disables it
         dog.EnableAI(dog.GetComponentInChildren<NPCNearestNodeToTargetAI>(true));
         foreach (int i in new[] { 2, 1 })
         {
@@ -236,10 +235,11 @@ public class NPCTests
         play.Seconds(0.5f);
         Dog.instance.SetTargetLever(LevelScene.DoorLever);                  // as the level's UnityEvents would
         dog.EnableAI(pull);
+        play.Seconds(0.2f);                                                 // the 0.1 cross-fade
         Assert.Equal(Animator.StringToHash("PullLever"), dog.animator.GetCurrentAnimatorStateInfo(0).shortNameHash);
         float doorY = LevelScene.Door.transform.position.y;
         dog.animator.SendMessage("FlipLever");                              // the clip's event
-        play.Seconds(2.5f);
+        play.Seconds(2.3f);
         Assert.True(LevelScene.Door.transform.position.y > doorY + 0.5f);
         Assert.False(pull.gameObject.activeSelf);
     }

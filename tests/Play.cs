@@ -28,7 +28,7 @@ public class Play : IDisposable
     public void Load(string scene)
     {
         UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
-        Engine.Step(0f);
+        Engine.Step(Program.FrameTime);
     }
 
     public void Seconds(float seconds) { Commands.Frames(Commands.Seconds(seconds)); }

@@ -65,7 +65,9 @@ namespace UnityEngine
         internal void Attach(Component c) { c.m_GameObject = this; m_Components.Add(c); }
         internal Component AttachNew(Type t)
         {
-            var c = (Component)Activator.CreateInstance(t, true);
+            // As Unity, a script with no parameterless constructor is still created (without running one).
+            var c = (Component)(t.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t));
             Attach(c);
             Engine.ComponentCreated(c);
             return c;
