@@ -66,8 +66,13 @@ public class TreasureCollection : MonoBehaviour
 			}
 		}
 
-		// The models get their first frame as they would in a scene before their behaviours are
-		// switched off; only the selected treasure's stay on.
+		// The models get their first frame as they would in a scene (the first one already selected,
+		// as a behaviour's Update may ask for it) before their behaviours are switched off; only the
+		// selected treasure's stay on.
+		if (_models.Count > 0)
+		{
+			SelectTreasure(0);
+		}
 		yield return null;
 		for (int i = 0; i < _models.Count; i++)
 		{

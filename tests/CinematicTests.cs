@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using DarkTonic.MasterAudio;
 using daydreamrenderer;
@@ -147,14 +148,128 @@ public class CinematicTests
             play.Seconds(11.5f);
             Assert.True(PlayerInput.instance.gameObject.activeSelf);
             Assert.False(Rooted());
-//X            Assert.Equal(I2.Loc.ScriptLocalization.Get("Tutorial_MovementStart_01"), TutorialMessage.instance.text.text);
-            Log.Add("TXT " + TutorialMessage.instance.text.text + " / " + TutorialMessage.instance.bubble.gameObject.activeSelf);
+            Assert.Contains(TutorialMessage.instance.text.text, new[] { "01", "02" }.Select(n => I2.Loc.ScriptLocalization.Get("Tutorial_MovementStart_" + n)));
             Assert.False(intro.startTreeCollider.enabled);
-            ItemTests.Send(GameObject.Find("Key"));
-            play.Frames(2);
+            // The player calls the kid and points where it should go.
+            ItemTests.Aim(Kid.instance.transform.position + Vector3.up * 0.5f);
+            Commands.Run("click");
+            ItemTests.Aim(GameObject.Find("Key").transform.position);
             Assert.True(intro.startTreeCollider.enabled);
             Assert.True(Played("Cinematic_WindLoop"));
         }
-        finally { Application.logMessageReceived -= OnLog; System.IO.File.WriteAllLines("/tmp/cin.log", Log); }
+        finally { Application.logMessageReceived -= OnLog; }
+    }
+
+    [Fact]
+    public void TheForestStormDarkensTheSkyRainsAndThundersUntilAFade()
+    {
+        using var play = new Play();
+        play.Load("Forest03");
+        ForestEndingSequence storm = null;
+        Engine.Loading(() =>
+        {
+            Obj("skyDome").AddComponent<MeshRenderer>().material = new Material((Shader)null) { name = "Sky" };
+            Obj("DaydreamRenderer").AddComponent<DaydreamRenderer>();
+            storm = Obj("ForestEndingSequence").AddComponent<ForestEndingSequence>();
+            storm.rainSystem = Obj("Rain");
+            storm.rainSystem.AddComponent<ParticleSystem>();
+            storm.rainSystem.SetActive(false);
+            storm.distantThunderColor = Color.gray;
+        });
+        play.Frames(1);
+        Log.Clear();
+        Application.logMessageReceived += OnLog;
+        try
+        {
+            storm.ToggleRainstorm();
+            play.Seconds(1.5f);
+            Assert.True(storm.rainSystem.activeInHierarchy);
+            Assert.Same(TBCameraRig.instance.transform, storm.rainSystem.transform.parent);
+            Assert.False(SkyboxContainer.instance.ambientParticles.gameObject.activeSelf);
+            Assert.True(Played("forest_thunderstorm_rain_loop") && Played("forest_thunderstorm_close_thunder"));
+            // The flash of the first strike is over: fog and sky are back to the storm's dark colour.
+            Assert.Equal(0.065f, RenderSettings.fogDensity, 3);
+            Assert.True(storm.darkSkyColor == RenderSettings.fogColor);
+            Assert.True(storm.darkSkyColor == Object.FindObjectOfType<DaydreamRenderer>().m_fogColorFar);
+            Assert.True(storm.darkSkyColor == GameObject.Find("skyDome").GetComponent<MeshRenderer>().material.GetColor("_SkyColor"));
+            play.Seconds(4f);
+            Assert.True(Played("forest_thunderstorm_distant_thunder"));
+            TBFade.FadeOut(1f);
+            play.Seconds(7f);
+            int strikes = Log.Count(m => m.Contains("distant_thunder"));
+            play.Seconds(8f);
+            Assert.Equal(strikes, Log.Count(m => m.Contains("distant_thunder")));
+        }
+        finally { Application.logMessageReceived -= OnLog; }
+    }
+
+    [Fact]
+    public void TheEndingSlowsTimeTakesTheSelfieFlashesAndShowsTheStoryPanelBeforeTheCredits()
+    {
+        using var play = new Play();
+        play.Load("Junkyard03");
+        EndingCinematic ending = null;
+        Engine.Loading(() =>
+        {
+            ending = Obj("EndingCinematic").AddComponent<EndingCinematic>();
+            ending.gameObject.AddComponent<TriggeredAudio>().soundGroupName = "ending_slowmo";
+            ending.boySounds = Obj("BoyEndingSounds").AddComponent<DynamicSoundGroupCreator>();
+            ending.girlSounds = Obj("GirlEndingSounds").AddComponent<DynamicSoundGroupCreator>();
+            ending.kidStartingPoint = Obj("KidMark", null, new Vector3(1f, 0f, 3f)).transform;
+            ending.selfieLocation = Obj("SelfieSpot", null, new Vector3(1f, 1.2f, 5f)).transform;
+            ending.timeEaseIn = ending.timeEaseOut = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+            ending.ScriptedSequence = Obj("EndingSequence").AddComponent<ScriptedSequence>();
+            Obj("Wait", ending.ScriptedSequence.transform).AddComponent<ScriptedActionGroup>().interruptable = true;
+            ending.DumpTruck = Obj("DumpTruck").AddComponent<Animator>();
+            ending.Mattress = Obj("Mattress").AddComponent<Animator>();
+            ending.Dog = Obj("EndingDog").AddComponent<Animator>();
+            ending.Dog.gameObject.AddComponent<EndingDog>();
+            ending.creditsZone = Obj("CreditsZone", null, new Vector3(0f, 30f, 0f)).AddComponent<CameraZone>();
+            ending.storyPanel = Obj("EndingStoryPanel").AddComponent<EndingStoryPanel>();
+            ending.storyPanel.creditsSequence = Obj("Credits");
+            ending.storyPanel.creditsSequence.SetActive(false);
+            ending.storyPanel.photoGroup = Obj("Photo", ending.storyPanel.transform).AddComponent<CanvasGroup>();
+            ending.storyPanel.handImage = Obj("Hand", ending.storyPanel.transform).AddComponent<Image>();
+            ending.storyPanel.fadeSphere = FadeSphere();
+            InstantCamera camera = Obj("InstantCamera", null, new Vector3(1f, 1f, 3.5f)).AddComponent<InstantCamera>();
+            camera.flashLocation = Obj("Flash", camera.transform, Vector3.up * 0.1f).transform;
+        });
+        play.Frames(1);
+        Log.Clear();
+        Application.logMessageReceived += OnLog;
+        try
+        {
+            // The scene's events, in the order the sequence and the animations raise them.
+            ending.Play();
+            play.Seconds(1.1f);
+            Assert.Equal(ending.kidStartingPoint.position, Kid.instance.transform.position);
+            ending.SlowTime();
+            play.Seconds(6f);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(Played("ending_slowmo"));
+            ending.ResetTimeSpeed();
+            play.Seconds(2.5f);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(Played("k_vo_ending"));
+            ending.MoveCameraForSelfie();
+            play.Seconds(1f);
+            Assert.Equal(ending.selfieLocation.position, ThirdPersonFollowCamera.instance.transform.position);
+            ending.End();
+            play.Frames(2);
+            Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "VFX_GrabHandle" && t.position == ending.GetComponentInChildren<Transform>().position + new Vector3(1f, 1.1f, 3.5f) - ending.transform.position);
+            play.Seconds(1f);
+            Assert.False(InstantCamera.instance.gameObject.activeSelf);
+            Assert.Same(ending.creditsZone, CameraZoneManager.instance.GetCurrentZone());
+            Assert.False(Kid.instance.gameObject.activeSelf);
+            Assert.True(ending.storyPanel.fadeSphere.gameObject.activeSelf);
+            play.Seconds(5f);
+            Assert.Equal(1f, ending.storyPanel.photoGroup.alpha);
+            Assert.False(ending.storyPanel.creditsSequence.activeSelf);
+            play.Seconds(11f);
+            Assert.True(ending.storyPanel.creditsSequence.activeSelf);
+            Assert.False(ending.storyPanel.gameObject.activeSelf);
+            Assert.Equal(0f, Fade());
+        }
+        finally { Application.logMessageReceived -= OnLog; }
     }
 }

@@ -199,7 +199,10 @@ public class ItemTests
 
         // Tennis racket: its woosh loop swells while it is swung and fades when it rests.
         Assert.NotNull(viewer.GetSelectedModel().GetComponent<TreasureTennisRacketBehavior>());
-        AudioSource woosh = System.Array.Find(Object.FindObjectsOfType<AudioSource>(), a => a.name == "treasure_tennisracket_loop" && a.isPlaying);
+        AudioSource woosh = GameObject.Find("treasure_tennisracket_loop").GetComponentInChildren<AudioSource>();
+        woosh.clip = AudioClip.Create("woosh", 44100, 1, 44100, false);
+        woosh.loop = true;
+        Assert.True(woosh.isPlaying);
         for (int i = 0; i < 10; i++) { viewer.viewPoint.position += Vector3.right * 0.05f; play.Frames(1); }
         Assert.True(woosh.volume > 0.5f);
         play.Seconds(1f);
