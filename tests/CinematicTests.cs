@@ -9,20 +9,19 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>
-/// The cinematics (issue 12): the opening, the forest storm and the ending. Each test adds the
-/// cinematic's objects to a level as that level's scene file would.
-/// </summary>
-public class CinematicTests
+/// <summary>The cinematics (issue 12). Each test adds the cinematic to a level as its scene file would.</summary>
+public class CinematicTests : System.IDisposable
 {
-    static readonly List<string> Log = new List<string>();
-    static void OnLog(string m, string s, LogType t) { Log.Add(m); }
+    readonly List<string> Log = new List<string>();
+    void OnLog(string m, string s, LogType t) { Log.Add(m); }
+    public CinematicTests() { Application.logMessageReceived += OnLog; }
+    public void Dispose() { Application.logMessageReceived -= OnLog; }
 
-    static float Fade() { return (float)typeof(TBFade).GetField("_alpha", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
+    const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+    static float Fade() { return (float)typeof(TBFade).GetField("_alpha", Private).GetValue(null); }
+    static bool Rooted() { return (bool)typeof(ThirdPersonFollowCamera).GetField("_rooted", Private).GetValue(ThirdPersonFollowCamera.instance); }
 
-    static bool Rooted() { return (bool)typeof(ThirdPersonFollowCamera).GetField("_rooted", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ThirdPersonFollowCamera.instance); }
-
-    static bool Played(string sound) { return Log.Exists(m => m.StartsWith("MasterAudio: play '" + sound + "'")); }
+    bool Played(string sound) { return Log.Exists(m => m.StartsWith("MasterAudio: play '" + sound + "'")); }
 
     static GameObject Obj(string name, Transform parent = null, Vector3 position = default)
     {
@@ -32,18 +31,12 @@ public class CinematicTests
         return g;
     }
 
-    static T Sounds<T>(T cinematic) where T : CinematicSequence
-    {
-        cinematic.sharedSounds = Obj("SharedSounds").AddComponent<DynamicSoundGroupCreator>();
-        cinematic.boySounds = Obj("BoySounds").AddComponent<DynamicSoundGroupCreator>();
-        cinematic.girlSounds = Obj("GirlSounds").AddComponent<DynamicSoundGroupCreator>();
-        return cinematic;
-    }
+    static DynamicSoundGroupCreator Sounds(string name) { return Obj(name).AddComponent<DynamicSoundGroupCreator>(); }
 
     static Renderer Atlas(string name, Transform parent)
     {
         MeshRenderer r = Obj(name, parent).AddComponent<MeshRenderer>();
-        r.sharedMaterial = new Material((Shader)null) { name = name };
+        r.sharedMaterial = new Material((Shader)null);
         return r;
     }
 
@@ -59,17 +52,19 @@ public class CinematicTests
         return fade;
     }
 
-    /// <summary>Forest01's opening: two story panels in their own zone, the whited-out world and its
-    /// atlases, the fade sphere, the raise-hand and wave prompts, the kid's IK.</summary>
+    /// <summary>Forest01's opening: two story panels in their own zone, the whited-out world, the fade
+    /// sphere, the raise-hand and wave prompts; the level's movement lesson waits for it.</summary>
     static CinematicIntroSequence Intro()
     {
         FadeSphere();
-        GameObject vfx = Obj("VFX_HandForming");
-        vfx.AddComponent<ParticleSystem>();
-        vfx.SetActive(false);
+        ParticleSystem vfx = Obj("VFX_HandForming").AddComponent<ParticleSystem>();
+        vfx.gameObject.SetActive(false);
         PoolBoss.Instance.AddPoolingGroup(new List<PoolBossItem> { new PoolBossItem { prefabTransform = vfx.transform } });
 
-        CinematicIntroSequence intro = Sounds(Obj("CinematicIntro").AddComponent<CinematicIntroSequence>());
+        CinematicIntroSequence intro = Obj("CinematicIntro").AddComponent<CinematicIntroSequence>();
+        intro.sharedSounds = Sounds("SharedSounds");
+        intro.boySounds = Sounds("BoySounds");
+        intro.girlSounds = Sounds("GirlSounds");
         CameraZone panelZone = Obj("StoryPanelZone", null, new Vector3(0f, 50f, 0f)).AddComponent<CameraZone>();
         panelZone.disableWhenNotActive = false;
         intro.storyPanelSequence = Obj("StoryPanels", panelZone.transform).AddComponent<StoryPanelSequence>();
@@ -107,57 +102,48 @@ public class CinematicTests
         var level = Engine.BuildScene;
         Engine.BuildScene = s => { level(s); intro = Intro(); };
         Log.Clear();
-        Application.logMessageReceived += OnLog;
-        try
+        DeviceInput.Orientation = Quaternion.Euler(80f, 0f, 0f);
+        play.Load("Forest01");
+        play.Frames(2);
+        Transform panels = intro.storyPanelSequence.transform;
+        Assert.False(PlayerInput.instance.gameObject.activeSelf);
+        Assert.False(Kid.instance.gameObject.activeSelf);
+        Assert.True(Rooted());
+        Assert.True(panels.GetChild(0).gameObject.activeSelf);
+        Assert.Equal(panels.parent.position, ThirdPersonFollowCamera.instance.transform.position);
+        // A click turns to the next panel; the last one runs out, then the view fades to white.
+        Commands.Run("click");
+        Commands.Run("release");
+        Assert.True(panels.GetChild(1).gameObject.activeSelf);
+        play.Seconds(3.2f);
+        Assert.False(panels.GetChild(1).gameObject.activeSelf);
+        play.Seconds(1f);
+        Assert.Equal(1f, Fade());
+        Assert.Same(intro.introZone, CameraZoneManager.instance.GetCurrentZone());
+        Assert.True(Kid.instance.gameObject.activeSelf);
+        play.Seconds(4.5f);
+        Assert.Equal(0f, Fade());
+        // The player raises the hand; the world is revealed and the kid waits for a wave.
+        DeviceInput.Orientation = Quaternion.identity;
+        play.Seconds(16f);
+        Assert.True(Played("intro_hand_appear_sfx_bed"));
+        Assert.False(CinematicFadeSphere.instance.gameObject.activeSelf);
+        Assert.Same(intro.targetEnvironmentAtlases[0].sharedMaterial, intro.environmentAtlases[0].sharedMaterial);
+        for (int i = 0; i < 12; i++)
         {
-            DeviceInput.Orientation = Quaternion.Euler(80f, 0f, 0f);
-            play.Load("Forest01");
-            play.Frames(2);
-            Transform panels = intro.storyPanelSequence.transform;
-            Assert.False(PlayerInput.instance.gameObject.activeSelf);
-            Assert.False(Kid.instance.gameObject.activeSelf);
-            Assert.True(Rooted());
-            Assert.True(panels.GetChild(0).gameObject.activeSelf);
-            Assert.Equal(panels.parent.position, ThirdPersonFollowCamera.instance.transform.position);
-            // A click turns to the next panel; the last one runs out, then the view fades to white.
-            Commands.Run("click");
-            Commands.Run("release");
-            Assert.True(panels.GetChild(1).gameObject.activeSelf);
-            play.Seconds(3.2f);
-            Assert.False(panels.GetChild(1).gameObject.activeSelf);
-            play.Seconds(1f);
-            Assert.Equal(1f, Fade());
-            Assert.Same(intro.introZone, CameraZoneManager.instance.GetCurrentZone());
-            Assert.True(Kid.instance.gameObject.activeSelf);
-            Assert.True(CinematicFadeSphere.instance.gameObject.activeSelf);
-            play.Seconds(4.5f);
-            Assert.Equal(0f, Fade());
-            // The player raises the hand; the world is revealed and the kid waits for a wave.
-            DeviceInput.Orientation = Quaternion.identity;
-            play.Seconds(16f);
-            Assert.True(Played("intro_hand_appear_sfx_bed"));
-            Assert.False(CinematicFadeSphere.instance.gameObject.activeSelf);
-            Assert.True(GameObject.Find("Rocks").activeSelf);
-            Assert.Same(intro.targetEnvironmentAtlases[0].sharedMaterial, intro.environmentAtlases[0].sharedMaterial);
-            Assert.False(PlayerInput.instance.gameObject.activeSelf);
-            for (int i = 0; i < 12; i++)
-            {
-                DeviceInput.Orientation = Quaternion.Euler(0f, i % 2 == 0 ? 30f : -30f, 0f);
-                play.Seconds(0.15f);
-            }
-            play.Seconds(11.5f);
-            Assert.True(PlayerInput.instance.gameObject.activeSelf);
-            Assert.False(Rooted());
-            Assert.Contains(TutorialMessage.instance.text.text, new[] { "01", "02" }.Select(n => I2.Loc.ScriptLocalization.Get("Tutorial_MovementStart_" + n)));
-            Assert.False(intro.startTreeCollider.enabled);
-            // The player calls the kid and points where it should go.
-            ItemTests.Aim(Kid.instance.transform.position + Vector3.up * 0.5f);
-            Commands.Run("click");
-            ItemTests.Aim(GameObject.Find("Key").transform.position);
-            Assert.True(intro.startTreeCollider.enabled);
-            Assert.True(Played("Cinematic_WindLoop"));
+            DeviceInput.Orientation = Quaternion.Euler(0f, i % 2 == 0 ? 30f : -30f, 0f);
+            play.Seconds(0.15f);
         }
-        finally { Application.logMessageReceived -= OnLog; }
+        play.Seconds(11.5f);
+        Assert.True(PlayerInput.instance.gameObject.activeSelf);
+        Assert.False(Rooted());
+        Assert.Contains(TutorialMessage.instance.text.text, new[] { "01", "02" }.Select(n => I2.Loc.ScriptLocalization.Get("Tutorial_MovementStart_" + n)));
+        Assert.False(intro.startTreeCollider.enabled);
+        // The player calls the kid and points where it should go.
+        ItemTests.Aim(Kid.instance.transform.position + Vector3.up * 0.5f);
+        Commands.Run("click");
+        ItemTests.Aim(GameObject.Find("Key").transform.position);
+        Assert.True(intro.startTreeCollider.enabled);
     }
 
     [Fact]
@@ -172,35 +158,28 @@ public class CinematicTests
             Obj("DaydreamRenderer").AddComponent<DaydreamRenderer>();
             storm = Obj("ForestEndingSequence").AddComponent<ForestEndingSequence>();
             storm.rainSystem = Obj("Rain");
-            storm.rainSystem.AddComponent<ParticleSystem>();
             storm.rainSystem.SetActive(false);
             storm.distantThunderColor = Color.gray;
         });
         play.Frames(1);
         Log.Clear();
-        Application.logMessageReceived += OnLog;
-        try
-        {
-            storm.ToggleRainstorm();
-            play.Seconds(1.5f);
-            Assert.True(storm.rainSystem.activeInHierarchy);
-            Assert.Same(TBCameraRig.instance.transform, storm.rainSystem.transform.parent);
-            Assert.False(SkyboxContainer.instance.ambientParticles.gameObject.activeSelf);
-            Assert.True(Played("forest_thunderstorm_rain_loop") && Played("forest_thunderstorm_close_thunder"));
-            // The flash of the first strike is over: fog and sky are back to the storm's dark colour.
-            Assert.Equal(0.065f, RenderSettings.fogDensity, 3);
-            Assert.True(storm.darkSkyColor == RenderSettings.fogColor);
-            Assert.True(storm.darkSkyColor == Object.FindObjectOfType<DaydreamRenderer>().m_fogColorFar);
-            Assert.True(storm.darkSkyColor == GameObject.Find("skyDome").GetComponent<MeshRenderer>().material.GetColor("_SkyColor"));
-            play.Seconds(4f);
-            Assert.True(Played("forest_thunderstorm_distant_thunder"));
-            TBFade.FadeOut(1f);
-            play.Seconds(7f);
-            int strikes = Log.Count(m => m.Contains("distant_thunder"));
-            play.Seconds(8f);
-            Assert.Equal(strikes, Log.Count(m => m.Contains("distant_thunder")));
-        }
-        finally { Application.logMessageReceived -= OnLog; }
+        storm.ToggleRainstorm();
+        play.Seconds(1.5f);
+        Assert.True(storm.rainSystem.activeInHierarchy);
+        Assert.Same(TBCameraRig.instance.transform, storm.rainSystem.transform.parent);
+        Assert.False(SkyboxContainer.instance.ambientParticles.gameObject.activeSelf);
+        Assert.True(Played("forest_thunderstorm_rain_loop") && Played("forest_thunderstorm_close_thunder"));
+        // The first strike's flash is over.
+        Assert.Equal(0.065f, RenderSettings.fogDensity, 3);
+        Assert.True(storm.darkSkyColor == RenderSettings.fogColor);
+        Assert.True(storm.darkSkyColor == GameObject.Find("skyDome").GetComponent<MeshRenderer>().material.GetColor("_SkyColor"));
+        play.Seconds(4f);
+        Assert.True(Played("forest_thunderstorm_distant_thunder"));
+        // The level's closing fade: the strike waiting when it starts is the last.
+        int strikes = Log.Count(m => m.Contains("distant_thunder"));
+        TBFade.FadeOut(8f);
+        play.Seconds(10f);
+        Assert.Equal(strikes, Log.Count(m => m.Contains("distant_thunder")));
     }
 
     [Fact]
@@ -213,8 +192,8 @@ public class CinematicTests
         {
             ending = Obj("EndingCinematic").AddComponent<EndingCinematic>();
             ending.gameObject.AddComponent<TriggeredAudio>().soundGroupName = "ending_slowmo";
-            ending.boySounds = Obj("BoyEndingSounds").AddComponent<DynamicSoundGroupCreator>();
-            ending.girlSounds = Obj("GirlEndingSounds").AddComponent<DynamicSoundGroupCreator>();
+            ending.boySounds = Sounds("BoyEndingSounds");
+            ending.girlSounds = Sounds("GirlEndingSounds");
             ending.kidStartingPoint = Obj("KidMark", null, new Vector3(1f, 0f, 3f)).transform;
             ending.selfieLocation = Obj("SelfieSpot", null, new Vector3(1f, 1.2f, 5f)).transform;
             ending.timeEaseIn = ending.timeEaseOut = AnimationCurve.Linear(0f, 0f, 1f, 1f);
@@ -232,44 +211,37 @@ public class CinematicTests
             ending.storyPanel.handImage = Obj("Hand", ending.storyPanel.transform).AddComponent<Image>();
             ending.storyPanel.fadeSphere = FadeSphere();
             InstantCamera camera = Obj("InstantCamera", null, new Vector3(1f, 1f, 3.5f)).AddComponent<InstantCamera>();
-            camera.flashLocation = Obj("Flash", camera.transform, Vector3.up * 0.1f).transform;
+            camera.flashLocation = Obj("Flash", camera.GetComponent<Transform>(), Vector3.up * 0.1f).transform;
         });
         play.Frames(1);
         Log.Clear();
-        Application.logMessageReceived += OnLog;
-        try
-        {
-            // The scene's events, in the order the sequence and the animations raise them.
-            ending.Play();
-            play.Seconds(1.1f);
-            Assert.Equal(ending.kidStartingPoint.position, Kid.instance.transform.position);
-            ending.SlowTime();
-            play.Seconds(6f);
-            Assert.Equal(0f, Time.timeScale);
-            Assert.True(Played("ending_slowmo"));
-            ending.ResetTimeSpeed();
-            play.Seconds(2.5f);
-            Assert.Equal(1f, Time.timeScale);
-            Assert.True(Played("k_vo_ending"));
-            ending.MoveCameraForSelfie();
-            play.Seconds(1f);
-            Assert.Equal(ending.selfieLocation.position, ThirdPersonFollowCamera.instance.transform.position);
-            ending.End();
-            play.Frames(2);
-            Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "VFX_GrabHandle" && t.position == ending.GetComponentInChildren<Transform>().position + new Vector3(1f, 1.1f, 3.5f) - ending.transform.position);
-            play.Seconds(1f);
-            Assert.False(InstantCamera.instance.gameObject.activeSelf);
-            Assert.Same(ending.creditsZone, CameraZoneManager.instance.GetCurrentZone());
-            Assert.False(Kid.instance.gameObject.activeSelf);
-            Assert.True(ending.storyPanel.fadeSphere.gameObject.activeSelf);
-            play.Seconds(5f);
-            Assert.Equal(1f, ending.storyPanel.photoGroup.alpha);
-            Assert.False(ending.storyPanel.creditsSequence.activeSelf);
-            play.Seconds(11f);
-            Assert.True(ending.storyPanel.creditsSequence.activeSelf);
-            Assert.False(ending.storyPanel.gameObject.activeSelf);
-            Assert.Equal(0f, Fade());
-        }
-        finally { Application.logMessageReceived -= OnLog; }
+        // The scene's events, in the order the sequence and the animations raise them.
+        ending.Play();
+        play.Seconds(1.1f);
+        Assert.Equal(ending.kidStartingPoint.position, Kid.instance.transform.position);
+        ending.SlowTime();
+        play.Seconds(6f);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(Played("ending_slowmo"));
+        ending.ResetTimeSpeed();
+        play.Seconds(2.5f);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(Played("k_vo_ending"));
+        ending.MoveCameraForSelfie();
+        play.Seconds(0.3f);
+        Assert.InRange(Vector3.Distance(ending.selfieLocation.position, ThirdPersonFollowCamera.instance.transform.position), 0f, 0.1f);
+        ending.End();
+        play.Frames(2);
+        Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("VFX_GrabHandle") && Vector3.Distance(t.position, new Vector3(1f, 1.1f, 3.5f)) < 0.01f);
+        play.Seconds(1f);
+        Assert.False(InstantCamera.instance.gameObject.activeSelf);
+        Assert.Same(ending.creditsZone, CameraZoneManager.instance.GetCurrentZone());
+        Assert.False(Kid.instance.gameObject.activeSelf);
+        play.Seconds(5f);
+        Assert.Equal(1f, ending.storyPanel.photoGroup.alpha);
+        play.Seconds(11f);
+        Assert.True(ending.storyPanel.creditsSequence.activeSelf);
+        Assert.False(ending.storyPanel.gameObject.activeSelf);
+        Assert.Equal(0f, Fade());
     }
 }

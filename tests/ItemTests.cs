@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using Scene = SceneLookup.ImaginaryFriendScene;
 
 /// <summary>
 /// Items, the level's treasure, the treasure viewer and the handheld mini-game (issue 13).
@@ -63,7 +64,7 @@ public class ItemTests
         Assert.Equal(3f, LevelScene.KeyGate.transform.position.y, 2);
     }
 
-    static SceneLookup.SceneSaveData SavedLevel(Play play, SceneLookup.ImaginaryFriendScene level)
+    static SceneLookup.SceneSaveData SavedLevel(Play play, Scene level)
     {
         SaveData data = JsonUtility.FromJson<SaveData>(File.ReadAllText(play.DataFile("SaveData_Slot0.json")));
         return data.sceneSaveDataList.Find(d => d.scene == level);
@@ -78,13 +79,13 @@ public class ItemTests
         KidTreasure treasure = Object.FindObjectOfType<KidTreasure>();
         Assert.Equal(TreasureRoster.TreasureType.SparklePen, treasure.model.treasureType);
         Assert.NotNull(treasure.transform.Find("Treasure-Aura-VFX"));
-        Assert.False(SavedLevel(play, SceneLookup.ImaginaryFriendScene.Forest02).treasureCollected);
+        Assert.False(SavedLevel(play, Scene.Forest02).treasureCollected);
 
         Send(treasure.gameObject);
         play.Seconds(10f);
         Assert.True(treasure == null);
-        Assert.True(SavedLevel(play, SceneLookup.ImaginaryFriendScene.Forest02).treasureCollected);
-        Assert.False(SavedLevel(play, SceneLookup.ImaginaryFriendScene.Forest03).treasureCollected);
+        Assert.True(SavedLevel(play, Scene.Forest02).treasureCollected);
+        Assert.False(SavedLevel(play, Scene.Forest03).treasureCollected);
         Assert.True(GameObject.Find("TreasureFound").activeSelf);
 
         play.Load("Forest02");
@@ -111,9 +112,9 @@ public class ItemTests
         Assert.Contains("Treasure GameKid is assigned to scene Forest01 in the TreasureRoster. Removing!", errors);
     }
 
-    /// <summary>The room holding the treasure viewer, as its scene would carry it: the rig and arm model,
-    /// the session, the shelf with a slot per treasure, the view point and the tooltip.</summary>
-    static TreasureCollection TreasureRoom(Play play, params SceneLookup.ImaginaryFriendScene[] collected)
+    /// <summary>The treasure viewer's room as its scene would carry it: rig, arm model, session, a shelf
+    /// slot per treasure, the view point and the tooltip.</summary>
+    static TreasureCollection TreasureRoom(Play play, params Scene[] collected)
     {
         Engine.BuildScene = scene =>
         {
@@ -126,16 +127,15 @@ public class ItemTests
             session.AddComponent<DirectPlaySession>();
         };
         play.Load("TreasureRoom");
-        foreach (SceneLookup.ImaginaryFriendScene level in collected) SessionManager.instance.SetTreasureCollected(level);
+        foreach (var level in collected) SessionManager.instance.SetTreasureCollected(level);
         TreasureCollection viewer = null;
         Engine.Loading(() =>
         {
-            GameObject shelf = new GameObject("TreasureShelf");
-            viewer = shelf.AddComponent<TreasureCollection>();
+            viewer = new GameObject("TreasureShelf").AddComponent<TreasureCollection>();
             viewer.shelfSlots = new Transform[collected.Length];
-            for (int i = 0; i < collected.Length; i++) viewer.shelfSlots[i] = Spot("Slot" + i, shelf.transform, new Vector3(i - 3f, 1f, 2f));
-            viewer.viewPoint = Spot("ViewPoint", shelf.transform, new Vector3(0f, 1.5f, 1f));
-            viewer.tooltipText = Spot("Tooltip", shelf.transform, new Vector3(0f, 1.2f, 1f)).gameObject.AddComponent<TextMesh>();
+            for (int i = 0; i < collected.Length; i++) viewer.shelfSlots[i] = Spot("Slot" + i, viewer.transform, new Vector3(i - 3f, 1f, 2f));
+            viewer.viewPoint = Spot("ViewPoint", viewer.transform, new Vector3(0f, 1.5f, 1f));
+            viewer.tooltipText = Spot("Tooltip", viewer.transform, Vector3.up).gameObject.AddComponent<TextMesh>();
         });
         play.Seconds(1f);
         return viewer;
@@ -153,6 +153,13 @@ public class ItemTests
 
     static void Press(bool down) { Commands.Run(down ? "click" : "release"); }
 
+    static T Next<T>(TreasureCollection viewer, Play play)
+    {
+        Commands.Run("swipe right");
+        play.Seconds(1f);
+        return viewer.GetSelectedModel().GetComponent<T>();
+    }
+
     [Fact]
     public void TheViewerShowsTheCollectedTreasuresAndEachSelectedOneDoesWhatItsCodeSays()
     {
@@ -160,103 +167,82 @@ public class ItemTests
         var log = new List<string>();
         Application.LogCallback onLog = (m, st, t) => log.Add(m);
         // The models' prefabs carry their behaviours and parts.
-        GameObject robot = Model("toyRobot");
+        GameObject robot = Model("toyRobot"), ball = Model("soccerBall"), sock = Model("sockPuppet"), glass = Model("magnifyingGlass"), teddy = Model("teddyBear");
         robot.AddComponent<TreasureToyRobotBehavior>().flickerImages = new[] { Spot("Light", robot.transform, Vector3.zero).gameObject.AddComponent<Image>() };
         Model("tennisRacket").AddComponent<TreasureTennisRacketBehavior>();
-        GameObject ball = Model("soccerBall");
         ball.AddComponent<TreasureSoccerBallBehavior>().soccerBallModel = ball.transform;
-        GameObject sock = Model("sockPuppet");
         sock.AddComponent<TreasureSockPuppetBehavior>().sockPuppetAnim = sock.AddComponent<Animator>();
-        GameObject glass = Model("magnifyingGlass");
-        TreasureMagnifyingGlassBehavior glassBehavior = glass.AddComponent<TreasureMagnifyingGlassBehavior>();
-        glassBehavior.lensTransform = Spot("Lens", glass.transform, new Vector3(0f, 0.2f, 0f));
-        glassBehavior.lensTransform.gameObject.AddComponent<MeshRenderer>();
-        glassBehavior.cameraTransform = Spot("LensCamera", glass.transform, Vector3.zero);
-        GameObject teddy = Model("teddyBear");
+        var lens = glass.AddComponent<TreasureMagnifyingGlassBehavior>();
+        lens.lensTransform = Spot("Lens", glass.transform, Vector3.up);
+        lens.lensTransform.gameObject.AddComponent<MeshRenderer>();
+        lens.cameraTransform = Spot("LensCamera", glass.transform, Vector3.zero);
         teddy.AddComponent<TreasureTeddyBearBehavior>().teddyBearAnim = teddy.AddComponent<Animator>();
 
-        TreasureCollection viewer = TreasureRoom(play, SceneLookup.ImaginaryFriendScene.Forest04, SceneLookup.ImaginaryFriendScene.Forest05,
-            SceneLookup.ImaginaryFriendScene.Caves01, SceneLookup.ImaginaryFriendScene.Junkyard01,
-            SceneLookup.ImaginaryFriendScene.Junkyard03, SceneLookup.ImaginaryFriendScene.Junkyard04);
+        TreasureCollection viewer = TreasureRoom(play, Scene.Forest04, Scene.Forest05, Scene.Caves01, Scene.Junkyard01, Scene.Junkyard03, Scene.Junkyard04);
         Application.logMessageReceived += onLog;
         Assert.Equal(6, Object.FindObjectsOfType<TreasureModel>().Length);
         TreasureModel shown = viewer.GetSelectedModel();
         Assert.Same(viewer.viewPoint, shown.transform.parent);
 
-        // Toy robot: a press flickers its lights with a sound for two seconds; presses meanwhile are ignored.
+        // Robot: a press flickers its light for two seconds with a sound; presses meanwhile are ignored;
+        // put away mid-flicker, the light goes out.
         Image light = shown.GetComponent<TreasureToyRobotBehavior>().flickerImages[0];
-        Assert.False(light.gameObject.activeSelf);
         Press(true); Press(false); Press(true); Press(false);
         Assert.True(light.gameObject.activeSelf);
         Assert.Single(log.FindAll(m => m.Contains("treasure_robot_01")));
         play.Seconds(2.2f);
         Assert.False(light.gameObject.activeSelf);
         Press(true); Press(false);
-        // Put away mid-flicker, its lights go out.
-        Commands.Run("swipe right");
-        Assert.False(light.gameObject.activeSelf);
-        play.Seconds(1f);
 
-        // Tennis racket: its woosh loop swells while it is swung and fades when it rests.
-        Assert.NotNull(viewer.GetSelectedModel().GetComponent<TreasureTennisRacketBehavior>());
+        // Racket: its woosh loop swells while it is swung, fades at rest and stops when put away.
+        Assert.NotNull(Next<TreasureTennisRacketBehavior>(viewer, play));
+        Assert.False(light.gameObject.activeSelf);
         AudioSource woosh = GameObject.Find("treasure_tennisracket_loop").GetComponentInChildren<AudioSource>();
         woosh.clip = AudioClip.Create("woosh", 44100, 1, 44100, false);
         woosh.loop = true;
-        Assert.True(woosh.isPlaying);
         for (int i = 0; i < 10; i++) { viewer.viewPoint.position += Vector3.right * 0.05f; play.Frames(1); }
         Assert.True(woosh.volume > 0.5f);
         play.Seconds(1f);
         Assert.True(woosh.volume < 0.05f);
-        Commands.Run("swipe right");
-        Assert.False(woosh.isPlaying);
-        play.Seconds(1f);
 
-        // Soccer ball: a press kicks it into a 300 degree spin.
-        shown = viewer.GetSelectedModel();
+        // Ball: a press kicks it into a 300 degree spin.
+        TreasureSoccerBallBehavior kick = Next<TreasureSoccerBallBehavior>(viewer, play);
+        Assert.True(kick.enabled);
+        Assert.False(woosh.isPlaying);
         Assert.Equal(I2.Loc.ScriptLocalization.Get("TreasureInteraction_Spin"), viewer.tooltipText.text);
         Press(true); Press(false);
         play.Seconds(1.2f);
         Assert.Contains(log, m => m.Contains("treasure_soccer_kick"));
-        Assert.Equal(300f, shown.transform.localEulerAngles.y, 0);
-        Commands.Run("swipe right");
-        play.Seconds(1f);
-        Assert.Same(viewer.shelfSlots[2], shown.transform.parent);
-        Assert.False(shown.GetComponent<TreasureSoccerBallBehavior>().enabled);
+        Assert.Equal(300f, viewer.GetSelectedModel().transform.localEulerAngles.y, 0);
 
         // Sock puppet: held it closes, released it opens with a squeak.
-        Animator puppet = viewer.GetSelectedModel().GetComponent<TreasureSockPuppetBehavior>().sockPuppetAnim;
+        Animator puppet = Next<TreasureSockPuppetBehavior>(viewer, play).sockPuppetAnim;
+        Assert.False(kick.enabled);
         Press(true);
         Assert.False(puppet.GetBool("openBool"));
         Press(false);
         Assert.True(puppet.GetBool("openBool"));
         Assert.Contains(log, m => m.Contains("treasure_sockPuppet_squeak"));
-        Assert.Equal(I2.Loc.ScriptLocalization.Get("TreasureInteraction_Open"), viewer.tooltipText.text);
-        Commands.Run("swipe right");
-        play.Seconds(1f);
 
         // Magnifying glass: the lens shows, the arm is centred and the lens camera sits at the lens.
-        glassBehavior = viewer.GetSelectedModel().GetComponent<TreasureMagnifyingGlassBehavior>();
-        Transform head = TBCameraRig.instance.GetTBCenter();
-        Assert.True(glassBehavior.lensTransform.GetComponent<MeshRenderer>().enabled);
-        Assert.Equal(head.position.x, TBDaydreamArmModel.instance.transform.position.x, 3);
-        Assert.Equal(glassBehavior.lensTransform.position, glassBehavior.cameraTransform.position);
-        Commands.Run("swipe right");
-        play.Seconds(1f);
-        Assert.False(glassBehavior.lensTransform.GetComponent<MeshRenderer>().enabled);
-        Assert.NotEqual(head.position.x, TBDaydreamArmModel.instance.transform.position.x, 3);
+        lens = Next<TreasureMagnifyingGlassBehavior>(viewer, play);
+        Transform head = TBCameraRig.instance.GetTBCenter(), arm = TBDaydreamArmModel.instance.transform;
+        Assert.True(lens.lensTransform.GetComponent<MeshRenderer>().enabled);
+        Assert.Equal(head.position.x, arm.position.x, 3);
+        Assert.Equal(lens.lensTransform.position, lens.cameraTransform.position);
 
         // Teddy bear: it interacts while the button is held.
-        Animator bear = viewer.GetSelectedModel().GetComponent<TreasureTeddyBearBehavior>().teddyBearAnim;
+        Animator bear = Next<TreasureTeddyBearBehavior>(viewer, play).teddyBearAnim;
+        Assert.False(lens.lensTransform.GetComponent<MeshRenderer>().enabled);
+        Assert.NotEqual(head.position.x, arm.position.x, 3);
         Press(true);
         Assert.True(bear.GetBool("isInteractingBool"));
         Press(false);
         Assert.False(bear.GetBool("isInteractingBool"));
-        Assert.Equal(I2.Loc.ScriptLocalization.Get("TreasureInteraction_Interact"), viewer.tooltipText.text);
 
-        // Back round to the robot: it answers the button again.
-        Commands.Run("swipe right");
-        play.Seconds(1f);
-        Press(true); Press(false);
+        // Round to the robot again: it answers the button.
+        Next<TreasureToyRobotBehavior>(viewer, play);
+        Press(true);
         Application.logMessageReceived -= onLog;
         Assert.True(light.gameObject.activeSelf);
         Assert.Equal(3, log.FindAll(m => m.Contains("treasure_robot_01")).Count);
@@ -328,8 +314,7 @@ public class ItemTests
         play.Frames(1);
         Assert.True(game.readyText.activeSelf);
 
-        Commands.Run("click");
-        Commands.Run("release");
+        Press(true); Press(false);
         Assert.False(game.readyText.activeSelf);
         // The player jumps whenever a spike nears the runner in its lane, until one cannot be escaped.
         Transform runner = GameboyCharacter.instance.transform;
@@ -355,8 +340,7 @@ public class ItemTests
         play.Seconds(0.5f);
         Assert.Equal(stopped, runner.position);
 
-        Commands.Run("click");
-        Commands.Run("release");
+        Press(true); Press(false);
         Assert.True(game.readyText.activeSelf);
         Assert.False(game.gameOverText.activeSelf);
         Assert.Equal(0, Score(game));

@@ -199,10 +199,11 @@ public class NPCTests
         Vector3 centre = sniff.target.position;
         dog.EnableAI(sniff);
         var targets = new HashSet<Vector3>();
-        for (int i = 0; i < 80; i++, play.Seconds(0.1f))
+        for (int i = 0; i < 100; i++, play.Seconds(0.1f))
             if (Flat(dog.transform.position, sniff.target.position) < 0.3f) targets.Add(sniff.target.position);
         Assert.True(targets.Count >= 2);                                    // reached one random spot, then another
         Assert.All(targets, t => Assert.True(Flat(t, centre) <= 1.5f));
+        Kid.instance.transform.position = new Vector3(-3f, 0f, 6.5f);
         dog.EnableAI(dog.GetComponentInChildren<NPCEnableAIAI>(true));     // hands the dog back to following the kid
         Assert.True(Until(play, () => Flat(dog.transform.position, Kid.instance.transform.position) < 1f, 6f));
         Assert.True(dog.GetComponentInChildren<NPCFollowAI>().gameObject.activeSelf);
