@@ -254,8 +254,8 @@ public class KidLeverClipEvents : MonoBehaviour
 
     void Update()
     {
-        Animator animator = Kid.instance.Anim.GetAnimator();
-        if (animator.GetBool(KidAnimHashIDs.interactionTrigger))
+        Animator animator = Kid.instance.Anim != null ? Kid.instance.Anim.GetAnimator() : null;
+        if (animator != null && animator.GetBool(KidAnimHashIDs.interactionTrigger))
         {
             animator.ResetTrigger(KidAnimHashIDs.interactionTrigger);
             switch ((KidInteractiveObject.Animations)animator.GetInteger(KidAnimHashIDs.interactionIndexInt))
