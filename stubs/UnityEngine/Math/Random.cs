@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public static class Random
     {
-        static System.Random rng = new System.Random();
+        static System.Random rng = new System.Random(0); // a fixed start, so that a run is reproducible
         static int _seed;
         public static int seed { get => _seed; set => InitState(value); }
         public static void InitState(int s) { _seed = s; rng = new System.Random(s); }

@@ -92,7 +92,7 @@ namespace UnityEngine.StandIn
             DeviceInput.Snapshot();
         }
 
-        // Destroys every object (DontDestroyOnLoad ones too) and resets time, scenes, PlayerPrefs and input.
+        // Destroys every object (DontDestroyOnLoad ones too) and resets time, scenes, PlayerPrefs, input and the random sequence.
         public static void Reset()
         {
             // As when the player quits: every object gets OnDisable and OnDestroy, so static events let go of it.
@@ -111,6 +111,7 @@ namespace UnityEngine.StandIn
             PlayerPrefs.Clear();
             DeviceInput.Reset();
             SystemLanguage = null;
+            Random.InitState(0);
             Resources.ClearCache();
         }
 
