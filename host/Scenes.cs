@@ -20,15 +20,13 @@ public static class Scenes
         Engine.Step(Program.FrameTime);
     }
 
+    /// <summary>Builds the menu and the world map; a level's scene is not built here and loads empty.</summary>
     public static void Build(string scene)
     {
-        CameraRig();
-        MasterAudioObject();
         switch (scene)
         {
-            case FirstScene: MenuScene.Build(); break;
-            case "WorldMap": WorldMapScene.Build(); break;
-            default: LevelScene.Build(scene); break;
+            case FirstScene: CameraRig(); MasterAudioObject(); MenuScene.Build(); break;
+            case "WorldMap": CameraRig(); MasterAudioObject(); WorldMapScene.Build(); break;
         }
     }
 

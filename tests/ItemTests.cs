@@ -102,7 +102,7 @@ public class ItemTests
         Application.logMessageReceived += onLog;
         Engine.BuildScene = scene =>
         {
-            Scenes.Build(scene);
+            LevelScene.Build(scene);
             Object.FindObjectOfType<TreasureModel>().treasureType = TreasureRoster.TreasureType.GameKid;
         };
         play.Load("Forest02");

@@ -21,7 +21,12 @@ public class Play : IDisposable
         Engine.Reset();
         Directory.CreateDirectory(DataFolder);
         Directory.SetCurrentDirectory(DataFolder);
-        Scenes.Install();
+        // The host builds the menu and the world map; the test plays a level scene's part.
+        Engine.BuildScene = scene =>
+        {
+            Scenes.Build(scene);
+            if (scene != Scenes.FirstScene && scene != "WorldMap") LevelScene.Build(scene);
+        };
     }
 
     /// <summary>Loads the scene as the game does and runs the frame that builds it.</summary>

@@ -1,9 +1,12 @@
-// Stands in for a level's scene file (Forest01 and the other levels): one small playable level
-// that every level scene gets. Each area of the game adds its objects in a part of its own.
+// The tests' part of a level's scene file (Forest01 and the other levels; the host leaves levels
+// empty): one small playable level that every level scene gets, wired as the inspector would.
+// Each area of the game adds its objects in a part of its own.
 public static partial class LevelScene
 {
     public static void Build(string scene)
     {
+        Scenes.CameraRig();
+        Scenes.MasterAudioObject();
         BuildCore(scene);
         BuildCamera();
         BuildGrabObjects();
