@@ -74,18 +74,7 @@ public static class MenuScene
         hand.leftHandButton = Button("Left", hand, new Vector2(-120f, 0f), hand.OnLeftHandSelected).transform;
         hand.rightHandButton = Button("Right", hand, new Vector2(120f, 0f), hand.OnRightHandSelected).transform;
 
-        GameObject tooltips = new GameObject("DaydreamUIController");
-        DaydreamUIController daydream = tooltips.AddComponent<DaydreamUIController>();
-        daydream.clickButtonTooltip = Label("ClickButtonTooltip", tooltips.transform, Vector2.zero, "Select");
-        daydream.appButtonTooltip = Label("AppButtonTooltip", tooltips.transform, Vector2.zero, "Back");
-        daydream.controllerRenderer = tooltips.AddComponent<MeshRenderer>();
-        daydream.defaultMaterial = new Material(Shader.Find("Standard"));
-        daydream.pauseMenuMaterial = new Material(Shader.Find("Standard"));
-        daydream.controllerRenderer.sharedMaterial = daydream.defaultMaterial;
-
-        GameObject events = new GameObject("EventSystem");
-        events.AddComponent<EventSystem>();
-        events.AddComponent<TBUGUIInput>();
+        Scenes.ControllerUI();
     }
 
     static T Screen<T>(string name, GameObject root) where T : MonoBehaviour

@@ -41,6 +41,33 @@ public static class Scenes
         return rig.AddComponent<TBCameraRig>();
     }
 
+    /// <summary>The controller's button tooltips and the UI event system with the pointer's cursor,
+    /// as the menu's and the world map's scene files hold them.</summary>
+    public static void ControllerUI()
+    {
+        GameObject tooltips = new GameObject("DaydreamUIController");
+        DaydreamUIController daydream = tooltips.AddComponent<DaydreamUIController>();
+        daydream.clickButtonTooltip = Tooltip("ClickButtonTooltip", tooltips.transform, "Select");
+        daydream.appButtonTooltip = Tooltip("AppButtonTooltip", tooltips.transform, "Back");
+        daydream.controllerRenderer = tooltips.AddComponent<MeshRenderer>();
+        daydream.defaultMaterial = new Material(Shader.Find("Standard"));
+        daydream.pauseMenuMaterial = new Material(Shader.Find("Standard"));
+        daydream.controllerRenderer.sharedMaterial = daydream.defaultMaterial;
+
+        GameObject events = new GameObject("EventSystem");
+        events.AddComponent<UnityEngine.EventSystems.EventSystem>();
+        events.AddComponent<TBUGUIInput>();
+    }
+
+    static UnityEngine.UI.Text Tooltip(string name, Transform parent, string text)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        UnityEngine.UI.Text label = go.AddComponent<UnityEngine.UI.Text>();
+        label.text = text;
+        return label;
+    }
+
     public static DarkTonic.MasterAudio.MasterAudio MasterAudioObject()
     {
         return new GameObject("MasterAudio").AddComponent<DarkTonic.MasterAudio.MasterAudio>();

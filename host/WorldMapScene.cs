@@ -91,18 +91,7 @@ public static class WorldMapScene
         foreach (Graphic g in panel.GetComponentsInChildren<Graphic>(true)) g.raycastTarget = false;
         info.mapNodeHighlight.raycastTarget = false;
 
-        GameObject tooltips = new GameObject("DaydreamUIController");
-        DaydreamUIController daydream = tooltips.AddComponent<DaydreamUIController>();
-        daydream.clickButtonTooltip = Label(Ui("ClickButtonTooltip", tooltips.transform, Vector2.zero, new Vector2(60f, 20f)), "Select");
-        daydream.appButtonTooltip = Label(Ui("AppButtonTooltip", tooltips.transform, Vector2.zero, new Vector2(60f, 20f)), "Back");
-        daydream.controllerRenderer = tooltips.AddComponent<MeshRenderer>();
-        daydream.defaultMaterial = new Material(Shader.Find("Standard"));
-        daydream.pauseMenuMaterial = new Material(Shader.Find("Standard"));
-        daydream.controllerRenderer.sharedMaterial = daydream.defaultMaterial;
-
-        GameObject events = new GameObject("EventSystem");
-        events.AddComponent<EventSystem>();
-        events.AddComponent<TBUGUIInput>();
+        Scenes.ControllerUI();
     }
 
     static GameObject Ui(string name, Transform parent, Vector2 position, Vector2 size)
