@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -16,9 +19,39 @@ public class Play : IDisposable
     readonly string _resources = Engine.ResourcesPath;
     public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
+    // Static fields outlive Engine.Reset: a game paused, a handler left on a static event or a cached
+    // setting would reach the next test. A new player process starts with the game's and the plugins'
+    // statics as their initializers set them, so each test does: the values are read before any test
+    // runs, and each Play puts them back (a collection that started empty is emptied).
+    static readonly List<(FieldInfo field, object value, bool empty)> s_Statics = new List<(FieldInfo, object, bool)>();
+
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void ReadStatics()
+    {
+        foreach (Assembly assembly in new[] { typeof(Kid).Assembly, typeof(DG.Tweening.DOTween).Assembly })
+            foreach (Type type in assembly.GetTypes())
+                if (!type.ContainsGenericParameters)
+                    foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!field.IsLiteral)
+                        {
+                            object value = field.GetValue(null);
+                            s_Statics.Add((field, value, value is ICollection c && !(value is Array) && c.Count == 0));
+                        }
+    }
+
+    static void ResetStatics()
+    {
+        foreach (var (field, value, empty) in s_Statics)
+        {
+            if (!field.IsInitOnly) field.SetValue(null, value);
+            if (empty) value.GetType().GetMethod("Clear", Type.EmptyTypes).Invoke(value, null);
+        }
+    }
+
     public Play()
     {
         Engine.Reset();
+        ResetStatics();
         Directory.CreateDirectory(DataFolder);
         Directory.SetCurrentDirectory(DataFolder);
         // The host builds the menu and the world map; the test plays a level scene's part.

@@ -141,6 +141,8 @@ namespace UnityEngine
         sealed class Pair { public Object a, b; public bool trigger; public bool is2D; }
         static readonly Dictionary<(int, int), Pair> s_Touching = new Dictionary<(int, int), Pair>();
 
+        internal static void StandInReset() => s_Touching.Clear();
+
         internal static void StandInFixedStep()
         {
             var now = new Dictionary<(int, int), Pair>();

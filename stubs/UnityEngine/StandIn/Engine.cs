@@ -92,7 +92,7 @@ namespace UnityEngine.StandIn
             DeviceInput.Snapshot();
         }
 
-        // Destroys every object (DontDestroyOnLoad ones too) and resets time, scenes, PlayerPrefs, input and the random sequence.
+        // Destroys every object (DontDestroyOnLoad ones too) and resets time, scenes, PlayerPrefs, input, contacts and the random sequence.
         public static void Reset()
         {
             // As when the player quits: every object gets OnDisable and OnDestroy, so static events let go of it.
@@ -110,6 +110,8 @@ namespace UnityEngine.StandIn
             SceneManager.Reset();
             PlayerPrefs.Clear();
             DeviceInput.Reset();
+            Input.simulateMouseWithTouches = true;
+            Physics.StandInReset();
             SystemLanguage = null;
             Random.InitState(0);
             Resources.ClearCache();
