@@ -173,6 +173,15 @@ public class KidInteractiveObject : InteractiveObject
 
         SetInteractionEngaged(false);
 
+        // The kid keeps this as his target until the loop is done (KidAnim reads it); letting go of
+        // it re-enables selection, which a completable object then turns off again. This comes
+        // before the events, so what they start (a clamp locking its lever) has the last word.
+        if (Kid.instance.GetTargetInteractiveObject() == this)
+        {
+            Kid.instance.CancelTargetInteractiveObject();
+        }
+        SetCanBeSelected(!completable);
+
         if (completable)
         {
             SetComplete(true);
@@ -196,14 +205,6 @@ public class KidInteractiveObject : InteractiveObject
         }
 
         yield return StartCoroutine(_interactionComplete);
-
-        // The kid keeps this as his target until the loop is done (KidAnim reads it); letting go of
-        // it re-enables selection, which a completed object then turns off again.
-        if (Kid.instance.GetTargetInteractiveObject() == this)
-        {
-            Kid.instance.CancelTargetInteractiveObject();
-        }
-        SetCanBeSelected(!_complete);
     }
 
     protected virtual IEnumerator ReverseInteractionLoop()

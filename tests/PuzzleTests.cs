@@ -125,7 +125,11 @@ public class PuzzleTests
         using Play play = Level("Forest01");
         KidLever lever = LevelScene.ClampLever;
         Transform crate = GameObject.Find("ClampCrate").transform;
-        Use(play, lever, 7.5f);
+        Transform arm = LevelScene.Clamp.clampArms[0].transform;
+        Use(play, lever, 0f);
+        for (int i = 0; i < 600 && arm.localPosition.x > 0.599f; i++) play.Frames(1);
+        Assert.False(lever.CanBeSelected());                                // locked from the start of the close
+        play.Seconds(1.5f);
         Assert.False(lever.CanBeSelected());
         play.Seconds(1.5f);
         Assert.Same(LevelScene.ZoneA.Find("KidPuzzles"), crate.parent);
