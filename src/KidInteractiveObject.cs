@@ -242,6 +242,8 @@ public class KidInteractiveObject : InteractiveObject
             SetCanBeSelected(true);
         }
         base.ResetObject();
+        // A toggled-on object is turned off as the kid would turn it, so what it drove goes back too.
+        if (_activated && !completable && OnToggleOff != null) OnToggleOff();
         _activated = false;
         SetInteractionEngaged(false);
         SetInteractionAnimationComplete(false);

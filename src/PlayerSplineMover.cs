@@ -190,6 +190,25 @@ public class PlayerSplineMover : PlayerInteractiveObject
         SetMovingAlongPath(false);
     }
 
+    /// <summary>
+    /// Back on its starting track at its starting place, as at Start (the base only restores the
+    /// pose saved in Awake).
+    /// </summary>
+    public override void ResetObject()
+    {
+        base.ResetObject();
+
+        SetCurrentTrack(MineCartTrack.trackPieces[startingTrackIndex]);
+        SetMovingAlongPath(true);
+
+        if (moveToStartingPositionOnStart)
+        {
+            MoveToStartingLocation();
+        }
+
+        SetMovingAlongPath(false);
+    }
+
     protected override void InteractionStart()
     {
         base.InteractionStart();

@@ -113,6 +113,29 @@ public class JunkyardTests
     }
 
     [Fact]
+    public void ACatchTurnsThePowerLeverOffWithTheRelaysChargeAndPutsTheCartBackOnItsStartingTrack()
+    {
+        using Play play = Junkyard();
+        PlayerSplineMover cart = LevelScene.JunkCart;
+        MultiInputTrigger charges = LevelScene.Relay.GetComponent<MultiInputTrigger>();
+        Vector3 start = cart.transform.position;
+        PuzzleTests.Use(play, LevelScene.PowerLever, 6f);
+        PullCart(play, cart, AlongTrack0ThenTrack2, 2.5f);
+        Commands.Run("release");
+        Assert.Equal(2, cart.GetCurrentTrack().index);
+        Kid.instance.Fail();
+        play.Seconds(3f);
+        Assert.Equal(0, charges.GetCurrentCharge());
+        Assert.False(LevelScene.Relay.sparkVFX[0].gameObject.activeSelf);
+        Assert.Equal(0, cart.GetCurrentTrack().index);
+        Assert.Equal(start, cart.transform.position);
+
+        PullCart(play, cart, AlongTrack0ThenTrack2, 0.5f);
+        Assert.Equal(0, cart.GetCurrentTrack().index);
+        Assert.InRange(cart.GetSplineProgress(), 0.15f, 0.5f);
+    }
+
+    [Fact]
     public void TheCraneStaysDownWhileANearbyRiderCannotRide()
     {
         using Play play = Junkyard();
