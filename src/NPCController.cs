@@ -58,6 +58,12 @@ public class NPCController : BaseCharacterController {
     }
 
     protected override void Update() {
+        // An AI cannot check its activate triggers while its object is inactive, so the controller
+        // checks every AI's triggers.
+        for (int i=0; i<AI.Length; i++) {
+            if(AI[i]) AI[i].CheckTriggers();
+        }
+
         if(_currentAI) {
             if(_currentAI.gameObject.activeInHierarchy) {
                 _currentAI.Run();

@@ -55,6 +55,21 @@ public class NPCTests
     }
 
     [Fact]
+    public void ProximityTriggersSwitchTheDogsAIsOnAndOff()
+    {
+        using Play play = Level();
+        NPCController dog = Dog.instance.dogController;
+        BaseNPCAI follow = dog.GetComponentInChildren<NPCFollowAI>(true), sit = dog.GetComponentInChildren<NPCWaitAI>(true);
+        follow.disableTrigger = new[] { new BaseNPCAI.ProxTriggerClass { transform = Kid.instance.transform, distance = 1.2f } };
+        sit.activateTrigger = new[] { new BaseNPCAI.ProxTriggerClass { transform = Kid.instance.transform, distance = 1.2f } };
+        Assert.True(Until(play, () => sit.gameObject.activeSelf, 3f));      // the dog following the kid comes near it
+        Assert.False(follow.gameObject.activeSelf);
+        Vector3 stop = dog.transform.position;
+        play.Seconds(1f);
+        Assert.True(Flat(stop, dog.transform.position) < 0.05f);
+    }
+
+    [Fact]
     public void SpiderSeesChasesAndCatchesTheKidWhoRespawns()
     {
         using Play play = Level();
