@@ -28,7 +28,7 @@ public class SequenceTests
         // On the way to the lock the kid walks into the sequence's zone; the unlock skips the dog's wait.
         ItemTests.Send(GameObject.Find("KeyLock"));
         float dogFromSpot = -1f;
-        for (int i = 0; i < 60 * 12 && !groups[1].IsComplete(); i++)
+        for (int i = 0; i < 60 * 16 && !groups[1].IsComplete(); i++)
         {
             play.Frames(1);
             if (groups[0].IsComplete() && dogFromSpot < 0f) dogFromSpot = Vector3.Distance(dog.position, GameObject.Find("DogGateSpot").transform.position);
@@ -44,6 +44,25 @@ public class SequenceTests
         Assert.True(dog.GetComponentInChildren<NPCFollowAI>().gameObject.activeSelf);
         play.Seconds(2f);
         Assert.True(groups[2].IsComplete());
+    }
+
+    [Fact]
+    public void TheOpenedGateHasTheKidPlayHisAnimationsInTurnThenWalkUpToIt()
+    {
+        using var play = new Play();
+        play.Load("Forest02");
+        play.Seconds(0.5f);
+        Animator kid = Kid.instance.Anim.GetAnimator();
+        ScriptedActionGroup opens = GameObject.Find("GateOpens").GetComponent<ScriptedActionGroup>();
+        LevelScene.GateSequence.Play(0f);
+        LevelScene.GateSequence.PlayNextActionGroup();                      // as the unlock does
+        play.Seconds(0.5f);
+        Assert.Equal(Animator.StringToHash("Cheer"), kid.GetCurrentAnimatorStateInfo(0).shortNameHash);
+        play.Seconds(1f);
+        Assert.Equal(Animator.StringToHash("Wave"), kid.GetCurrentAnimatorStateInfo(0).shortNameHash);
+        Assert.False(opens.IsComplete());
+        for (int i = 0; i < 60 * 10 && !opens.IsComplete(); i++) play.Frames(1);
+        Assert.True(Vector3.Distance(GameObject.Find("KidGateSpot").transform.position, Kid.instance.transform.position) < 0.2f);
     }
 
     [Fact]

@@ -1,7 +1,7 @@
 // Stands in for the sequences part of a level's scene file: the gate sequence (the kid nears the
 // locked gate: the dog runs to it and barks, waiting until the player has the gate unlocked; the gate
-// rises, the kid cheers, the dog sniffs and goes back to following), the tutorial bubble with its
-// line and graphics, and a tutorial trigger on the path, wired as the inspector would.
+// rises, the kid cheers and walks up to it, the dog sniffs and goes back to following), the tutorial
+// bubble with its line and graphics, and a tutorial trigger on the path, wired as the inspector would.
 using DG.Tweening;
 using UnityEngine;
 
@@ -48,7 +48,12 @@ public static partial class LevelScene
         GenericScriptedAction dust = Action<GenericScriptedAction>(open, "GateDust");
         dust.actionType = GenericScriptedAction.ActionType.SpawnObject;
         dust.spawnObject = new GenericScriptedAction.SpawnObject { objectToSpawnName = "VFX-Gate-Dust", spawnLocation = KeyGate.transform, localPositionOffset = Vector3.down };
-        Action<KidScriptedAction>(open, "KidCheers").actionType = KidScriptedAction.ActionType.PlayAnimationSequence;
+        KidScriptedAction cheer = Action<KidScriptedAction>(open, "KidCheers");
+        cheer.actionType = KidScriptedAction.ActionType.PlayAnimationSequence;
+        cheer.playAnimation = new CharacterScriptedAction.PlayAnimationSequence { animations = new[] { new CharacterScriptedAction.PlayAnimationSequence.AnimDef { animationStateName = "Cheer" }, new CharacterScriptedAction.PlayAnimationSequence.AnimDef { animationStateName = "Wave" } } };
+        KidScriptedAction kidToGate = Action<KidScriptedAction>(open, "KidToGate");
+        kidToGate.delay = 2f;
+        kidToGate.moveToPoint = new KidScriptedAction.MoveToPoint { destinationLocation = Marker("KidGateSpot", new Vector3(4.2f, 0f, 7.2f)) };
         CharacterScriptedAction sniff = Action<CharacterScriptedAction>(open, "DogSniffs");
         sniff.npcCharacter = dog;
         sniff.actionType = CharacterScriptedAction.ActionType.PlayAnimationSequence;
