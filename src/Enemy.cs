@@ -512,7 +512,7 @@ public class Enemy : MonoBehaviour
 
     /// <summary>
     /// Looping paths wrap at the ends. Non-looping paths reverse direction, e.g. 4 on a 4-point
-    /// path becomes 3 with decrementing set.
+    /// path becomes 2 with decrementing set, as -1 becomes 1.
     /// </summary>
     private void SetPatrolWaypointIndex(int val)
     {
@@ -537,7 +537,7 @@ public class Enemy : MonoBehaviour
             if (val > (patrolPath.waypoints.Length - 1))
             {
                 _patrolWaypointIndexIncrementing = false;
-                _patrolWaypointIndex = val - 1;
+                _patrolWaypointIndex = val - 2;
             }
             else if (val < 0)
             {

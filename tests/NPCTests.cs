@@ -92,6 +92,18 @@ public class NPCTests
     }
 
     [Fact]
+    public void SpiderTurnsBackAtItsFarWaypointAfterOnePause()
+    {
+        using Play play = Level();
+        Enemy spider = UnityEngine.Object.FindObjectOfType<Enemy>();
+        spider.minPauseTime = spider.maxPauseTime = 2f;
+        Vector3 far = spider.patrolPath.waypoints[1].position;
+        Assert.True(Until(play, () => Flat(far, spider.transform.position) < 0.1f, 20f));
+        play.Seconds(3f);
+        Assert.True(spider.transform.position.z < far.z - 0.3f);
+    }
+
+    [Fact]
     public void DetectionConeLineOfSightAndHearing()
     {
         // Each case: where the kid stands relative to the spider (x right, z ahead along its path), whether a wall stands between, chased?

@@ -166,7 +166,6 @@ public static partial class LevelScene
         controller.maxMovementSpeed = 2f;
         controller.acceleration = 8f;
         controller.deceleration = 8f;
-        controller.hardStopDistance = 0f;
         Enemy enemy = spider.AddComponent<Enemy>();
         enemy.npcType = NPCType.Spider;
         enemy.startingState = Enemy.State.Patrol;
