@@ -55,6 +55,21 @@ public class NPCTests
     }
 
     [Fact]
+    public void ProximityTriggersSwitchTheDogsAIsOnAndOff()
+    {
+        using Play play = Level();
+        NPCController dog = Dog.instance.dogController;
+        BaseNPCAI follow = dog.GetComponentInChildren<NPCFollowAI>(true), sit = dog.GetComponentInChildren<NPCWaitAI>(true);
+        follow.disableTrigger = new[] { new BaseNPCAI.ProxTriggerClass { transform = Kid.instance.transform, distance = 1.2f } };
+        sit.activateTrigger = new[] { new BaseNPCAI.ProxTriggerClass { transform = Kid.instance.transform, distance = 1.2f } };
+        Assert.True(Until(play, () => sit.gameObject.activeSelf, 3f));      // the dog following the kid comes near it
+        Assert.False(follow.gameObject.activeSelf);
+        Vector3 stop = dog.transform.position;
+        play.Seconds(1f);
+        Assert.True(Flat(stop, dog.transform.position) < 0.05f);
+    }
+
+    [Fact]
     public void SpiderSeesChasesAndCatchesTheKidWhoRespawns()
     {
         using Play play = Level();
@@ -74,6 +89,18 @@ public class NPCTests
         play.Seconds(2f);
         Assert.False(Scared());
         Assert.True(spider.transform.position.z > start.z + 0.2f);          // patrolling again
+    }
+
+    [Fact]
+    public void SpiderTurnsBackAtItsFarWaypointAfterOnePause()
+    {
+        using Play play = Level();
+        Enemy spider = UnityEngine.Object.FindObjectOfType<Enemy>();
+        spider.minPauseTime = spider.maxPauseTime = 2f;
+        Vector3 far = spider.patrolPath.waypoints[1].position;
+        Assert.True(Until(play, () => Flat(far, spider.transform.position) < 0.1f, 20f));
+        play.Seconds(3f);
+        Assert.True(spider.transform.position.z < far.z - 0.3f);
     }
 
     [Fact]
