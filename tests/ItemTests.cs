@@ -376,6 +376,13 @@ public class ItemTests
     {
         using var play = new Play();
         GameObject hud = new GameObject("Inventory");
+        // The slots show the item's icon from the scene's icon manager.
+        Engine.Loading(() =>
+        {
+            InteractionIconManager icons = hud.AddComponent<InteractionIconManager>();
+            icons.interactionSets = new InteractionIconManager.InteractionSpriteSet[0];
+            icons.itemSets = new[] { new InteractionIconManager.ItemSpriteSet { itemType = Item.Types.Key } };
+        });
         Inventory inventory = hud.AddComponent<Inventory>();
         InventoryUI ui = hud.AddComponent<InventoryUI>();
         ui.slots = new[] { new GameObject("Slot0").AddComponent<SpriteRenderer>(), new GameObject("Slot1").AddComponent<SpriteRenderer>() };
