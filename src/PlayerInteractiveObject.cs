@@ -454,6 +454,7 @@ public class PlayerInteractiveObject : InteractiveObject
         {
             ReticleHand.instance.SetTargetHandle(h);
         }
+        ReticleManager.instance.UpdateReticleType();
     }
 
     public Handle GetClosestHandle()
@@ -795,6 +796,7 @@ public class PlayerInteractiveObject : InteractiveObject
         
         ReticleManager.instance.SetHoveredInteractiveObject(null);
         ReticleHand.instance.SetHoveringOverImportantHandObject(false);
+        ReticleManager.instance.UpdateReticleType();
         ReticleKidNavArrow.OnKidMovementStart -= OnKidMovementStart;
         HighlightHandles(false);
     }

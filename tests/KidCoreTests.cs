@@ -248,4 +248,26 @@ public class KidCoreTests
         play.Seconds(1f);
         Assert.Equal(TBGameState.InGame, TBGameStateManager.GetState());
     }
+
+    [Fact]
+    public void TheReticleKindIsWorkedOutAgainWhenTheHoverOrTheClosestHandleChanges()
+    {
+        using Play play = Level();
+        ReticleManager rm = ReticleManager.instance;
+        // Out of the kid's range: the hand over the barrel, the pointer again over far ground.
+        Aim(LevelScene.Barrel.transform.position);
+        play.Frames(2);
+        Assert.Equal(Reticle.ReticleInteractionType.Hand, rm.GetActiveReticleType());
+        Aim(new Vector3(-2f, 0f, -8f));
+        play.Frames(2);
+        Assert.Equal(Reticle.ReticleInteractionType.Pointer, rm.GetActiveReticleType());
+        // In range: from the ground onto the slab's handle, the hand replaces the kid arrow.
+        Kid.instance.transform.position = new Vector3(-1f, 0f, 0f);
+        Aim(new Vector3(-2f, 0f, 0.5f));
+        play.Frames(2);
+        Assert.Equal(Reticle.ReticleInteractionType.Kid, rm.GetActiveReticleType());
+        Aim(LevelScene.Slab.GetComponentInChildren<Handle>().transform.position);
+        play.Frames(2);
+        Assert.Equal(Reticle.ReticleInteractionType.Hand, rm.GetActiveReticleType());
+    }
 }
