@@ -682,12 +682,19 @@ public class ReticleManager : MonoBehaviour
     {
         if (!PlayerInput.instance.HasControl())
         {
+            // A release without control (as while paused) still ends a walk that the click began.
+            Kid.instance.Controller.RemoveDestinationTransform(instance.transform);
+            if (reticleKidNavArrow.IsMovingKid())
+            {
+                reticleKidNavArrow.DeactivateNavArrow();
+            }
             reticleKidNavArrow.SetCanInteract(true);
             return;
         }
         // Releasing the click always drops any selection first.
         instance.SetSelectedObject(null);
-        if (Kid.instance.Controller.HasDestinationTransform())
+        // The arrow may still be on after the kid's destination was taken (as by a back-away).
+        if (Kid.instance.Controller.HasDestinationTransform() || reticleKidNavArrow.IsMovingKid())
         {
             // Removes the destination set by the arrow, then lets the reticle type fall back if
             // the kid is now out of range.

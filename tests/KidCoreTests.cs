@@ -270,4 +270,35 @@ public class KidCoreTests
         play.Frames(2);
         Assert.Equal(Reticle.ReticleInteractionType.Hand, rm.GetActiveReticleType());
     }
+    [Fact]
+    public void ReleasingTheClickEndsTheWalkAfterABackAwayAndWhilePaused()
+    {
+        using Play play = Level();
+        // Walked into the no-walk zone (x -6) by the held click: the kid backs away, then the release.
+        Kid.instance.transform.position = new Vector3(-3.5f, 0f, 6f);
+        Kid.instance.transform.rotation = Quaternion.LookRotation(Vector3.left);
+        Aim(new Vector3(-6f, 0f, 6f));
+        Commands.Run("click");
+        play.Seconds(1f);
+        Assert.False(Kid.instance.Controller.CanControl());
+        Commands.Run("release");
+        play.Frames(2);
+        Assert.False(ReticleKidNavArrow.instance.IsMovingKid());
+        Aim(Kid.instance.transform.position + new Vector3(0f, 0f, 9f));
+        play.Frames(2);
+        Assert.Equal(Reticle.ReticleInteractionType.Pointer, ReticleManager.instance.GetActiveReticleType());
+
+        // Released while paused: after the resume the kid stays.
+        play.Seconds(2f);
+        Aim(Kid.instance.transform.position + new Vector3(0f, 0f, 2f));
+        Commands.Run("click");
+        play.Seconds(0.5f);
+        Commands.Run("back");
+        play.Seconds(1.5f);
+        Commands.Run("release");
+        Commands.Run("back");
+        play.Seconds(1.5f);
+        Assert.False(Kid.instance.Controller.HasDestinationTransform());
+        Assert.False(ReticleKidNavArrow.instance.IsMovingKid());
+    }
 }
