@@ -79,6 +79,19 @@ public class WorldMapTests
     }
 
     [Fact]
+    public void ASecondLevelChosenDuringTheFadeIsIgnored()
+    {
+        using Play play = OpenMap(Scene.Forest01);
+        Point(play, 0, 0);
+        Click(play);
+        Commands.Run("aim " + WorldMapScene.NodeYaws[0][1] + " 0");
+        play.Frames(3);
+        Click(play);
+        play.Seconds(2f);
+        Assert.Equal("Forest01", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
     public void ALockedLevelFlashesAndLoadsNothing()
     {
         using Play play = OpenMap(Scene.Forest01);

@@ -14,12 +14,19 @@ namespace PrineVia {
 
 		private const string SplashSceneName = "Splash";
 
+		private bool _changingScene;
+
 		/// <summary>
 		/// Leaves the current scene over time seconds (real time, so it also works from a pause)
 		/// and loads sceneFile. newGame is the caller's note that the scene starts a new game;
 		/// fade false skips the fade to black.
 		/// </summary>
 		public void ChangeScene(string sceneFile, float time, bool newGame = false, bool fade = true) {
+			// A change asked for while one is under way is ignored.
+			if (_changingScene) {
+				return;
+			}
+			_changingScene = true;
 			StartCoroutine(ChangeSceneRoutine(sceneFile, time, fade));
 		}
 
@@ -34,6 +41,7 @@ namespace PrineVia {
 			Time.timeScale = 1f;
 			TBGameStateManager.ChangeState(TBGameState.InGame);
 			SceneManager.LoadScene(sceneFile);
+			_changingScene = false;
 		}
 
 		/// <summary>
