@@ -51,14 +51,13 @@ public class KidAnimTests : IDisposable
         _play.Seconds(seconds);
     }
 
-    /// <summary>Plays Unity's part for n frames: the state's behaviour updates, then the IK pass.</summary>
+    /// <summary>Plays n frames (the engine runs the IK pass), each followed by the state's behaviour update.</summary>
     void Animate(int frames, StateMachineBehaviour state)
     {
         for (int i = 0; i < frames; i++)
         {
             _play.Frames(1);
             state.OnStateUpdate(KidAnimator, KidAnimator.GetCurrentAnimatorStateInfo(0), 0);
-            KidAnimator.gameObject.SendMessage("OnAnimatorIK");
         }
     }
 

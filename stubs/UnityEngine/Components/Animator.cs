@@ -1,7 +1,8 @@
 // Stands in for Unity's Mecanim (Animator, AnimatorStateInfo, AnimatorTransitionInfo, AnimatorClipInfo,
 // RuntimeAnimatorController, StateMachineBehaviour, IK/MatchTarget types): state only. Parameters are kept and read
 // back; Play/CrossFade record the state played per layer (a cross-fade lasts its duration on the animator's clock,
-// Time.time/unscaledTime plus any manual Update(dt)); IK and MatchTarget calls are recorded. Nothing is posed.
+// Time.time/unscaledTime plus any manual Update(dt)); IK and MatchTarget calls are recorded (the frame runs the IK pass,
+// OnAnimatorIK). Nothing is posed.
 // StateMachineBehaviours are called by whoever plays the host's part, as Unity's animator would.
 using System.Collections.Generic;
 

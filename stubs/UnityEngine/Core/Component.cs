@@ -106,7 +106,7 @@ namespace UnityEngine
     {
         internal sealed class Set
         {
-            public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy;
+            public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy, OnAnimatorIK;
         }
         static readonly Dictionary<Type, Set> sets = new Dictionary<Type, Set>();
         static readonly Dictionary<(Type, string, int), MethodInfo> found = new Dictionary<(Type, string, int), MethodInfo>();
@@ -121,7 +121,7 @@ namespace UnityEngine
                 {
                     Awake = Find(t, "Awake", 0), OnEnable = Find(t, "OnEnable", 0), Start = Find(t, "Start", 0),
                     Update = Find(t, "Update", 0), FixedUpdate = Find(t, "FixedUpdate", 0), LateUpdate = Find(t, "LateUpdate", 0),
-                    OnDisable = Find(t, "OnDisable", 0), OnDestroy = Find(t, "OnDestroy", 0)
+                    OnDisable = Find(t, "OnDisable", 0), OnDestroy = Find(t, "OnDestroy", 0), OnAnimatorIK = Find(t, "OnAnimatorIK", (object)0)
                 };
                 sets[t] = s;
             }

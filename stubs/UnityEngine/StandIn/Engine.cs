@@ -82,6 +82,10 @@ namespace UnityEngine.StandIn
             foreach (var mb in s_Behaviours.ToArray()) if (Ready(mb)) Messages.Call(mb, Messages.Of(mb).Update);
             Coroutine.Resume(Coroutine.Wait.Frame);
             RunInvokes();
+            // The animation update's IK pass: OnAnimatorIK(layer 0) on the scripts beside each running Animator.
+            foreach (var mb in s_Behaviours.ToArray())
+                if (Ready(mb) && Messages.Of(mb).OnAnimatorIK is { } ik && mb.TryGetComponent(out Animator a) && a.isActiveAndEnabled)
+                    Messages.Call(mb, ik, ik.GetParameters().Length == 1 ? new object[] { 0 } : null);
             foreach (var mb in s_Behaviours.ToArray()) if (Ready(mb)) Messages.Call(mb, Messages.Of(mb).LateUpdate);
             Coroutine.Resume(Coroutine.Wait.EndOfFrame);
             RunDestroys();
