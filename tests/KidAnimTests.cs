@@ -164,20 +164,18 @@ public class KidAnimTests : IDisposable
     }
 
     [Fact]
-    public void StepEventsPlayTheGroundsWalkOrRunSoundByTheSpeed()
+    public void TheWalkAndRunClipsStepsPlayTheGroundsWalkOrRunSoundByTheSpeed()
     {
-        GameObject kid = KidAnimator.gameObject;
-        Lead(Kid.instance.transform.position + new Vector3(0f, 0f, 2.5f), 0.5f);
-        kid.SendMessage("OnWalkStep");
-        kid.SendMessage("OnRunStep");
+        Vector3 start = Kid.instance.transform.position;
+        Lead(start + new Vector3(0f, 0f, 3f), 1f);
         Assert.True(Played("pc_foley_fs_run_grass"));
         Assert.False(Played("pc_foley_fs_walk_grass"));
         Commands.Run("release");
-        _play.Seconds(0.6f);
-        kid.SendMessage("OnRunStep");
-        kid.SendMessage("OnWalkStep");
-        Assert.Single(_log.FindAll(l => l.Contains("pc_foley_fs_run_grass")));
+        _play.Seconds(1f);
+        _log.Clear();
+        Lead(Kid.instance.transform.position + new Vector3(0f, 0f, 1f), 1.5f);
         Assert.True(Played("pc_foley_fs_walk_grass"));
+        Assert.False(Played("pc_foley_fs_run_grass"));
     }
 
     [Fact]

@@ -243,18 +243,19 @@ public class DirectPlaySession : MonoBehaviour
 /// root motion moves the kid forward at hMovementSpeed, the ladder clip up or down at ladderSpeed
 /// while on a ladder; the climb trigger plays the climb state (its ClimbAnimBehaviour enters,
 /// the root is matched onto the jump target over the clip, then it exits); the back-away clip
-/// steps the kid back.
+/// steps the kid back. The walk and run clips send their step events once a stride.
 /// </summary>
 public class KidRootMotion : MonoBehaviour
 {
     public const float ClimbClipLength = 1f;
     public const float BackAwayDistance = 0.75f;
+    public const float StrideLength = 0.5f;
 
     Animator _animator;
     CharacterController _cc;
     KidController _controller;
     ClimbAnimBehaviour _climbState;
-    float _clipTime = -1f, _backAway;
+    float _clipTime = -1f, _backAway, _stride;
     Vector3 _climbFrom;
 
     void Start()
@@ -303,6 +304,13 @@ public class KidRootMotion : MonoBehaviour
         {
             step = -transform.forward * Mathf.Min(_backAway, LevelScene.KidWalkSpeed * dt);
             _backAway -= step.magnitude;
+        }
+        else if ((_stride += step.magnitude) >= StrideLength)
+        {
+            // Both clips' events: KidFootstepSounds plays the one that fits the speed.
+            _stride -= StrideLength;
+            SendMessage("OnWalkStep");
+            SendMessage("OnRunStep");
         }
         if (_cc.enabled) _cc.Move(step);
     }
