@@ -52,6 +52,11 @@ public class NPCTests
         play.Seconds(3f);
         Assert.True(Kid.instance.transform.position.z > 1f);
         Assert.True(Flat(dog.position, Kid.instance.transform.position) < 1f);
+        // Led straight back past the dog close behind it, a little off its line, the kid slides round the dog's body.
+        dog.position = Kid.instance.transform.position + new Vector3(0.15f, 0f, -0.45f);
+        Aim(new Vector3(Kid.instance.transform.position.x, 0f, -1f));
+        play.Seconds(3f);
+        Assert.True(Kid.instance.transform.position.z < dog.position.z);
     }
 
     [Fact]

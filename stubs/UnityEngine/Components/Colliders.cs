@@ -1,6 +1,7 @@
 // Stands in for Unity's colliders (Collider, BoxCollider, SphereCollider, CapsuleCollider, MeshCollider,
 // CharacterController, Collider2D/BoxCollider2D/CircleCollider2D): shapes as world bounds (spheres as spheres);
-// CharacterController.Move moves the transform, sliding along and stopping on the bounds of solid colliders.
+// CharacterController.Move moves the transform, sliding along and stopping on the bounds of solid colliders,
+// and sliding round the upright capsule of another character controller.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -108,8 +109,9 @@ namespace UnityEngine
             => sharedMesh != null ? Shapes.LocalBox(transform, sharedMesh.bounds.center, sharedMesh.bounds.size) : base.WorldBounds();
     }
 
-    /// <summary>An upright capsule moved by Move: slides along the bounds of solid (non-trigger) colliders,
-    /// steps onto ledges up to stepOffset, and records what it touched (collisionFlags, isGrounded).</summary>
+    /// <summary>An upright capsule moved by Move: slides along the bounds of solid (non-trigger) colliders and round
+    /// other controllers' capsules, steps onto ledges up to stepOffset, and records what it touched (collisionFlags,
+    /// isGrounded).</summary>
     public class CharacterController : Collider
     {
         public Vector3 center = Vector3.zero;
@@ -150,9 +152,11 @@ namespace UnityEngine
             Bounds b = WorldBounds();
             Vector3 startCenter = b.center;
             var solids = new List<Bounds>();
+            var controllers = new List<CharacterController>();
             foreach (var c in Physics.Live(Physics.AllLayers, QueryTriggerInteraction.Ignore))
             {
                 if (c == this || c.transform == transform || c.transform.IsChildOf(transform)) continue;
+                if (c is CharacterController cc) { controllers.Add(cc); continue; }
                 Bounds cb = c.WorldBounds();
                 if (Across(b, cb, 0) && Across(b, cb, 1) && Across(b, cb, 2)) continue; // already inside: let it out
                 solids.Add(cb);
@@ -191,6 +195,18 @@ namespace UnityEngine
                 Vector3 c = b.center; c[axis] += d; b.center = c;
             }
             if (lift > 0f) { b.center += new Vector3(0f, lift, 0f); flags |= CollisionFlags.Below; }
+            // Against another controller: out of its round body along the contact normal (no deeper than it started).
+            foreach (var o in controllers)
+            {
+                Bounds ob = o.WorldBounds();
+                if (!Across(b, ob, 1)) continue;
+                Vector3 from = startCenter - ob.center, to = b.center - ob.center;
+                from.y = to.y = 0f;
+                float limit = Mathf.Min(b.extents.x + ob.extents.x, from.magnitude);
+                if (to.magnitude >= limit || to.magnitude < Eps) continue;
+                b.center += to.normalized * limit - to;
+                flags |= CollisionFlags.Sides;
+            }
 
             Vector3 delta = b.center - startCenter;
             transform.position += delta;
