@@ -42,8 +42,9 @@ public class SequenceTests
         Assert.True(dog.GetComponentInChildren<NPCFollowAI>(true).gameObject.activeSelf == false);
         play.Seconds(0.6f);
         Assert.True(dog.GetComponentInChildren<NPCFollowAI>().gameObject.activeSelf);
-        play.Seconds(2f);
-        Assert.True(groups[2].IsComplete());
+        // The dog goes back to following for good.
+        play.Seconds(3f);
+        Assert.True(dog.GetComponentInChildren<NPCFollowAI>().gameObject.activeSelf);
     }
 
     [Fact]

@@ -58,7 +58,7 @@ public static partial class LevelScene
         CharacterScriptedAction again = Action<CharacterScriptedAction>(follow, "FollowKid");
         again.npcCharacter = dog;
         again.actionType = CharacterScriptedAction.ActionType.EnableSpecificAI;
-        again.specificAI = new CharacterScriptedAction.SpecificAI { ai = dog.GetComponentInChildren<NPCFollowAI>(true), untilPathEnd = false, aiEnableDuration = 2f };
+        again.specificAI = new CharacterScriptedAction.SpecificAI { ai = dog.GetComponentInChildren<NPCFollowAI>(true), untilPathEnd = false, aiEnableDuration = -1f };
 
         GameObject zone = new GameObject("GateSequenceTrigger");
         zone.transform.position = new Vector3(2.5f, 1.1f, 6.4f);
