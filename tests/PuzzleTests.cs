@@ -152,7 +152,6 @@ public class PuzzleTests
         Kid.instance.Fail();
         play.Seconds(3f);
         Assert.Equal(1f, Y(LevelScene.Door), 3);
-        Dog.instance.transform.position = new Vector3(-1.5f, 0f, -1f);    // out of the kid's way: the stand-in controllers do not slide past each other
         Use(play, LevelScene.DoorLever, 9f);
         Assert.Equal(3f, Y(LevelScene.Door), 3);
     }
