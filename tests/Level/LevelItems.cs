@@ -1,7 +1,8 @@
 // Stands in for the items part of a level's scene file: the item icons, a torch and a key lying on the path, the
 // lock that lets the gate sequence open the gate, the inventory and its HUD, the level's
-// treasure (the roster's for this level) with its notification, and the imaginary items manager
-// with a horn spot, wired as the inspector would.
+// treasure (the roster's for this level) with its notification, the imaginary items manager with
+// a slingshot spot (its target and tutorial) and a horn spot, and the kid's thought bubble, wired
+// as the inspector would.
 using UnityEngine;
 
 public static partial class LevelScene
@@ -59,14 +60,54 @@ public static partial class LevelScene
         ImaginaryItem horn = hornPrefab.AddComponent<ImaginaryItem>();
         horn.itemType = ImaginaryItem.Type.Horn;
         horn.localPositionOffset = new Vector3(0f, 0.05f, 0.1f);
+        GameObject slingPrefab = Prefab("ImaginarySlingshot");
+        ImaginaryItem sling = slingPrefab.AddComponent<SlingshotImaginaryItem>();
+        sling.itemType = ImaginaryItem.Type.Slingshot;
+        Child(slingPrefab, "SlingshotModel", Vector3.zero).gameObject.AddComponent<Animator>().gameObject.AddComponent<SlingshotAnim>();
         ImaginaryItemsManager imaginary = new GameObject("ImaginaryItemsManager").AddComponent<ImaginaryItemsManager>();
-        imaginary.imaginaryItemDefs = new[] { new ImaginaryItemsManager.ImaginaryItemDef { prefab = horn, itemType = ImaginaryItem.Type.Horn } };
-        GameObject spot = new GameObject("HornSpot");
-        spot.layer = Layers.kidInteraction;
-        spot.transform.position = new Vector3(-6f, 0.3f, 11f);
-        spot.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
-        spot.AddComponent<KidImaginaryItemLocation>().itemType = ImaginaryItem.Type.Horn;
+        imaginary.imaginaryItemDefs = new[]
+        {
+            new ImaginaryItemsManager.ImaginaryItemDef { prefab = horn, itemType = ImaginaryItem.Type.Horn },
+            new ImaginaryItemsManager.ImaginaryItemDef { prefab = sling, itemType = ImaginaryItem.Type.Slingshot }
+        };
+        // The slingshot spot comes first: the slingshot tutorial watches the first spot it finds.
+        ImaginarySpot("SlingshotSpot", ImaginaryItem.Type.Slingshot, Item.Types.Torch, new Vector3(-2.5f, 0.3f, 5f));
+        ImaginarySpot("HornSpot", ImaginaryItem.Type.Horn, Item.Types.Key, new Vector3(-6f, 0.3f, 11f));
+        GameObject target = new GameObject("SlingshotTarget");
+        target.transform.position = new Vector3(-2.5f, 1.5f, 12f);
+        target.AddComponent<BoxCollider>().size = Vector3.one * 0.6f;
+        TutorialSequences slingshotTutorial = new GameObject("SlingshotTutorial").AddComponent<TutorialSequences>();
+        slingshotTutorial.sequence = TutorialSequences.Sequence.UseSlingshot;
+        slingshotTutorial.startOnLoad = true;
+        slingshotTutorial.target = target.AddComponent<SlingshotTarget>();
+        slingshotTutorial.displayPositions = new[]
+        {
+            new TutorialSequences.DisplayPositions { transform = Marker("SlingshotBubble", new Vector3(-1.5f, 2f, 6f), slingshotTutorial.transform) },
+            new TutorialSequences.DisplayPositions { transform = Marker("TargetBubble", new Vector3(-2.5f, 2.3f, 12f), slingshotTutorial.transform) }
+        };
+
+        // The thought bubble the kid shows when he imagines an item: its art (three bubbles) and flash.
+        GameObject thought = new GameObject("ThoughtBubble");
+        Transform art = Child(thought, "ThoughtBubbleArt", Vector3.zero);
+        ThoughtBubble bubble = thought.AddComponent<ThoughtBubble>();
+        bubble.smallBubble = Child(art.gameObject, "SmallBubble", new Vector3(0.1f, -0.3f, 0f));
+        bubble.medBubble = Child(art.gameObject, "MediumBubble", new Vector3(0.2f, -0.15f, 0f));
+        bubble.largeBubble = Child(art.gameObject, "LargeBubble", Vector3.zero);
+        Child(thought, "FlashParticles", Vector3.zero).gameObject.AddComponent<ParticleSystem>();
         if (Object.FindObjectOfType<Player>() == null) new GameObject("Player").AddComponent<Player>();
+    }
+
+    /// <summary>An imaginary-item spot that asks for the kid's item, as the lock does, with a place for the kid to stand.</summary>
+    static void ImaginarySpot(string name, ImaginaryItem.Type type, Item.Types item, Vector3 position)
+    {
+        GameObject spot = new GameObject(name);
+        spot.layer = Layers.kidInteraction;
+        spot.transform.position = position;
+        spot.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
+        KidImaginaryItemLocation location = spot.AddComponent<KidImaginaryItemLocation>();
+        location.itemType = type;
+        location.itemRequirement = item;
+        location.interactionLocation = Child(spot, "KidSpot", new Vector3(0f, -0.3f, -0.8f));
     }
 
     static Item LevelItem(string name, Item.Types type, Vector3 position)
