@@ -14,7 +14,7 @@ public class KidImaginaryItemLocation : KidInteractiveObject
 	private bool _interacting;
 
 	/// <summary>
-	/// True from the kid's arrival until the player puts the imaginary item away.
+	/// True while the player holds the imaginary item, until he puts it away.
 	/// </summary>
 	public bool IsInteracting()
 	{
@@ -23,10 +23,9 @@ public class KidImaginaryItemLocation : KidInteractiveObject
 
 	protected override IEnumerator InteractionLoop()
 	{
-		_interacting = true;
 		yield return StartCoroutine(Kid.instance.TakeOutEquippedItem());
 
-		while (!TBDaydreamController.GetButtonDown(TBAVRInputType.ClickButton))
+		while (!TBDaydreamController.GetButtonDown(TBAVRInputType.ClickButton) || !PlayerInput.instance.HasControl())
 		{
 			yield return null;
 		}
@@ -34,15 +33,31 @@ public class KidImaginaryItemLocation : KidInteractiveObject
 		Player.instance.SetEquippedItem(ImaginaryItemsManager.instance.EquipItemToPlayerHand(itemType));
 		Kid.instance.Anim.SetPlayerImaginaryItem(itemType);
 		Kid.instance.SetKidWaitingForPlayerToUseItem(true);
+		// The app button puts the item away, so it must not pause the game meanwhile.
+		PlayerInput.instance.SetCanPause(false);
+		_interacting = true;
 
 		while (!TBDaydreamController.GetButtonDown(TBAVRInputType.AppButton))
 		{
 			yield return null;
 		}
+		PlayerInput.instance.SetCanPause(true);
 		Kid.instance.SetKidWaitingForPlayerToUseItem(false);
 		ImaginaryItemsManager.instance.UnequipItemFromPlayerHand(itemType);
 		Player.instance.SetEquippedItem(null);
+		ThoughtBubble.instance.Hide();
+		// The kid's item turns real again, back in his hand.
+		Kid.instance.GetEquippedItem().SetImaginary(false);
+		Kid.instance.GetEquippedItem().SetEquipped(true);
 		Kid.instance.GetEquippedItem().gameObject.SetActive(true);
 		_interacting = false;
+	}
+
+	/// <summary>
+	/// Each visit imagines the item anew; the base would run its empty reverse loop every second visit.
+	/// </summary>
+	protected override IEnumerator ReverseInteractionLoop()
+	{
+		return InteractionLoop();
 	}
 }

@@ -25,7 +25,7 @@ public class SlingshotImaginaryItem : ImaginaryItem
 
 	void Update()
 	{
-		if (TBDaydreamController.GetButtonDown(TBAVRInputType.ClickButton))
+		if (TBDaydreamController.GetButtonDown(TBAVRInputType.ClickButton) && PlayerInput.instance.HasControl())
 		{
 			_pulling = true;
 			_charge = 0f;
@@ -41,6 +41,16 @@ public class SlingshotImaginaryItem : ImaginaryItem
 				Fire();
 			}
 		}
+	}
+
+	/// <summary>
+	/// Put away mid-pull, the slingshot lets go without a shot.
+	/// </summary>
+	public override void Deactivate()
+	{
+		_pulling = false;
+		_SlingshotAnim.ReleaseWithoutFiring();
+		base.Deactivate();
 	}
 
 	public bool IsFullyCharged()

@@ -9,7 +9,7 @@ using Xunit;
 using Scene = SceneLookup.ImaginaryFriendScene;
 
 /// <summary>
-/// Items, the level's treasure, the treasure viewer and the handheld mini-game (issue 13).
+/// Items, imaginary items, the level's treasure, the treasure viewer and the handheld mini-game (issues 13, 22).
 /// </summary>
 public class ItemTests
 {
@@ -62,6 +62,110 @@ public class ItemTests
         Send(gateLock);
         play.Seconds(9.5f);
         Assert.Equal(3f, LevelScene.KeyGate.transform.position.y, 2);
+    }
+
+    /// <summary>Sends the kid to the slingshot spot and waits while he imagines his item there.</summary>
+    static KidImaginaryItemLocation VisitSlingshotSpot(Play play)
+    {
+        GameObject spot = GameObject.Find("SlingshotSpot");
+        Send(spot);
+        play.Seconds(11f);
+        return spot.GetComponent<KidImaginaryItemLocation>();
+    }
+
+    static KidImaginaryItemLocation TorchToSlingshotSpot(Play play)
+    {
+        play.Load("Forest02");
+        play.Seconds(0.5f);
+        Send(GameObject.Find("Torch"));
+        play.Seconds(8f);
+        return VisitSlingshotSpot(play);
+    }
+
+    static string Prompt(string n) { return I2.Loc.ScriptLocalization.Get("Tutorial_UseSlingshot_" + n); }
+
+    [Fact]
+    public void TheKidImaginesTheSlingshotThePlayerShootsTheTargetAndPutsItAwayAndTheKidHasHisTorchBack()
+    {
+        using var play = new Play();
+        KidImaginaryItemLocation spot = TorchToSlingshotSpot(play);
+        Item torch = Kid.instance.GetEquippedItem();
+        GameObject thought = ThoughtBubble.instance.transform.GetChild(0).gameObject;
+        Assert.True(torch.IsImaginary());
+        Assert.True(thought.activeSelf);
+
+        // The click takes the slingshot; the tutorial then asks to pull it.
+        Press(true); Press(false);
+        SlingshotImaginaryItem slingshot = Assert.IsType<SlingshotImaginaryItem>(Player.instance.GetEquippedItem());
+        play.Seconds(2.5f);
+        Assert.Equal(Prompt("01"), TutorialMessage.instance.text.text);
+
+        // Pulled back while pointing by the kid, swung to the target and let go: a hit, and the kid stays.
+        Vector3 kidAt = Kid.instance.transform.position;
+        SlingshotTarget target = Object.FindObjectOfType<SlingshotTarget>();
+        Aim(kidAt + new Vector3(1.5f, 0f, 2.3f));
+        Press(true);
+        play.Seconds(0.6f);
+        Aim(target.transform.position);
+        play.Seconds(0.6f);
+        Assert.True(slingshot.IsFullyCharged());
+        Press(false);
+        Assert.Equal(1, target.GetHitCount());
+        play.Seconds(0.5f);
+        Assert.Equal(kidAt, Kid.instance.transform.position);
+
+        // The app button puts it away without pausing: the torch is real again in the kid's hand.
+        Commands.Run("back");
+        play.Seconds(1f);
+        Assert.NotEqual(TBGameState.Paused, TBGameStateManager.GetState());
+        Assert.False(Player.instance.HasEquippedItem());
+        Assert.False(spot.IsInteracting());
+        Assert.False(torch.IsImaginary());
+        Assert.Same(Kid.instance.GetHand(false), torch.transform.parent);
+        Assert.False(thought.activeSelf);
+    }
+
+    [Fact]
+    public void ASecondVisitImaginesAgainNoClickWhilePausedTakesItAndAPullPutAwayDoesNotFireOnTheNextTake()
+    {
+        using var play = new Play();
+        KidImaginaryItemLocation spot = TorchToSlingshotSpot(play);
+        // A click while the game is paused does not take the slingshot.
+        Commands.Run("back");
+        play.Seconds(1.5f);
+        Press(true); Press(false);
+        Assert.False(Player.instance.HasEquippedItem());
+        Commands.Run("back");
+        play.Seconds(1.5f);
+
+        // Taken, pulled and put away mid-pull: no shot, now or on the next take.
+        SlingshotTarget target = Object.FindObjectOfType<SlingshotTarget>();
+        Aim(target.transform.position);
+        Press(true); Press(false);
+        Press(true);
+        play.Seconds(1.2f);
+        Commands.Run("back");
+        Press(false);
+        Assert.Equal(0, target.GetHitCount());
+
+        VisitSlingshotSpot(play);
+        Assert.True(Kid.instance.GetEquippedItem().IsImaginary());
+        Aim(target.transform.position);
+        Press(true); Press(false);
+        Assert.True(spot.IsInteracting());
+        Assert.Equal(0, target.GetHitCount());
+    }
+
+    [Fact]
+    public void TheKidEmptyHandedIsRefusedAtTheSlingshotSpot()
+    {
+        using var play = new Play();
+        play.Load("Forest02");
+        play.Seconds(0.5f);
+        KidImaginaryItemLocation spot = VisitSlingshotSpot(play);
+        Assert.Null(Kid.instance.GetTargetInteractiveObject());
+        Assert.True(spot.CanBeSelected());
+        Assert.True(spot.GetInteractionIcon().gameObject.activeSelf);
     }
 
     static SceneLookup.SceneSaveData SavedLevel(Play play, Scene level)
