@@ -171,45 +171,7 @@ public class CharacterScriptedAction : ScriptedAction {
 				moveToPoint.genericPatrolAI.AIDisabled -= moveToPoint.OnAIDisabled;
 				break;
 			case ActionType.PlayAnimationSequence:
-				for (int i = 0; i < playAnimation.animations.Length; i++) {
-					if (playAnimation.animations [i].playInstantly) {
-						npcCharacter.animator.CrossFade (playAnimation.animations [i].stateHash, 0.1f, 0);
-					} else {
-						npcCharacter.animator.CrossFade (playAnimation.animations [i].stateHash, 0.25f, 0);
-					}
-
-					// Waits for the crossfade to start so the clip info below reflects the new
-					// state; during a transition the current clip list can be empty, hence the
-					// fallback to the next state.
-					yield return new WaitForSeconds (0.25f);
-					AnimatorClipInfo[] clipInfos = npcCharacter.animator.GetCurrentAnimatorClipInfo (0);
-					if (clipInfos.Length == 0) {
-						clipInfos = npcCharacter.animator.GetNextAnimatorClipInfo (0);
-					}
-
-					if (playAnimation.animations [i].loop) {
-						if (playAnimation.animations [i].loopDuration > 0) {
-							yield return new WaitForSeconds (playAnimation.animations [i].loopDuration);
-							npcCharacter.animator.SetTrigger (_interruptTrigger);
-						} else {
-							// A loop with non-positive duration never finishes, so the action only
-							// ends when the group is stopped.
-							while (true) {
-								yield return null;
-							}
-						}
-					} else {
-						// Ends 0.4 s early so the next crossfade overlaps the tail; with the 0.25
-						// s wait above a 2 s clip occupies 2.25 s of sequence time. Clips shorter
-						// than 0.4 s give a negative wait, which finishes on the next frame.
-						yield return new WaitForSeconds (clipInfos [0].clip.length - 0.4f);
-					}
-				}
-
-				yield return null;
-				// Clears the interrupt trigger set after a timed loop so it cannot fire on a later
-				// state.
-				npcCharacter.animator.ResetTrigger (_interruptTrigger);
+				yield return playAnimation.Play (npcCharacter.animator, _interruptTrigger);
 				break;
 			case ActionType.EnableSpecificAI:
 				npcCharacter.ClearDestinationTransform ();
@@ -382,6 +344,51 @@ public class CharacterScriptedAction : ScriptedAction {
 			for (int i = 0; i < animations.Length; i++) {
 				animations [i].Init ();
 			}
+		}
+
+		/// <summary>
+		/// Plays the states in turn on the animator; interruptTrigger ends a timed loop.
+		/// </summary>
+		public IEnumerator Play (Animator animator, int interruptTrigger) {
+			for (int i = 0; i < animations.Length; i++) {
+				if (animations [i].playInstantly) {
+					animator.CrossFade (animations [i].stateHash, 0.1f, 0);
+				} else {
+					animator.CrossFade (animations [i].stateHash, 0.25f, 0);
+				}
+
+				// Waits for the crossfade to start so the clip info below reflects the new
+				// state; during a transition the current clip list can be empty, hence the
+				// fallback to the next state.
+				yield return new WaitForSeconds (0.25f);
+				AnimatorClipInfo[] clipInfos = animator.GetCurrentAnimatorClipInfo (0);
+				if (clipInfos.Length == 0) {
+					clipInfos = animator.GetNextAnimatorClipInfo (0);
+				}
+
+				if (animations [i].loop) {
+					if (animations [i].loopDuration > 0) {
+						yield return new WaitForSeconds (animations [i].loopDuration);
+						animator.SetTrigger (interruptTrigger);
+					} else {
+						// A loop with non-positive duration never finishes, so the action only
+						// ends when the group is stopped.
+						while (true) {
+							yield return null;
+						}
+					}
+				} else {
+					// Ends 0.4 s early so the next crossfade overlaps the tail; with the 0.25
+					// s wait above a 2 s clip occupies 2.25 s of sequence time. Clips shorter
+					// than 0.4 s give a negative wait, which finishes on the next frame.
+					yield return new WaitForSeconds (clipInfos [0].clip.length - 0.4f);
+				}
+			}
+
+			yield return null;
+			// Clears the interrupt trigger set after a timed loop so it cannot fire on a later
+			// state.
+			animator.ResetTrigger (interruptTrigger);
 		}
 	}
 

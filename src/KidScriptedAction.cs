@@ -40,34 +40,7 @@ public class KidScriptedAction : ScriptedAction {
 				}
 				break;
 			case ActionType.PlayAnimationSequence:
-				Animator animator = Kid.instance.Anim.GetAnimator ();
-				for (int i = 0; i < playAnimation.animations.Length; i++) {
-					animator.CrossFade (playAnimation.animations [i].stateHash, playAnimation.animations [i].playInstantly ? 0.1f : 0.25f, 0);
-
-					// As for an NPC: the clip info is read once the crossfade has started.
-					yield return new WaitForSeconds (0.25f);
-					AnimatorClipInfo[] clipInfos = animator.GetCurrentAnimatorClipInfo (0);
-					if (clipInfos.Length == 0) {
-						clipInfos = animator.GetNextAnimatorClipInfo (0);
-					}
-
-					if (playAnimation.animations [i].loop) {
-						if (playAnimation.animations [i].loopDuration > 0) {
-							yield return new WaitForSeconds (playAnimation.animations [i].loopDuration);
-							Kid.instance.Anim.Interrupt ();
-						} else {
-							// Loops until the group is stopped.
-							while (true) {
-								yield return null;
-							}
-						}
-					} else {
-						yield return new WaitForSeconds (clipInfos [0].clip.length - 0.4f);
-					}
-				}
-
-				yield return null;
-				Kid.instance.Anim.ResetInterruptTrigger ();
+				yield return playAnimation.Play (Kid.instance.Anim.GetAnimator (), KidAnimHashIDs.interruptTrigger);
 				break;
 		}
 	}
