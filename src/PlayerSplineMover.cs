@@ -179,15 +179,7 @@ public class PlayerSplineMover : PlayerInteractiveObject
         base.Start();
 
         MineCartTrack.RegisterSplineMover(this);
-        SetCurrentTrack(MineCartTrack.trackPieces[startingTrackIndex]);
-        SetMovingAlongPath(true);
-
-        if (moveToStartingPositionOnStart)
-        {
-            MoveToStartingLocation();
-        }
-
-        SetMovingAlongPath(false);
+        PlaceOnStartingTrack();
     }
 
     /// <summary>
@@ -197,7 +189,11 @@ public class PlayerSplineMover : PlayerInteractiveObject
     public override void ResetObject()
     {
         base.ResetObject();
+        PlaceOnStartingTrack();
+    }
 
+    private void PlaceOnStartingTrack()
+    {
         SetCurrentTrack(MineCartTrack.trackPieces[startingTrackIndex]);
         SetMovingAlongPath(true);
 
