@@ -85,6 +85,13 @@ public class ClampTriggeredObject : TriggeredObject {
 		SetCanInteractWithTriggers(true);
 	}
 	
+	public override void ResetObject () {
+		base.ResetObject ();
+		
+		// A loop stopped mid-play leaves the triggers locked.
+		SetCanInteractWithTriggers(true);
+	}
+	
 	private void MoveClampArms (bool forward) {
 		for (int i = 0; i < clampArms.Length; i++) {
 			if (forward) {

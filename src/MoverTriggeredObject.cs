@@ -148,6 +148,8 @@ public class MoverTriggeredObject : TriggeredObject
 	public override void ResetObject()
 	{
 		base.ResetObject();
+		// A move still running would carry the object off its start again.
+		transform.DOKill();
 		transform.localPosition = _startPos;
 	}
 

@@ -94,14 +94,19 @@ public class ItemTests
         Assert.True(torch.IsImaginary());
         Assert.True(thought.activeSelf);
 
-        // The click takes the slingshot; the tutorial then asks to pull it.
-        Press(true); Press(false);
+        // The click takes the slingshot, and only that: held on the ground by the kid, it does not
+        // walk him. The tutorial then asks to pull it.
+        Vector3 kidAt = Kid.instance.transform.position;
+        Aim(kidAt + new Vector3(1.5f, 0f, 1f));
+        Press(true);
+        play.Seconds(1f);
+        Press(false);
+        Assert.Equal(kidAt, Kid.instance.transform.position);
         SlingshotImaginaryItem slingshot = Assert.IsType<SlingshotImaginaryItem>(Player.instance.GetEquippedItem());
-        play.Seconds(2.5f);
+        play.Seconds(1.5f);
         Assert.Equal(Prompt("01"), TutorialMessage.instance.text.text);
 
         // Pulled back while pointing by the kid, swung to the target and let go: a hit, and the kid stays.
-        Vector3 kidAt = Kid.instance.transform.position;
         SlingshotTarget target = Object.FindObjectOfType<SlingshotTarget>();
         Aim(kidAt + new Vector3(1.5f, 0f, 2.3f));
         Press(true);

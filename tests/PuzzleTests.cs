@@ -147,13 +147,21 @@ public class PuzzleTests
     public void TheKidsFailureReturnsThePiecesOfTheZoneToTheirStart()
     {
         using Play play = Level("Forest01");
+        Transform arm = LevelScene.Clamp.clampArms[0].transform;
         Use(play, LevelScene.DoorLever, 9f);
         Assert.Equal(3f, Y(LevelScene.Door), 3);
+        Use(play, LevelScene.ClampLever, 9f);                               // the empty clamp closes and reopens
+        Assert.Equal(0.6f, arm.localPosition.x, 3);
         Kid.instance.Fail();
         play.Seconds(3f);
         Assert.Equal(1f, Y(LevelScene.Door), 3);
+        Assert.Equal(0.6f, arm.localPosition.x, 3);
+        Assert.True(LevelScene.ClampLever.CanBeSelected());
         Use(play, LevelScene.DoorLever, 9f);
         Assert.Equal(3f, Y(LevelScene.Door), 3);
+        Use(play, LevelScene.ClampLever, 0f);
+        for (int i = 0; i < 600 && arm.localPosition.x > 0.599f; i++) play.Frames(1);
+        Assert.False(LevelScene.ClampLever.CanBeSelected());                // one pull closes it again
     }
 
     [Fact]
