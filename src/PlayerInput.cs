@@ -21,12 +21,12 @@ public class PlayerInput : MonoBehaviour
 	private void Update()
 	{
 		// Menu scenes have no ReticleManager or PauseMenu; their UI reads the controller itself.
-		// A press only counts while the player has control and neither holds an imaginary item nor
-		// is offered one by the kid (the item takes the click). The release is always passed on:
-		// ReticleManager.OnClickUp handles a release without control itself.
+		// A press only counts while the player has control and the kid's item is not imagined: from
+		// the kid holding it out until the player puts it away, the item takes the click. The release
+		// is always passed on: ReticleManager.OnClickUp handles a release without control itself.
 		if (ReticleManager.instance != null)
 		{
-			if (TBDaydreamController.GetButtonDown(TBAVRInputType.ClickButton) && _hasControl && !Player.instance.HasEquippedItem()
+			if (TBDaydreamController.GetButtonDown(TBAVRInputType.ClickButton) && _hasControl
 				&& !(Kid.instance.HasEquippedItem() && Kid.instance.GetEquippedItem().IsImaginary()))
 			{
 				ReticleManager.instance.OnClickDown();
