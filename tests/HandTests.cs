@@ -102,6 +102,29 @@ public class HandTests : IDisposable
         }
         Assert.Equal(TBTrackedDeviceType.LeftController,
             _rig.rightController.GetComponent<TBSwapGrabbyHand>().GetOppositeHandRefs().grabbyHand.GetHandedness());
+
+        // Space reruns the setup: no controller gets a second set of hands.
+        DeviceInput.Keys.Add(KeyCode.Space);
+        _play.Frames(3);
+        foreach (TBTrackedController c in new[] { _rig.leftController, _rig.rightController })
+        {
+            Assert.Single(c.GetComponents<TBSwapGrabbyHand>());
+            Assert.Single(c.GetComponents<TBPushyHand>());
+        }
+    }
+
+    [Fact]
+    public void AHorizontalBillboardTiltsToFaceTheHead()
+    {
+        GameObject sign = new GameObject("Sign");
+        sign.SetActive(false);
+        sign.transform.position = new Vector3(0f, 3f, 2f);
+        sign.AddComponent<TBBillboardToPlayer>().billboardType = TBBillboardToPlayer.BillboardTypes.Horizontal;
+        sign.SetActive(true);
+        _play.Frames(2);
+        Vector3 head = TBCameraRig.instance.GetTBCenter().position;
+        Vector3 toHead = new Vector3(0f, head.y - 3f, head.z - 2f).normalized;
+        Assert.True(Vector3.Distance(toHead, sign.transform.forward) < 0.001f, sign.transform.forward.ToString());
     }
 
     [Fact]
@@ -109,6 +132,7 @@ public class HandTests : IDisposable
     {
         Transform hand = Hand(_rig.rightController);
         hand.position = _ball.transform.position + new Vector3(0.05f, 0f, 0f);
+        hand.rotation = Quaternion.Euler(0f, 350f, 0f);
         _play.Frames(1);
         Assert.Equal(new Color(0.35f, 0.35f, 0.35f), _ball.GetComponent<Renderer>().material.GetColor("_EmissionColor"));
 
@@ -120,16 +144,19 @@ public class HandTests : IDisposable
         Assert.False(hand.Find("HandModel(Clone)").gameObject.activeSelf);
         Assert.Equal(Color.black, _ball.GetComponent<Renderer>().material.GetColor("_EmissionColor"));
 
-        // The hand swings right at 0.02 m a frame (1.2 m/s) and lets go on the swing.
+        // The hand swings right at 0.02 m a frame (1.2 m/s), turning 1 degree a frame across north
+        // (60 degrees a second), and lets go on the swing.
         for (int i = 0; i < 12; i++)
         {
             if (i == 11) DeviceInput.Keys.Remove(RightTrigger);
             hand.position += new Vector3(0.02f, 0f, 0f);
+            hand.rotation = Quaternion.Euler(0f, 351f + i, 0f);
             _play.Frames(1);
         }
         Assert.Null(_ball.GetComponent<FixedJoint>());
         Assert.True(hand.Find("HandModel(Clone)").gameObject.activeSelf);
         Assert.Equal(1.2f, _ball.GetComponent<Rigidbody>().velocity.x, 2);
+        Assert.Equal(60f, _ball.GetComponent<Rigidbody>().angularVelocity.y, 0);
         Assert.Equal("Grabby Released Objects", LayerMask.LayerToName(_ball.layer));
         _play.Seconds(0.3f);
         Assert.Equal("Grabby Objects", LayerMask.LayerToName(_ball.layer));
@@ -159,6 +186,24 @@ public class HandTests : IDisposable
         Assert.Same(_ball.transform, left.GetComponent<TBSwapGrabbyHand>().GetTouchyTransform());
         Assert.True(right.Find("HandModel(Clone)").gameObject.activeSelf);
         Assert.False(left.Find("HandModel(Clone)").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ASpringAttachedObjectHangsOnASpringJointUntilLetGo()
+    {
+        _ball.AddComponent<TBTouchyObject>().attachType = TBTouchyAttachType.RigidSpring;
+        Transform hand = Hand(_rig.rightController);
+        hand.position = _ball.transform.position + new Vector3(0.05f, 0f, 0f);
+        _play.Frames(1);
+        Press(RightTrigger);
+        SpringJoint spring = _ball.GetComponent<SpringJoint>();
+        Assert.Same(hand.GetComponent<Rigidbody>(), spring.connectedBody);
+        Assert.Equal(2000f, spring.spring);
+        Assert.Null(_ball.GetComponent<FixedJoint>());
+
+        DeviceInput.Keys.Remove(RightTrigger);
+        _play.Frames(2);
+        Assert.Null(_ball.GetComponent<SpringJoint>());
     }
 
     [Fact]

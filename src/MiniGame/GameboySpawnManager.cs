@@ -229,6 +229,7 @@ namespace MiniGame
         {
             for (int i = 0; i < _spawnedObjects.Count; i++)
             {
+                _spawnedObjects[i].DOKill();
                 PoolBoss.Despawn(_spawnedObjects[i]);
             }
             _spawnedObjects.Clear();

@@ -61,9 +61,8 @@ namespace PrineVia
 		private void Horizontal()
 		{	
 			_lookPosition = _playerHead.transform.position;
-			// The target keeps this object's x and z, so only the head's height differs.
+			// The target keeps this object's x, so the turn is about the x axis only.
 			_lookPosition.x = transform.position.x;
-			_lookPosition.z = transform.position.z;
 			transform.LookAt (_lookPosition);
 		}
 		//rotate the transform towards the player vertically

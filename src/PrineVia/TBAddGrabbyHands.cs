@@ -22,7 +22,7 @@ namespace PrineVia
 		{
 			if (Input.GetKeyDown(KeyCode.Space))
 			{
-				// Space reruns setup and adds a further set of hand components to each controller.
+				// Space reruns setup; a controller that already has hand components gets no second set.
 				StartCoroutine(WaitForHandTransforms());
 			}
 		}
@@ -45,7 +45,7 @@ namespace PrineVia
 			// Right hand components are added first so the left hand can link to them as its
 			// opposite.
 			_rightHand = _devices.GetTrackedDevice(TBTrackedDeviceType.RightController).transform;
-			if (_rightHand != null)
+			if (_rightHand != null && _rightHand.GetComponent<TBSwapGrabbyHand>() == null)
 			{
 				_rightHand.gameObject.AddComponent<TBSwapGrabbyHand>().SetHandedness(TBTrackedDeviceType.RightController);
 				_rightHand.gameObject.AddComponent<TBPushyHand>().SetHandedness(TBTrackedDeviceType.RightController);
@@ -54,8 +54,11 @@ namespace PrineVia
 			_leftHand = _devices.GetTrackedDevice(TBTrackedDeviceType.LeftController).transform;
 			if (_leftHand != null)
 			{
-				_leftHand.gameObject.AddComponent<TBSwapGrabbyHand>().SetHandedness(TBTrackedDeviceType.LeftController);
-				_leftHand.gameObject.AddComponent<TBPushyHand>().SetHandedness(TBTrackedDeviceType.LeftController);
+				if (_leftHand.GetComponent<TBSwapGrabbyHand>() == null)
+				{
+					_leftHand.gameObject.AddComponent<TBSwapGrabbyHand>().SetHandedness(TBTrackedDeviceType.LeftController);
+					_leftHand.gameObject.AddComponent<TBPushyHand>().SetHandedness(TBTrackedDeviceType.LeftController);
+				}
 				_leftHand.GetComponent<TBSwapGrabbyHand>().SetOppositeHand(_rightHand.GetComponent<TBSwapGrabbyHand>());
 				_rightHand.GetComponent<TBSwapGrabbyHand>().SetOppositeHand(_leftHand.GetComponent<TBSwapGrabbyHand>());
 			}

@@ -4,7 +4,8 @@ using UnityEngine;
 namespace PrineVia {
 	/// <summary>
 	/// JSON (public fields) to and from data files and Resources text assets. Data files live in
-	/// the working directory, where TBGameSettings looks for settings.json.
+	/// the player's data folder (Application.persistentDataPath), where TBGameSettings keeps
+	/// settings.json.
 	/// </summary>
 	public static class TBData {
 		/// <summary>
@@ -19,15 +20,15 @@ namespace PrineVia {
 		}
 
 		public static bool HasDataFile(string filename) {
-			return File.Exists(filename);
+			return File.Exists(Path.Combine(Application.persistentDataPath, filename));
 		}
 
 		public static T DeserializeFromFile<T>(string filename) {
-			return JsonUtility.FromJson<T>(File.ReadAllText(filename));
+			return JsonUtility.FromJson<T>(File.ReadAllText(Path.Combine(Application.persistentDataPath, filename)));
 		}
 
 		public static void SerializeObjectToFile<T>(T obj, string filename) {
-			File.WriteAllText(filename, JsonUtility.ToJson(obj, true));
+			File.WriteAllText(Path.Combine(Application.persistentDataPath, filename), JsonUtility.ToJson(obj, true));
 		}
 	}
 }

@@ -89,8 +89,8 @@ namespace PrineVia {
 		
 		private static TBPlayerSettings GetPlayerSettings() {
 			TBPlayerSettings s = new TBPlayerSettings();
- 			// A relative filename resolves against the process's current working directory.
- 			if (File.Exists(playerSettingsFilename)) {
+ 			// The filename is looked up in the player's data folder.
+ 			if (TBData.HasDataFile(playerSettingsFilename)) {
 				s = TBData.DeserializeFromFile<TBPlayerSettings>(playerSettingsFilename);
 			}
 			// A missing languagePrefix is treated as a first run. Language, all three volumes at 1

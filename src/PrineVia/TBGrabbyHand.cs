@@ -230,10 +230,10 @@ namespace PrineVia
 					if (on)
 					{
 						_touchySpringJoint = _touchyCollider.attachedRigidbody.gameObject.GetComponent<SpringJoint>();
-						if (_touchyJoint == null)
-							_touchyJoint = _touchyCollider.attachedRigidbody.gameObject.AddComponent<FixedJoint>();
+						if (_touchySpringJoint == null)
+							_touchySpringJoint = _touchyCollider.attachedRigidbody.gameObject.AddComponent<SpringJoint>();
 
-						_touchyJoint.connectedBody = attachPoint;
+						_touchySpringJoint.connectedBody = attachPoint;
 						_touchySpringJoint.autoConfigureConnectedAnchor = false;
 						_touchySpringJoint.autoConfigureConnectedAnchor = true;
 						_touchySpringJoint.spring = 2000f;
@@ -243,11 +243,11 @@ namespace PrineVia
 					{
 						if (!preserveJoint)
 						{
-							Destroy(_touchyJoint);
+							Destroy(_touchySpringJoint);
 						}
 						else
 						{
-							_touchyJoint.connectedBody = null;
+							_touchySpringJoint.connectedBody = null;
 						}
 					}
 					break;

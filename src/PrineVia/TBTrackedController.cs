@@ -101,6 +101,8 @@ namespace PrineVia
 			_baseTransform.parent = transform;
 			_baseTransform.localRotation = Quaternion.identity;
 			_baseTransform.localPosition = Vector3.zero;
+			_baseAnimator = _baseTransform.GetComponentInChildren<Animator>();
+			defaultAnimationUpdates = _baseAnimator != null;
 		}
 		public Animator GetMotionControllerAnimator()
 		{

@@ -108,9 +108,11 @@ namespace PrineVia
 		protected void RecordVelocitySamples()
 		{
 			// Displacement over frame time. For example, 0.02 m in 0.011 s is about 1.8 m/s.
-			// Angular velocity is in degrees per second from Euler angle differences.
+			// Angular velocity is in degrees per second from Euler angle differences, each taken the
+			// short way round, so 359 to 1 degree is 2 degrees.
 			dynamics [sampleIndex].velocity = (transform.position - lastPosition) / Time.deltaTime;
-			dynamics [sampleIndex].angularVelocity = (transform.eulerAngles - lastRotation) / Time.deltaTime;
+			Vector3 e = transform.eulerAngles;
+			dynamics [sampleIndex].angularVelocity = new Vector3 (Mathf.DeltaAngle (lastRotation.x, e.x), Mathf.DeltaAngle (lastRotation.y, e.y), Mathf.DeltaAngle (lastRotation.z, e.z)) / Time.deltaTime;
 			sampleIndex++;
 			// Wraps so the oldest sample is overwritten next.
 			if (sampleIndex == dynamics.Length) {
