@@ -236,7 +236,7 @@ public class Handle : MonoBehaviour
                 _handleLock.DOScale((1.5f), time /2).SetEase(Ease.InOutQuad).SetDelay(time/2).OnComplete(PlayHandleLockFX);
             }
         }
-        else
+        else if (_handleLock != null)
         {
             _handleLock.localScale = Vector3.one * 1.5f;
         }

@@ -406,11 +406,10 @@ public class PlayerInteractiveObject : InteractiveObject
 
     public virtual Plane GetInteractionPlane()
     {
-        // The plane faces the negative local X axis in the lock space; d is the length of the
-        // position projected onto that normal, which is always non-negative, so its sign does not
-        // follow which side of the origin the object sits on.
+        // The plane faces the negative local X axis in the lock space and passes through the
+        // object's position.
         Vector3 normal = -transform.GetAxisDirection(Axis.X, _reticleAxisLockSpace);
-        float d = Vector3.Project(transform.position, normal).magnitude;
+        float d = -Vector3.Dot(normal, transform.position);
         Plane p = new Plane(normal, d);
         return p;
     }

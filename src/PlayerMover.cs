@@ -468,11 +468,11 @@ public class PlayerMover : PlayerInteractiveObject {
 	}
 
 	void ConfigureOffsets() {
-		_startOffsetPos = Vector3.zero;
+		_startOffsetPos = _startPos;
 
 		if (useOffsetPercent) {
 			// A zero offset returns early and leaves the mover where it is, with _startOffsetPos
-			// at Vector3.zero.
+			// at the start.
 			if (startOffsetPercent == 0f)
 				return;
 			
@@ -618,6 +618,7 @@ public class PlayerMover : PlayerInteractiveObject {
 	public override void ResetObject() {
 		// Distance zero puts the mover at the start before the base reset; an offset mover is then
 		// moved back to its offset start.
+		_newPos = _startPos;
 		SetDistanceMoved(0f);
 		base.ResetObject();
 

@@ -413,9 +413,9 @@ public class PlayerRotator : PlayerInteractiveObject {
 			if (rotationParameters.minRotationAmount == Mathf.NegativeInfinity ||
 				rotationParameters.maxRotationAmount == Mathf.Infinity) {
 
-				// The full 360° turn is split into count-1 steps, so the first and last entries
-				// land on the same pose. For example, a count of 4 gives 0°, 120°, 240° and 360°.
-				_angleBetweenOrientations = 360f/((float)lockableOrientationsCount-1f);
+				// The full 360° turn is split into count steps. For example, a count of 4 gives
+				// 0°, 90°, 180° and 270°.
+				_angleBetweenOrientations = 360f/(float)lockableOrientationsCount;
 				for (int i = 0; i < lockableOrientationsCount; i++) {
 					_lockableOrientations[i] = Quaternion.AngleAxis(_angleBetweenOrientations * i, rotationParameters.GetRotationAxis()) * transform.rotation;
 				}
@@ -460,12 +460,12 @@ public class PlayerRotator : PlayerInteractiveObject {
 				// as evenly as possible
 				else {
 					// Only one bound is nonzero here (i == 2), so the remaining count is used for
-					// that side alone. For example, a count of 5 with max 90 leaves 3 stops at a
-					// 30° step: 30°, 60° and 90°.
+					// that side alone, between the start and the bound. For example, a count of 5
+					// with max 90 leaves 3 stops at a 22.5° step: 22.5°, 45° and 67.5°.
 					_negativeOrientationsCount = lockableOrientationsCount-i;
 					_positiveOrientationsCount = lockableOrientationsCount-i;
-					_negativeAngleDelta = rotationParameters.minRotationAmount/(float)_negativeOrientationsCount;
-					_positiveAngleDelta = rotationParameters.maxRotationAmount/(float)_positiveOrientationsCount;
+					_negativeAngleDelta = rotationParameters.minRotationAmount/(float)(_negativeOrientationsCount + 1);
+					_positiveAngleDelta = rotationParameters.maxRotationAmount/(float)(_positiveOrientationsCount + 1);
 				}
 
 				// calculate all negative orientations

@@ -20,15 +20,17 @@ public class TreasureTennisRacketBehavior : TreasureBehavior {
 
     protected override void OnDisable()
     {
-        // OnDisable stops the loop through the play result with no null check.
-        _wooshingSound.ActingVariation.Stop();
+        if (_wooshingSound != null) {
+            _wooshingSound.ActingVariation.Stop();
+        }
         base.OnDisable();
     }
 
     void Update()
     {
-        // Skipped while the selected model is animating in or out, so that motion makes no woosh.
-        if (TreasureCollection.instance.GetSelectedModel().IsTransitioning()) {
+        // Skipped while the selected model is animating in or out, so that motion makes no woosh,
+        // and when the loop did not play.
+        if (_wooshingSound == null || TreasureCollection.instance.GetSelectedModel().IsTransitioning()) {
             return;
         }
         // Squared per-frame travel scaled by 500 and capped at 1; a 0.03 unit step gives 0.45.

@@ -186,6 +186,48 @@ public class GrabTests : IDisposable
         Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, crank.transform.rotation), 1);
     }
 
+    /// <summary>A copy of the crank, built with these limits and four stops (the crank itself is put away).</summary>
+    static PlayerRotator CrankWithFourStops(float min, float max)
+    {
+        PlayerRotator crank = LevelScene.Crank;
+        crank.rotationParameters.minRotationAmount = min;
+        crank.rotationParameters.maxRotationAmount = max;
+        crank.lockableOrientationsCount = 4;
+        crank.OnOrientationSettled = new PlayerRotator.InteractionEvent[4];
+        crank.completable = false;
+        crank.gameObject.SetActive(false);
+        GameObject copy = UnityEngine.Object.Instantiate(crank.gameObject, crank.transform.parent);
+        copy.SetActive(true);
+        return copy.GetComponent<PlayerRotator>();
+    }
+
+    /// <summary>Turns the rotator's handle to this angle about y and lets it go.</summary>
+    static void TurnAndRelease(Play play, PlayerRotator rotator, float degrees)
+    {
+        Vector3 handle = HandleOf(rotator).transform.position, pivot = new Vector3(rotator.transform.position.x, handle.y, rotator.transform.position.z);
+        Drag(play, rotator, pivot + Quaternion.AngleAxis(degrees, Vector3.up) * (handle - pivot).normalized * 1.5f - handle, 2f);
+        Release(play);
+    }
+
+    [Fact]
+    public void FourStopsBetweenZeroAndALimitAreEvenlySpacedAndAFreeTurnHasFourStopsAQuarterApart()
+    {
+        using (Play play = Level())
+        {
+            // 0 to 90 with four stops: 0, 30, 60 and 90.
+            PlayerRotator crank = CrankWithFourStops(0f, 90f);
+            TurnAndRelease(play, crank, 35f);
+            Assert.Equal(30f, crank.GetRotationAmount(), 1);
+        }
+        using (Play play = Level())
+        {
+            // Free to turn with four stops: 0, 90, 180 and 270.
+            PlayerRotator crank = CrankWithFourStops(float.NegativeInfinity, float.PositiveInfinity);
+            TurnAndRelease(play, crank, 100f);
+            Assert.Equal(90f, crank.GetRotationAmount(), 1);
+        }
+    }
+
     [Fact]
     public void TheLockedGateCannotBeGrabbedUntilTheCrankUnlocksIt()
     {
@@ -305,6 +347,32 @@ public class GrabTests : IDisposable
         Kid.instance.Fail();
         play.Seconds(3f);
         Assert.Equal(start, slab.transform.position);
+    }
+
+    [Fact]
+    public void AMoverWithAZeroStartOffsetSpringsBackAndIsResetToItsStart()
+    {
+        using Play play = Level();
+        PlayerMover slab = LevelScene.Slab;
+        slab.offsetStartPosition = true;
+        slab.elastic = true;
+        slab.lockablePositionsCount = -1;
+        slab.gameObject.SetActive(false);
+        PlayerMover copy = UnityEngine.Object.Instantiate(slab.gameObject, slab.transform.parent).GetComponent<PlayerMover>();
+        copy.gameObject.SetActive(true);
+        Vector3 start = copy.transform.position;
+        play.Seconds(0.5f);
+
+        Drag(play, copy, Vector3.right * 0.8f, 0.5f);
+        Assert.True(copy.transform.position.x > start.x + 0.2f);
+        Release(play, 2f);
+        Assert.Equal(start, copy.transform.position);
+
+        Drag(play, copy, Vector3.right * 0.8f, 0.5f);
+        Release(play, 0.1f);
+        Kid.instance.Fail();
+        play.Seconds(3f);
+        Assert.Equal(start, copy.transform.position);
     }
 
     [Fact]
