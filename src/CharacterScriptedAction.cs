@@ -278,7 +278,9 @@ public class CharacterScriptedAction : ScriptedAction {
 						// Starts at 1, so the first checkpoint gets no sphere; spheres and lines
 						// link each checkpoint to the previous one.
 						for (int i = 1; i < configAI.checkpoints.Length; i++) {
-							Gizmos.DrawSphere (configAI.checkpoints [i].transform.position, 0.25f);
+							if (configAI.checkpoints [i] != null) {
+								Gizmos.DrawSphere (configAI.checkpoints [i].transform.position, 0.25f);
+							}
 							if (configAI.checkpoints [i - 1] != null && configAI.checkpoints [i] != null) {
 								Gizmos.DrawLine (configAI.checkpoints [i - 1].position, configAI.checkpoints [i].position);
 							}

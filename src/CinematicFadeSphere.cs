@@ -93,9 +93,9 @@ public class CinematicFadeSphere : MonoBehaviour {
 
     public void ToggleParticles(bool on) {
 
-        // Only the first activation resets the emitter and ramps emission from 0 to 100 over 2
-        // seconds; later calls just toggle emission.
-        if (!_particleSystem.gameObject.activeSelf) {
+        // Only the first call that turns emission on resets the emitter and ramps emission from 0
+        // to 100 over 2 seconds; other calls just toggle emission.
+        if (on && !_particleSystem.gameObject.activeSelf) {
             _particleSystem.transform.localScale = Vector3.one;
             _particleSystem.transform.localPosition = new Vector3(0f, 0f, 0.8f);
             _shapeModule.radius = 1f;

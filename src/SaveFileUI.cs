@@ -59,6 +59,7 @@ public class SaveFileUI : MonoBehaviour
         {
             if(SaveManager.instance.GetSaveDataFromSlot(i).slotInUse)
             {
+                saveFileButtons[i].characterImage.gameObject.SetActive(true);
                 saveFileButtons[i].characterImage.sprite = GetKidSprite(SaveManager.instance.GetSaveDataFromSlot(i).kidType);
                 // The cast truncates; 4 levels complete with 2 treasures gives 3.5 / 13 = 0.269,
                 // shown as "26%".

@@ -47,12 +47,12 @@ public class SaveManager : MonoBehaviour
             SaveData savedData = TBData.DeserializeFromFile<SaveData>(_filenames[slot]);
 
             // When the saved scene count differs from the current lookup, entries are copied by
-            // index onto a fresh list. This throws if the file holds more scenes than the lookup.
+            // index onto a fresh list; saved scenes past the end of the lookup are dropped.
             if (savedData.sceneSaveDataList.Count != SceneLookup.NewSceneSaveDataList().Count)
             {
                 List<SceneLookup.SceneSaveData> transferredSaveData = SceneLookup.NewSceneSaveDataList();
 
-                for (var i = 0; i < savedData.sceneSaveDataList.Count; i++)
+                for (var i = 0; i < savedData.sceneSaveDataList.Count && i < transferredSaveData.Count; i++)
                 {
                     transferredSaveData[i] = savedData.sceneSaveDataList[i];
                 }

@@ -18,6 +18,8 @@ public class StingerTrigger : MonoBehaviour
 
     public StingerType stingerType;
 
+    private bool _playlistsLowered;
+
     public void PlayStinger()
     {
         switch(stingerType)
@@ -48,19 +50,30 @@ public class StingerTrigger : MonoBehaviour
 
     /// <summary>
     /// Playlists are ducked to half for the stinger's whole length and then restored. If PlaySound
-    /// fails and returns null, the loop throws and the playlists stay lowered.
+    /// fails and returns null, they are restored at once.
     /// </summary>
     IEnumerator Play(string clip)
     {
         PrineVia.TBAudioManager.instance.LowerAllPlaylistsVolume(.5f);
+        _playlistsLowered = true;
 
         var result = MasterAudio.PlaySound(clip);
 
-        // Polled once per frame; the coroutine stops if this object is disabled, which also skips
-        // the restore.
-        while (result.ActingVariation.IsPlaying)
+        // Polled once per frame; the coroutine stops if this object is disabled, and OnDisable
+        // then does the restore.
+        while (result != null && result.ActingVariation.IsPlaying)
             yield return null;
 
         PrineVia.TBAudioManager.instance.RestoreAllPlaylistsVolume(.5f);
+        _playlistsLowered = false;
+    }
+
+    void OnDisable()
+    {
+        if (_playlistsLowered)
+        {
+            PrineVia.TBAudioManager.instance.RestoreAllPlaylistsVolume(.5f);
+            _playlistsLowered = false;
+        }
     }
 }

@@ -278,10 +278,10 @@ public class TutorialSequences : MonoBehaviour {
 
                 TutorialLine.instance.HideLine();
 
-                // Each pass re-prompts to grab the bolt when nothing is selected, then asks to
+                // Each pass re-prompts to grab the bolt when it is not held, then asks to
                 // twist; releasing the bolt before the slot completes starts another pass.
                 while (!boltSlot.IsComplete()) {
-                    if (ReticleManager.instance.GetSelectedObject() == null) {
+                    if (!bolt.IsGrabbedByPlayer()) {
                         TutorialMessage.instance.ShowTutorialMessage("Grab the bolt", displayPositions[2].transform.position, TutorialMessage.BubbleSize.Medium, TutorialMessage.TextPosition.Middle);                                   
                         while (!bolt.IsGrabbedByPlayer()) {
                             yield return null;

@@ -30,7 +30,7 @@ public class UIBasicButton : MonoBehaviour {
         if(useDefaultColors) {
             Button button = GetComponent<Button>();
             ColorBlock colors;
-            colors = new ColorBlock();
+            colors = ColorBlock.defaultColorBlock;
             colors.normalColor = UIColors.buttonBG;
             colors.pressedColor = UIColors.buttonPress;
             colors.highlightedColor = UIColors.buttonHover;

@@ -493,7 +493,7 @@ public class WorldMapController : MonoBehaviour
         for (int i = 0; i < maps.Length; i++)
         {
             if (maps[i].levelOrder.Count == 0)
-                return;
+                break;
 
             var firstButtonOnMap = maps[i].GetButton(maps[i].levelOrder[0]);
 

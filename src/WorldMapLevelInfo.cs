@@ -56,14 +56,16 @@ public class WorldMapLevelInfo : MonoBehaviour
 
     public void RemoveTarget(WorldMapLevelButton button)
     {
-        // A show in progress is cancelled so the hide can run. If only a hide is running, nothing
-        // more needs doing.
+        // A show in progress is cancelled so the hide can run. If a hide is running, a show
+        // still waiting for it is cancelled and nothing more needs doing.
         if(_isAnimating)
         {
             if(_showRoutine != null)
             {
                 StopCoroutine(_showRoutine);
                 _showRoutine = null;
+                if(_hideRoutine != null)
+                    return;
                 _isAnimating = false;
             }
             else
@@ -152,6 +154,7 @@ public class WorldMapLevelInfo : MonoBehaviour
 
         CancelInvoke("RotateHighlighter");
 
+        _hideRoutine = null;
         _isAnimating = false;
     }
 

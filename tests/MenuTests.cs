@@ -3,6 +3,7 @@ using System.IO;
 using DarkTonic.MasterAudio;
 using PrineVia;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -83,6 +84,34 @@ public class MenuTests
         Assert.Equal(KidType.Girl, saved.kidType);
         Assert.Contains(log, l => l.StartsWith("Analytics event: OnNewGameStarted") && l.Contains("KidType=Girl"));
         Assert.Equal("Forest01", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void BackRightAfterChoosingTheKidShowsTheSlotWithItsPicture()
+    {
+        using Play play = Start();
+        Select(play, "Play", 5f);
+        Select(play, "Slot0", 5.5f);
+        Commands.Run("select Girl");
+        Back(play);
+        play.Seconds(4f);
+        SaveFileUI ui = Object.FindObjectOfType<SaveFileUI>();
+        Assert.Equal("0%", SlotText(0));
+        Assert.True(ui.saveFileButtons[0].characterImage.gameObject.activeInHierarchy);
+        Assert.Same(ui.girlSprite, ui.saveFileButtons[0].characterImage.sprite);
+    }
+
+    [Fact]
+    public void AButtonLeftSelectedByTheClickStaysVisible()
+    {
+        using Play play = Start();
+        Button options = GameObject.Find("Options").GetComponent<Button>();
+        PointerEventData pointer = new PointerEventData(EventSystem.current);
+        ExecuteEvents.Execute(options.gameObject, pointer, ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.Execute(options.gameObject, pointer, ExecuteEvents.pointerUpHandler);
+        play.Seconds(0.5f);
+        Assert.Same(options.gameObject, EventSystem.current.currentSelectedGameObject);
+        Assert.True(options.targetGraphic.canvasRenderer.GetColor().a > 0.5f);
     }
 
     [Fact]
@@ -206,6 +235,10 @@ public class MenuTests
         old.sceneSaveDataList[0].isComplete = true;
         old.sceneSaveDataList[1].isLocked = false;
         TBData.SerializeObjectToFile(old, "SaveData_Slot1.json");
+        // A save holding more scenes than the lookup, as a level removed since leaves it.
+        SaveData longer = new SaveData { slotInUse = true, sceneSaveDataList = SceneLookup.NewSceneSaveDataList() };
+        longer.sceneSaveDataList.AddRange(old.sceneSaveDataList);
+        TBData.SerializeObjectToFile(longer, "SaveData_Slot2.json");
 
         SaveManager manager = new GameObject("SaveManager").AddComponent<SaveManager>();
         List<SceneLookup.SceneSaveData> levels = manager.GetSaveDataFromSlot(1).sceneSaveDataList;
@@ -216,6 +249,8 @@ public class MenuTests
         Assert.True(levels[2].isLocked);
         Assert.Equal(Scene.Junkyard04, levels[12].scene);
         Assert.True(manager.GetSaveDataFromSlot(1).slotInUse);
+        Assert.Equal(13, manager.GetSaveDataFromSlot(2).sceneSaveDataList.Count);
+        Assert.True(manager.GetSaveDataFromSlot(2).slotInUse);
     }
 
     [Fact]

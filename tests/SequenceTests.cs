@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -100,6 +103,57 @@ public class SequenceTests
         Assert.False(TutorialLine.instance.line.enabled);
     }
 
+    [Fact]
+    public void TheBoltLessonAsksForTheBoltWhileThePlayerHoldsSomethingElse()
+    {
+        using var play = new Play();
+        play.Load("Forest01");
+        play.Seconds(2.5f);
+        ItemTests.Aim(GameObject.Find("StoneSlab").GetComponentInChildren<Handle>().transform.position);
+        play.Frames(5);
+        Commands.Run("click");
+        play.Frames(2);
+        Assert.NotNull(ReticleManager.instance.GetSelectedObject());
+        // A bolt already in its slot, as the scene sets the lesson up; the player holds the slab.
+        KidBoltSlot slot = new GameObject("BoltSlot").AddComponent<KidBoltSlot>();
+        slot.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        Bolt bolt = new GameObject("Bolt").AddComponent<Bolt>();
+        bolt.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        bolt.gameObject.AddComponent<BoxCollider>();
+        TutorialSequences lesson = new GameObject("BoltLesson").AddComponent<TutorialSequences>();
+        lesson.sequence = TutorialSequences.Sequence.UseBolt;
+        lesson.displayPositions = new[] { slot.transform, bolt.transform, slot.transform }.Select(t => new TutorialSequences.DisplayPositions { transform = t }).ToArray();
+        Player.instance.SetEquippedItem(new GameObject("Horn").AddComponent<ImaginaryItem>());
+        lesson.StartSequence();
+        // Stepped aside, so that a frame that never ends fails the test instead of holding it.
+        Assert.True(Task.Run(() => play.Seconds(1.5f)).Wait(20000), "the frame never ended");
+        Assert.True(bolt.IsPlacedInSlot());
+        Assert.Equal("Grab the bolt", Text());
+    }
+
+    [Fact]
+    public void TheKidWalkingOffDuringTheFirstLogsStingerGivesTheMusicBack()
+    {
+        using var play = new Play();
+        play.Load("Forest01");
+        play.Frames(1);
+        PlaylistController music = Object.FindObjectOfType<PlaylistController>();
+        // The stinger's clip is ten seconds long (the group's audio data).
+        AudioSource clip = MasterAudio.PlaySound("Stinger_Tiny").ActingVariation.VarAudio;
+        clip.Stop();
+        clip.clip = AudioClip.Create("Stinger_Tiny", 441000, 1, 44100, false);
+        FirstLogSequence log = new GameObject("FirstLogSequence").AddComponent<FirstLogSequence>();
+        log.gameObject.AddComponent<StingerTrigger>().stingerType = StingerTrigger.StingerType.Tiny;
+        log.endAttentionPoint = GameObject.Find("Key").transform;
+        log.LogMoveEnd();
+        play.Seconds(1f);
+        Assert.Equal(0.5f, music.PlaylistVolume);
+        ItemTests.Send(GameObject.Find("Key"));
+        play.Seconds(4f);
+        Assert.False(log.gameObject.activeSelf);
+        Assert.Equal(1f, music.PlaylistVolume);
+    }
+
     /// <summary>A sequence of three groups built as a scene would: A (interruptable) waits forever, B (not
     /// interruptable) takes 1 s, C fires at once; each group's event writes its name.</summary>
     static ScriptedSequence Sequence(List<string> fired)
@@ -149,6 +203,20 @@ public class SequenceTests
         play.Seconds(1f);
         Assert.Equal(new[] { "A", "B", "C" }, fired);
         Assert.True(groups[2].IsComplete());
+    }
+
+    [Fact]
+    public void ACutShortGroupStopsItsActionsStillWaiting()
+    {
+        using var play = new Play();
+        var fired = new List<string>();
+        ScriptedSequence sequence = Sequence(fired);
+        sequence.GetComponentsInChildren<GenericScriptedAction>()[0].delay = 1f;
+        sequence.Play(0f);
+        play.Seconds(0.5f);
+        sequence.PlayNextActionGroup();
+        play.Seconds(2f);
+        Assert.Equal(new[] { "B", "C" }, fired);
     }
 
     [Fact]

@@ -79,6 +79,25 @@ public class WorldMapTests
     }
 
     [Fact]
+    public void PassingOverALevelDuringItsHideLeavesTheNextShowWhole()
+    {
+        using Play play = OpenMap(Scene.Forest01);
+        Point(play, 0, 0);
+        string node = "aim " + WorldMapScene.NodeYaws[0][0] + " 0";
+        // Off, on and off again within the 0.25 s hide, then back on once it is over.
+        foreach ((string aim, int frames) in new[] { ("aim 0 60", 4), (node, 4), ("aim 0 60", 14), (node, 60) })
+        {
+            Commands.Run(aim);
+            play.Frames(frames);
+        }
+        Transform highlight = WorldMapLevelInfo.instance.mapNodeHighlight.transform;
+        Vector3 angles = highlight.localEulerAngles;
+        play.Seconds(0.5f);
+        Assert.Equal(Vector3.one, WorldMapLevelInfo.instance.transform.localScale);
+        Assert.NotEqual(angles, highlight.localEulerAngles);
+    }
+
+    [Fact]
     public void ASecondLevelChosenDuringTheFadeIsIgnored()
     {
         using Play play = OpenMap(Scene.Forest01);
