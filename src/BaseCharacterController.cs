@@ -520,7 +520,10 @@ public abstract class BaseCharacterController : WeightedObject {
 		} else if (OnReachedDestination != null) {
 			OnReachedDestination();
 		}
-		SetDestinationTransform(null);
+		// A listener that set a new destination has cleared _destinationReached; that one stays.
+		if (_destinationReached) {
+			SetDestinationTransform(null);
+		}
 	}
 
 	private System.Collections.IEnumerator DestinationReachedRoutine() {

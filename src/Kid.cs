@@ -330,8 +330,8 @@ public class Kid : MonoBehaviour {
 
 		if(treasure != null) {
 			float distToItem = Vector3.Distance(transform.position, treasure.transform.position);
-			// Treasure is only picked up here when already in range; OnReachedDestination handles
-			// items but not treasure.
+			// Within 0.75 m the pickup starts now; otherwise OnReachedDestination starts it, as for
+			// items.
 			if(distToItem <= _itemInteractionDist) {
 				Debug.Log("Kid is already within range of the treasure");
 				StartCoroutine(PickUpTreasure(treasure));
@@ -533,8 +533,8 @@ public class Kid : MonoBehaviour {
 
 	#region Delegate Event Handling
 	/// <summary>
-	/// An interactive object wins over an item. With an interaction location the kid snaps to its
-	/// exact pose before interacting.
+	/// An interactive object wins over an item, and an item over a treasure. With an interaction
+	/// location the kid snaps to its exact pose before interacting.
 	/// </summary>
 	private void OnReachedDestination() {
 		if(HasTargetObject()) {
@@ -547,6 +547,10 @@ public class Kid : MonoBehaviour {
 
 		else if(HasTargetItem()) {
 			StartCoroutine(PickUpItem(_targetItem));
+		}
+
+		else if(HasTargetTreasure()) {
+			StartCoroutine(PickUpTreasure(_targetTreasure));
 		}
 	}
 	private void OnLateUpdate() {

@@ -199,6 +199,34 @@ public class KidCoreTests
     }
 
     [Fact]
+    public void AnArrivalListenerThatSetsTheNextWaypointKeepsTheKidWalking()
+    {
+        using Play play = Level();
+        KidController c = Kid.instance.Controller;
+        Transform first = new GameObject("First").transform, second = new GameObject("Second").transform;
+        first.position = Kid.instance.transform.position + new Vector3(0f, 0f, 1.5f);
+        second.position = first.position + new Vector3(0f, 0f, 2f);
+        int reached = 0;
+        c.OnReachedDestination += () => { if (reached++ == 0) c.SetDestinationTransform(second, false, 0.2f); };
+        c.SetDestinationTransform(first, false, 0.2f);
+        play.Seconds(7f);
+        Assert.Equal(2, reached);
+        Assert.True(Vector2.Distance(Kid.instance.transform.position.xz(), second.position.xz()) < 0.2f);
+    }
+
+    [Fact]
+    public void ATreasureOutOfReachIsWalkedToAndPickedUp()
+    {
+        using Play play = new Play();
+        play.Load("Forest02");
+        play.Seconds(0.5f);
+        KidTreasure treasure = Object.FindObjectOfType<KidTreasure>();
+        Kid.instance.SetTargetTreasure(treasure);
+        play.Seconds(12f);
+        Assert.True(treasure == null);
+    }
+
+    [Fact]
     public void TheReticleKindFollowsItsPriorityOrder()
     {
         using Play play = Level();
