@@ -71,8 +71,9 @@ public class EmotionTriggerZone : MonoBehaviour
 			KidEmotionController.SetDefaultEmotion (enterDefaultEmotion);
 		}
 
-		// Runs even when setCurrentEmotion is false; that flag only hides fields in the Inspector.
-		KidEmotionController.SetEmotion(enterEmotion, changeDuration);
+		if(setCurrentEmotion){
+			KidEmotionController.SetEmotion(enterEmotion, changeDuration);
+		}
     }
 
 	void OnTriggerExit (Collider other)
@@ -82,9 +83,9 @@ public class EmotionTriggerZone : MonoBehaviour
 		if(setNewDefaultEmotion && changeDefaultOnExit){
 			KidEmotionController.SetDefaultEmotion (exitDefaultEmotion);
 		}
-		// A permanent zone still applies the default change on exit and skips only the current
-		// emotion change.
-		if(permanent){return;}
+		// A permanent zone, or one that leaves the current emotion alone, still applies the default
+		// change on exit and skips only the current emotion change.
+		if(!setCurrentEmotion || permanent){return;}
 
 		KidEmotionController.SetEmotion(exitEmotion, changeDuration);
 	}

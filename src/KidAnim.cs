@@ -126,6 +126,7 @@ public class KidAnim : Anim {
 
 	public void SetSpeed(float speed, bool quick = false)
 	{
+		_horizontalMovementSpeed = speed;
 		// Starting to move cancels the awe pose.
 		if (speed > 0f)
 		{

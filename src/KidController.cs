@@ -869,8 +869,8 @@ public class KidController : BaseCharacterController
 		// setting grounded true in animator for transitions only if state is different than current
 		if(_wasGrounded != (IsGrounded() || _onEvenGround))
 		{
-			_wasGrounded = IsGrounded();
-			_Kid.Anim.SetGrounded(IsGrounded());
+			_wasGrounded = IsGrounded() || _onEvenGround;
+			_Kid.Anim.SetGrounded(_wasGrounded);
 		}
 
 		// Hack to flip boolean for narrow ground balancing

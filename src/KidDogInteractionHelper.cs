@@ -9,6 +9,15 @@ public class KidDogInteractionHelper : MonoBehaviour {
 
 	private int _targetInteractionIndex;
 
+	private void OnEnable()
+	{
+		// An interaction still pending gets back the handler that OnDisable removed.
+		if (_shouldPlayDogInteraction)
+		{
+			ReticleKidNavArrow.OnKidMovementEnd += InvokeDogInteraction;
+		}
+	}
+
 	private void OnDisable()
 	{
 		// The handler is subscribed only while an interaction is pending, so it is removed only in

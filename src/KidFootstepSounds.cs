@@ -135,12 +135,13 @@ public class KidFootstepSounds : MonoBehaviour
 
 	private void OnClimbStep ()
 	{
-		// The raycast only gates the sound. The surface still comes from the controller's ground
-		// object, not from _hit.
+		// The raycast gates the sound. The surface comes from the controller's ground object, or
+		// from _hit while the controller reports none.
 		if(Physics.Raycast (transform.position, Vector3.down, out _hit)){
-			// A null ground object here throws inside the tag checks, because CompareTag is called
-			// on it.
 			_floorObject = Kid.instance.Controller.GetCurrentGroundObject ();
+			if(!_floorObject){
+				_floorObject = _hit.collider.gameObject;
+			}
 			PlayWalkStep ();
 		}
 	}

@@ -75,6 +75,7 @@ public class KidAnimTests : IDisposable
     {
         Lead(Kid.instance.transform.position + new Vector3(0f, 0f, 2.5f), 0.5f);
         Assert.Equal(1f, Speed);
+        Assert.Equal(1f, Kid.instance.Anim.GetSpeed());
         Commands.Run("release");
         Assert.InRange(Speed, Kid.instance.Controller.GetSpeed() + 0.1f, 0.99f);
         _play.Seconds(0.6f);
@@ -111,6 +112,21 @@ public class KidAnimTests : IDisposable
         _play.Seconds(1.1f);
         Assert.Equal(KidEmotionController.Emotions.Normal, KidEmotionController.GetCurrentEmotion());
         Assert.Equal(0f, KidAnimator.GetLayerWeight((int)KidEmotionController.Emotions.Nervous));
+    }
+
+    [Fact]
+    public void AZoneThatOnlyChangesTheDefaultLeavesTheCurrentEmotionAlone()
+    {
+        EmotionTriggerZone zone = GameObject.Find("NervousZone").GetComponent<EmotionTriggerZone>();
+        zone.setCurrentEmotion = false;
+        zone.setNewDefaultEmotion = zone.changeDefaultOnEnter = true;
+        zone.enterDefaultEmotion = KidEmotionController.Emotions.Nervous;
+        foreach (float z in new[] { -4.5f, 0f })                            // in, then out
+        {
+            Kid.instance.transform.position = new Vector3(5f, 0f, z);
+            _play.Seconds(0.2f);
+            Assert.Equal(KidEmotionController.Emotions.Normal, KidEmotionController.GetCurrentEmotion());
+        }
     }
 
     [Fact]
@@ -195,6 +211,19 @@ public class KidAnimTests : IDisposable
     }
 
     [Fact]
+    public void AQueuedDogInteractionOutlastsTheHelperBeingSwitchedOffAndOn()
+    {
+        KidDogInteractionHelper helper = UnityEngine.Object.FindObjectOfType<KidDogInteractionHelper>();
+        helper.QueueDogInteraction(2);
+        helper.enabled = false;
+        helper.enabled = true;
+        Lead(Kid.instance.transform.position + new Vector3(1f, 0f, 2f), 1f);
+        Commands.Run("release");
+        _play.Seconds(2.7f);
+        Assert.True(Dog.instance.GetComponent<NPCController>().animator.GetCurrentAnimatorStateInfo(0).IsName("KidInteraction 2"));
+    }
+
+    [Fact]
     public void UsingALeverReadiesTheVariantsClipAndTheKidsAnimationEventResumesIt()
     {
         KidLever lever = LevelScene.DoorLever;
@@ -271,6 +300,17 @@ public class KidAnimTests : IDisposable
         ladder.tag = "SurfaceGrass";
         kid.SendMessage("PlayLadderStepSound");
         Assert.DoesNotContain(_log, l => l.EndsWith(" at Kid"));
+    }
+
+    [Fact]
+    public void AClimbStepWithNoGroundObjectSoundsTheSurfaceBelow()
+    {
+        Kid.instance.transform.position += Vector3.up;
+        _play.Frames(1);
+        Assert.False(Kid.instance.Controller.IsGrounded());
+        Kid.instance.Controller.SetClimbing(true);
+        KidAnimator.gameObject.SendMessage("OnClimbStep");
+        Assert.True(Played("pc_foley_fs_walk_grass"));
     }
 
     [Fact]
