@@ -165,17 +165,18 @@ public class NPCController : BaseCharacterController {
     }
 
     public void SetScared(bool val) {
-        // Stops a running blend first so two tweens never write the scared amount at once; the new
-        // blend starts from the current value.
-        DOTween.Kill("ScaredBlend", false);
+        // Stops this NPC's running blend first so two tweens never write the scared amount at
+        // once; the new blend starts from the current value. The id is this controller, so other
+        // NPCs' blends run on.
+        DOTween.Kill(this, false);
 
         if(val) {
             DOVirtual.Float(_scaredAmount, 1f, 0.5f, UpdateScaredAmount)
-                .SetId("ScaredBlend").SetEase(Ease.Linear);
+                .SetId(this).SetEase(Ease.Linear);
         }
         else {
             DOVirtual.Float(_scaredAmount, 0f, 0.5f, UpdateScaredAmount)
-                .SetId("ScaredBlend").SetEase(Ease.Linear);
+                .SetId(this).SetEase(Ease.Linear);
         }
     }
 

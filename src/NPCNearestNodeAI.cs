@@ -127,8 +127,8 @@ public class NPCNearestNodeAI : BaseNPCAI {
 
         for (int i=0; i<checkpoint.Length; i++) {
             if (!checkpoint[i]) continue;
-            // Last() on an empty list would throw, but this branch is only reached with the list
-            // empty when nearestCheckpoint matches first.
+            // Last() gives null on an empty list, which matches no assigned checkpoint, so before
+            // the first pick only nearestCheckpoint is drawn green.
             if (nearestCheckpoint == checkpoint[i] || _recentCheckpoints.Last() == checkpoint[i]) {
                 Gizmos.color = Color.green;
             }

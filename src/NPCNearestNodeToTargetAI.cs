@@ -76,8 +76,9 @@ public class NPCNearestNodeToTargetAI : BaseNPCAI {
             // Picks again each frame while a destination is set, so the goal changes as the target
             // moves.
             SetCurrentCheckpoint();
-            // Turns the checkpoint itself to face the target on the XZ plane.
-            _currentCheckpoint.LookAtXZ(target);
+            // Turns the checkpoint itself to face the target on the XZ plane, unless the target has
+            // reached its checkpoint and the pick was cleared.
+            if(_currentCheckpoint) _currentCheckpoint.LookAtXZ(target);
         }
     }
 

@@ -257,6 +257,31 @@ public class NPCTests
             Kid.instance.transform.position = roam.checkpoint[i].position + new Vector3(0.5f, 0f, -0.5f);
             Assert.True(Until(play, () => Flat(dog.transform.position, roam.checkpoint[i].position) < 0.3f, 6f), "kid at " + i);
         }
+        // The kid stands on the spot the dog heads for: the dog stops there.
+        Kid.instance.transform.position = roam.checkpoint[0].position + new Vector3(0.5f, 0f, -0.5f);
+        play.Seconds(0.5f);
+        Kid.instance.transform.position = roam.checkpoint[0].position;
+        play.Seconds(0.5f);
+        Assert.DoesNotContain(_log, l => l.Contains("NullReferenceException"));
+    }
+
+    [Fact]
+    public void TwoNPCsScaredTogetherBothBlendFully()
+    {
+        using Play play = Level();
+        NPCController dog = Dog.instance.dogController;
+        GameObject go = new GameObject("SecondNPC");
+        go.SetActive(false);
+        go.AddComponent<CharacterController>();
+        NPCController other = go.AddComponent<NPCController>();
+        other.AI = new BaseNPCAI[0];
+        other.animator = go.AddComponent<Animator>();
+        go.SetActive(true);
+        dog.SetScared(true);
+        other.SetScared(true);
+        play.Seconds(0.6f);
+        Assert.Equal(1f, dog.animator.GetFloat("scaredAmountFloat"));
+        Assert.Equal(1f, other.animator.GetFloat("scaredAmountFloat"));
     }
 
     [Fact]
