@@ -103,7 +103,8 @@ public class ImaginaryItemsManager : PresetManager
                     // not retried.
                     _spawnedItemTypes |= _itemLocations[i].itemType;
 
-                    var item = Instantiate(GetItemPrefabByType(_itemLocations[i].itemType), Vector3.zero, Quaternion.identity, transform);
+                    var prefab = GetItemPrefabByType(_itemLocations[i].itemType);
+                    var item = prefab != null ? Instantiate(prefab, Vector3.zero, Quaternion.identity, transform) : null;
                     if (item != null) {
                         PoolingManager.instance.AddImaginaryItemGroups(_itemLocations[i].itemType);
 

@@ -60,8 +60,7 @@ public class IndicatorLight : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Restores the on look without touching _isOn, so a TurnOff inside the 0.1 second window is
-	/// still overwritten.
+	/// Restores the on look without touching _isOn; TurnOff cancels it.
 	/// </summary>
 	void ForceOnMesh() {
 		if (_meshFilter != null) {
@@ -79,6 +78,7 @@ public class IndicatorLight : MonoBehaviour {
 		}
 		
 		_isOn = false;
+		CancelInvoke ("ForceOnMesh");
 		
 		if (_meshFilter != null) {
 			_meshFilter.mesh = offMesh;

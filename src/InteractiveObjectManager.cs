@@ -124,7 +124,7 @@ public class InteractiveObjectManager : MonoBehaviour
                 _handleMoverMeshes.Add(HandleSkin.Stone, (Mesh)Resources.Load(cavHandleMoverStone, typeof(Mesh)));
                 _handleMoverMeshes.Add(HandleSkin.Metal, (Mesh)Resources.Load(cavHandleMoverMetal, typeof(Mesh)));
                 _handleMoverMeshes.Add(HandleSkin.Minecart, (Mesh)Resources.Load(cavHandleMoverCart, typeof(Mesh)));
-                _handleRotatorMeshes.Add(HandleSkin.Wood, (Mesh)Resources.Load(forHandleRotatorWood, typeof(Mesh)));
+                _handleRotatorMeshes.Add(HandleSkin.Wood, (Mesh)Resources.Load(cavHandleRotatorWood, typeof(Mesh)));
                 _handleRotatorMeshes.Add(HandleSkin.Stone, (Mesh)Resources.Load(cavHandleRotatorStone, typeof(Mesh)));
                 _handleRotatorMeshes.Add(HandleSkin.Metal, (Mesh)Resources.Load(cavHandleRotatorMetal, typeof(Mesh)));
                 _handleRotatorMeshes.Add(HandleSkin.Minecart, (Mesh)Resources.Load(cavHandleRotatorCart, typeof(Mesh)));

@@ -79,6 +79,7 @@ public class JunkyardCarCrusher : MonoBehaviour
         MasterAudio.PlaySound3DAtTransform("junkyard_car_crusher_dispense", transform);
         MasterAudio.PlaySound3DAtTransform("junkyard_car_crusher_stop", transform);
         PoolBoss.Despawn(_vfx);
+        _vfx = null;
         vfxTrigger.gameObject.SetActive(true);
         engine.localPosition = _engineStartPos;
 

@@ -32,16 +32,19 @@ public class JunkyardPowerRelay : MonoBehaviour
 
     void OnEnable()
     {
-        // Adds charge again on every enable, with no matching removal in OnDisable.
+        // Adds the charge that OnDisable removed (or the starting power's) back.
         if (_receivingPower)
             SetReceivingPower(true, false);
     }
 
     void OnDisable()
     {
-        // Only the hum sound stops on disable; charge and spark state stay as they were.
+        // The hum stops and the power's charge is taken back; OnEnable restores both.
         if (_chargedLoop != null)
             _chargedLoop.ActingVariation.Stop();
+
+        if (_receivingPower)
+            _MultiInputTrigger.RemoveCharge();
     }
 
     void InitPistonTweens()

@@ -261,8 +261,6 @@ public class MagnetCraneMoverTriggeredObject : MoverTriggeredObject {
 						if ((riderOnlySearchTop && _nearbyColliders[i].attachedRigidbody.transform.position.y >= riderSearchCenterTransform.position.y + riderSearchCenterTransform.TransformDirection(riderLocalSearchCenter).y) || riderOnlySearchTop == false) {
 							Rider rider = _nearbyColliders[i].attachedRigidbody.GetComponent<Rider>();
 							
-							// The duplicate check exists only in this branch; the default branch
-							// can add a rider twice across calls.
 							if (rider != null && !_riders.Contains(rider)) {
 								if (rider.canRide) {
 									_riders.Add(rider);
@@ -277,7 +275,7 @@ public class MagnetCraneMoverTriggeredObject : MoverTriggeredObject {
 					else {
 						if (!riderOnlySearchTop || (riderOnlySearchTop && _nearbyColliders[i].attachedRigidbody.transform.position.y >= transform.position.y + transform.TransformDirection(riderLocalSearchCenter).y )) {
 							Rider rider = _nearbyColliders[i].attachedRigidbody.GetComponent<Rider>();
-							if (rider != null) {
+							if (rider != null && !_riders.Contains(rider)) {
 								if (rider.canRide) {
 									_riders.Add(rider);
 									rider.Ride(transform);	

@@ -42,8 +42,12 @@ public class MoverConnectedObject : ConnectedObject {
                 if (useMovementAmount)
                 {
                     // The axis is turned into parent space because movement is applied to
-                    // localPosition; this needs a parent.
-                    _movementAxis = transform.parent.InverseTransformDirection(transform.GetAxisDirection(movementAxis, movementSpace));
+                    // localPosition; at the scene root that is world space.
+                    _movementAxis = transform.GetAxisDirection(movementAxis, movementSpace);
+                    if (transform.parent != null)
+                    {
+                        _movementAxis = transform.parent.InverseTransformDirection(_movementAxis);
+                    }
                     _startPos = transform.localPosition;
                     _endPos = transform.localPosition + _movementAxis * movementAmount;
                 }
@@ -77,7 +81,7 @@ public class MoverConnectedObject : ConnectedObject {
                     // parent.
                     if (transform.parent == null)
                     {
-                        _waypoints[i] = transform.InverseTransformPoint(waypoints[i - 1].position);
+                        _waypoints[i] = waypoints[i - 1].position;
                     }
                     else
                     {
@@ -105,9 +109,8 @@ public class MoverConnectedObject : ConnectedObject {
                 // moved.
                 if (_currentWaypoint < waypoints.Length)
                 {
-                    // Remaps the callback's progress, not the total, inside the segment's
-                    // thresholds.
-                    transform.localPosition = Vector3.Lerp(_waypoints[_currentWaypoint], _waypoints[_currentWaypoint + 1], MathHelpers.Remap01(progress, _thresholds[_currentWaypoint], _thresholds[_currentWaypoint + 1]));
+                    // Remaps the total progress inside the segment's thresholds.
+                    transform.localPosition = Vector3.Lerp(_waypoints[_currentWaypoint], _waypoints[_currentWaypoint + 1], MathHelpers.Remap01(_totalProgress, _thresholds[_currentWaypoint], _thresholds[_currentWaypoint + 1]));
                 }
                 break;
         }

@@ -338,9 +338,11 @@ public static class ObjectMovementFX
 
     public static PlaySoundResult PlayMovementLoop(Transform soundSource, SubstanceType substance)
     {
-        // Unlike the other Play methods there is no None check, so None reaches GetSoundGroup,
-        // logs an error and then dereferences null. The loop follows the transform, so it tracks
-        // the object while it moves.
+        // None means the object makes no sound, so there is no loop. The loop follows the
+        // transform, so it tracks the object while it moves.
+        if (substance == SubstanceType.None)
+            return null;
+
         var result = MasterAudio.PlaySound3DFollowTransform(GetSoundGroup(substance).movementLoop, soundSource, 1f);
         return result;
     }

@@ -33,8 +33,14 @@ public class RotatorConnectedObject : ConnectedObject {
         // The old total is kept before base recomputes it, giving the step for this update.
         _lastProgress = _totalProgress;
         base.OnProgressUpdated(g, progress);
-        // Rotation is applied as a relative step, so drift from other changes is kept.
-        transform.rotation = Quaternion.AngleAxis(rotateByAngles * (_totalProgress - _lastProgress), CalculateAxis()) * transform.rotation;
+        if (rotatorOptions == RotatorOptions.None) {
+            // Explicit start and end rotations need not share the rotation axis, so they are blended.
+            transform.rotation = Quaternion.Slerp(_startRot, _endRot, _totalProgress);
+        }
+        else {
+            // Rotation is applied as a relative step, so drift from other changes is kept.
+            transform.rotation = Quaternion.AngleAxis((rotatorOptions == RotatorOptions.EndingRotation ? rotateByAnglesToGetHere : rotateByAngles) * (_totalProgress - _lastProgress), CalculateAxis()) * transform.rotation;
+        }
     }
 
     /// <summary>

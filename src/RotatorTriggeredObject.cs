@@ -232,6 +232,8 @@ public class RotatorTriggeredObject : TriggeredObject
 	public override void ResetObject()
 	{
 		base.ResetObject();
+		// A turn still running would carry the object off its start and overwrite the counters.
+		transform.DOKill();
 		transform.localRotation = _startRotation;
 		// The angle counters reset with the rotation, or the next trigger would measure from a
 		// stale angle.

@@ -99,8 +99,9 @@ public class SplineTriggeredObject : TriggeredObject
 			yield return new WaitForEndOfFrame();
 			if (faceForward)
 			{
-				// Samples behind the object because on reverse it travels backward.
-				_lookPosition = spline.FindNearestPointWorld(transform.position - (transform.forward * 0.1f), 10,
+				// Samples ahead of the object's facing, as forward does, so it keeps its facing
+				// while it travels backward.
+				_lookPosition = spline.FindNearestPointWorld(transform.position + (transform.forward * 0.1f), 10,
 																ref _nearestWorldPosKnot,
 																ref _nearestWorldPosTangent,
 																ref _nearestWorldPosAlpha)

@@ -87,6 +87,9 @@ public class JunkyardTests
         Assert.Contains("MasterAudio: play 'junkyard_powerRelay_powered_connection_connect' at PowerRelay", log);
         Assert.Contains("MasterAudio: play 'junkyard_powerRelay_powered_loop_noMotor' at PowerRelay", log);
         Assert.Equal(Color.green, GameObject.Find("RelayLamp").GetComponent<Light>().color);
+        relay.gameObject.SetActive(false);                                  // streamed out and back in: one charge still
+        relay.gameObject.SetActive(true);
+        Assert.Equal(1, relay.GetComponent<MultiInputTrigger>().GetCurrentCharge());
 
         // The motor connects (as the cart arriving would): full, the pistons pump and the hum changes.
         Vector3 piston = relay.pistons[0].position;

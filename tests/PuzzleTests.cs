@@ -214,9 +214,126 @@ public class PuzzleTests
         bridge.PlayReverse();
         play.Seconds(2.5f);
         Assert.Equal(0f, Quaternion.Angle(start, bridge.transform.rotation), 1);
+        bridge.PlayForward();                                               // reset mid-turn: it stays at its start
+        play.Seconds(0.5f);
+        bridge.ResetObject();
+        play.Seconds(2.5f);
+        Assert.Equal(0f, Quaternion.Angle(start, bridge.transform.rotation), 1);
         bridge.PlayForward();
         play.Seconds(2.5f);
         Assert.Equal(90f, Quaternion.Angle(start, bridge.transform.rotation), 1);
+    }
+
+    [Fact]
+    public void ThePlatformSentBackAlongItsPathKeepsItsFacing()
+    {
+        using Play play = Level("Forest01");
+        SplineTriggeredObject platform = LevelScene.Platform;
+        platform.PlayForward();
+        play.Seconds(2.5f);
+        platform.PlayReverse();
+        play.Seconds(0.5f);
+        Vector3 facing = platform.transform.forward;
+        for (int i = 0; i < 5; i++)
+        {
+            play.Frames(1);
+            Assert.True(Vector3.Angle(facing, platform.transform.forward) < 1f);
+        }
+    }
+
+    /// <summary>Goals a and b drive obj (built as the scene would, woken after its fields are set).</summary>
+    static T Connected<T>(out Goal a, out Goal b, System.Action<T> setUp) where T : ConnectedObject
+    {
+        Goal ga = null, gb = null;
+        T obj = null;
+        UnityEngine.StandIn.Engine.Loading(() =>
+        {
+            ga = new GameObject("GoalA").AddComponent<Goal>();
+            gb = new GameObject("GoalB").AddComponent<Goal>();
+            obj = new GameObject(typeof(T).Name).AddComponent<T>();
+            obj.goals = new[] { new ConnectedObject.GoalDef { goal = ga }, new ConnectedObject.GoalDef { goal = gb } };
+            setUp(obj);
+        });
+        a = ga;
+        b = gb;
+        return obj;
+    }
+
+    static Transform Point(Vector3 at)
+    {
+        Transform t = new GameObject("Waypoint").transform;
+        t.position = at;
+        return t;
+    }
+
+    [Fact]
+    public void MoversAtTheSceneRootGoAlongTheirWaypointsOrAxisByTheMeanOfTheirGoals()
+    {
+        using Play play = Level("Forest01");
+        MoverConnectedObject lift = Connected<MoverConnectedObject>(out Goal a, out Goal b, o =>
+        {
+            o.GetComponent<Transform>().position = new Vector3(1f, 0f, 0f);
+            o.movementType = MoverConnectedObject.MovementType.Waypoint;
+            o.waypoints = new[] { Point(new Vector3(3f, 0f, 0f)), Point(new Vector3(3f, 2f, 0f)) };
+        });
+        a.OverrideProgress(0.5f);                                           // mean 0.25: halfway to the first
+        Assert.True(Vector3.Distance(new Vector3(2f, 0f, 0f), lift.transform.position) < 0.001f);
+        b.OverrideProgress(1f);                                             // mean 0.75: halfway to the second
+        Assert.True(Vector3.Distance(new Vector3(3f, 1f, 0f), lift.transform.position) < 0.001f);
+
+        MoverConnectedObject riser = Connected<MoverConnectedObject>(out a, out b, o =>
+        {
+            o.GetComponent<Transform>().position = new Vector3(1f, 0f, 0f);
+            o.movementAxis = Axis.Y;
+            o.movementAmount = 2f;
+        });
+        a.OverrideProgress(0.5f);
+        Assert.True(Vector3.Distance(new Vector3(1f, 0.5f, 0f), riser.transform.position) < 0.001f);
+    }
+
+    [Fact]
+    public void RotatorsGivenTheirEndingOrTheirStartAndEndRotationsTurnFromStartToEnd()
+    {
+        using Play play = Level("Forest01");
+        Quaternion end = Quaternion.Euler(0f, 30f, 0f);
+        RotatorConnectedObject ending = Connected<RotatorConnectedObject>(out Goal a, out Goal b, o =>
+        {
+            o.GetComponent<Transform>().rotation = end;
+            o.rotationAxis = Axis.Y;
+            o.rotatorOptions = RotatorConnectedObject.RotatorOptions.EndingRotation;
+            o.rotateByAnglesToGetHere = 90f;
+        });
+        RotatorConnectedObject explicitly = Connected<RotatorConnectedObject>(out Goal c, out Goal d, o =>
+        {
+            o.rotatorOptions = RotatorConnectedObject.RotatorOptions.None;
+            o.endRotation = new Vector3(0f, 0f, 60f);
+        });
+        a.OverrideProgress(1f);
+        b.OverrideProgress(1f);
+        Assert.Equal(0f, Quaternion.Angle(end, ending.transform.rotation), 1);
+        c.OverrideProgress(1f);
+        Assert.Equal(30f, Quaternion.Angle(Quaternion.identity, explicitly.transform.rotation), 1);
+        d.OverrideProgress(1f);
+        Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(0f, 0f, 60f), explicitly.transform.rotation), 1);
+    }
+
+    [Fact]
+    public void AnImaginaryItemSpotWithNoDefinitionLeavesTheOtherSpotsTheirItems()
+    {
+        using Play play = Level("Forest01");
+        ImaginaryItemsManager.ImaginaryItemDef horn = System.Array.Find(ImaginaryItemsManager.instance.imaginaryItemDefs, d => d.itemType == ImaginaryItem.Type.Horn);
+        ImaginaryItemsManager hornsOnly = new GameObject("HornsOnly").AddComponent<ImaginaryItemsManager>();
+        hornsOnly.imaginaryItemDefs = new[] { horn };                       // the slingshot spot, found first, has none
+        play.Frames(1);
+        ImaginaryItem item = hornsOnly.GetComponentInChildren<ImaginaryItem>(true);
+        Assert.Equal(ImaginaryItem.Type.Horn, item.itemType);
+    }
+
+    [Fact]
+    public void ACavesWoodenCrankWearsTheCavesWoodRotatorHandle()
+    {
+        using Play play = Level("Caves01");
+        Assert.Equal("cav-handle-rotator-wood-atls", LevelScene.Crank.GetComponentInChildren<Handle>().GetComponent<MeshFilter>().sharedMesh.name);
     }
 
     [Fact]
