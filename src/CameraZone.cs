@@ -80,6 +80,11 @@ public class CameraZone : MonoBehaviour
 	private void OnEnable()
 	{
 		CameraZoneManager.OnZoneChanged += OnZoneChanged;
+		// The current zone switched off and on again listens for the kid failing again.
+		if (CameraZoneManager.instance != null && CameraZoneManager.instance.GetCurrentZone() == this)
+		{
+			Kid.OnFail += OnKidFail;
+		}
 	}
 	
 	private void OnDisable()
@@ -107,8 +112,9 @@ public class CameraZone : MonoBehaviour
 		}
 		else if (zone == this)
 		{
-			// Kid.OnFail is a static event. Entering this zone twice without leaving would
-			// subscribe twice and reset twice per fail.
+			// Kid.OnFail is a static event: removing first keeps a zone entered twice without
+			// leaving (or just enabled as the current zone) from resetting twice per fail.
+			Kid.OnFail -= OnKidFail;
 			Kid.OnFail += OnKidFail;
 			_isActiveZone = true;
 		}

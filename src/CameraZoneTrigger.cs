@@ -43,7 +43,7 @@ public class CameraZoneTrigger : MonoBehaviour {
 
 		_zoneDefs = new ZoneDefinition();
 		// Reads the paired trigger's zone. That zone is set by the paired CameraZone's Awake, so
-		// it is null if that Awake has not run yet.
+		// it is null if that Awake has not run yet; OnTriggerEnter reads it again.
 		_zoneDefs.newCameraZone = pairedZoneTrigger.GetCameraZone();
 		_zoneDefs.pairedTrigger = pairedZoneTrigger;
 		_zoneDefs.exitPoint = exitPoint;
@@ -68,6 +68,7 @@ public class CameraZoneTrigger : MonoBehaviour {
 		if (collider.gameObject == Kid.instance.gameObject)
 		{
 			// Entering sends the destination definition. Exiting sends only this trigger.
+			_zoneDefs.newCameraZone = pairedZoneTrigger.GetCameraZone();
 			CameraZoneManager.instance.OnZoneTriggerEntered(_zoneDefs);
 		}
 	}

@@ -76,6 +76,8 @@ public class MoveToDestinationCamera : MonoBehaviour
 			break;
 			case MovementTypes.NodeSmoothMove:
 				SetMoving(true);
+				// A move still running is killed, so its completion cannot end this one.
+				transform.DOKill();
 			transform.DOMove(destination, movementSpeed).SetSpeedBased().SetEase(Ease.OutQuad).OnComplete(ReachedDestination);
 			break;
 			case MovementTypes.NodeBlink:
@@ -90,6 +92,7 @@ public class MoveToDestinationCamera : MonoBehaviour
 		// The ramp time shrinks by the acceleration already built up. At 0.5 it takes 0.5 s to
 		// reach full speed.
 		float fullAccelerationTime = startTime + (_accelerationTime * (1-_currentAcceleration));
+		float startAcceleration = _currentAcceleration;
 		
 		Vector3 startPos = transform.position;
 		float sqrDistToDest = float.PositiveInfinity;
@@ -99,7 +102,8 @@ public class MoveToDestinationCamera : MonoBehaviour
 			// Guards InverseLerp when acceleration is already 1 and the ramp takes no time.
 			if (startTime != fullAccelerationTime)
 			{
-				_currentAcceleration = Mathf.Min(Mathf.InverseLerp(startTime, fullAccelerationTime, Time.time), 1.0f);
+				// The ramp carries on from the acceleration a stopped move left behind.
+				_currentAcceleration = Mathf.Lerp(startAcceleration, 1.0f, Mathf.InverseLerp(startTime, fullAccelerationTime, Time.time));
 			}
 			// movementCurve is used here even when useCustomCurve is false, so it must always be
 			// assigned.

@@ -40,9 +40,10 @@ public class ObjectLayerCull : MonoBehaviour
 
     void OnDisable ()
     {
-        // Resetting to true means the next check after re-enable changes the layer only when the
-        // object is out of range, so it may keep whatever layer it had while disabled.
-        _withinRange = true;
+        // The checks stop while disabled; OnEnable starts them again. The state is taken from the
+        // layer the object is on, so the first check after re-enable sets the layer its range needs.
+        CancelInvoke("CheckDistanceToCamera");
+        _withinRange = gameObject.layer == litLayer.LayerIndex;
     }
 
     /// <summary>

@@ -112,7 +112,8 @@ public class ThirdPersonFollowCamera : MonoBehaviour
             _movementSoundLoop = MasterAudio.PlaySound3DAtVector3("player_movement_loop", TBCameraRig.instance.transform.position + TBCameraRig.instance.transform.forward * 5f);
             // The loop starts silent, and playMovementSound stays false for half a second so
             // LateUpdate leaves the sound alone until EnableMovementSound runs.
-            _movementSoundLoop.ActingVariation.VarAudio.volume = 0;
+            if (_movementSoundLoop != null)
+                _movementSoundLoop.ActingVariation.VarAudio.volume = 0;
             playMovementSound = false;
             Invoke("EnableMovementSound", 0.5f);
         }
@@ -312,16 +313,19 @@ public class ThirdPersonFollowCamera : MonoBehaviour
             if (playMovementSound == true)
             {
                 // A 0.02 threshold both stops the loop when the camera is nearly still and
-                // restarts it once it moves again.
-                if (_movementSoundLoop.ActingVariation.IsPlaying == true && _soundMovementSpeed < 0.02f)
+                // restarts it once it moves again (also when it could not be played, null).
+                if (_movementSoundLoop != null && _movementSoundLoop.ActingVariation.IsPlaying == true && _soundMovementSpeed < 0.02f)
                 {
                     _movementSoundLoop.ActingVariation.Stop(false, false);
                 }
-                else if (_movementSoundLoop.ActingVariation.IsPlaying == false && _soundMovementSpeed > 0.02f)
+                else if ((_movementSoundLoop == null || _movementSoundLoop.ActingVariation.IsPlaying == false) && _soundMovementSpeed > 0.02f)
                 {
                     _movementSoundLoop = MasterAudio.PlaySound3DAtVector3("player_movement_loop", TBCameraRig.instance.transform.position + TBCameraRig.instance.transform.forward * 5f);
-                    _movementSoundLoop.ActingVariation.VarAudio.volume = 0;
-                    _movementSoundLoop.ActingVariation.VarAudio.Play();
+                    if (_movementSoundLoop != null)
+                    {
+                        _movementSoundLoop.ActingVariation.VarAudio.volume = 0;
+                        _movementSoundLoop.ActingVariation.VarAudio.Play();
+                    }
                 }
                 // Frame displacement is divided by fixedDeltaTime, not the frame delta, and
                 // normalised so that 3 units per fixed step gives full volume.

@@ -45,19 +45,17 @@ public class VertexColorLightReceiver : MonoBehaviour
     }
 
     /// <summary>
-    /// Passing null only unsubscribes from the current light and keeps the current colours.
-    /// RemoveVertexColorLight also resets them.
+    /// Unsubscribes from the current light first. Passing null only does that and keeps the current
+    /// colours. RemoveVertexColorLight also resets them.
     /// </summary>
     private void SetVertexColorLight(VertexColorLight light = null)
     {
-        if (light == null)
+        if (_VertexColorLight != null)
         {
-            if (_VertexColorLight != null)
-            {
-                _VertexColorLight.OnLightPositionUpdated -= OnLightPositionUpdated;
-            }
+            _VertexColorLight.OnLightPositionUpdated -= OnLightPositionUpdated;
         }
-        else
+
+        if (light != null)
         {
             for (int i = 0; i < _VertexColorChangers.Length; i++)
             {

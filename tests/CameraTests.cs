@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using PrineVia;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>Follow camera, camera zones, fail and respawn, ladders, climbing, platforms (issue 6).</summary>
@@ -52,6 +53,14 @@ public class CameraTests
         play.Seconds(4f);
         Assert.True(Camera.z > before.z + 2f);
         Assert.Equal(before.x, Camera.x, 1);
+
+        // A camera let move again follows again.
+        ThirdPersonFollowCamera.instance.SetCameraCanMove(false);
+        ThirdPersonFollowCamera.instance.SetCameraCanMove(true);
+        before = Camera;
+        WalkTo(new Vector3(0f, 0f, 12f));
+        play.Seconds(4f);
+        Assert.True(Camera.z > before.z + 2f);
     }
 
     [Fact]
@@ -114,6 +123,105 @@ public class CameraTests
         play.Seconds(1.5f);
         Assert.False(TBFade.IsFading());
         Assert.True(PlayerInput.instance.HasControl());
+    }
+
+    [Fact]
+    public void OnlyTheCurrentZoneWhileEnabledResetsOnFail()
+    {
+        using Play play = KidCoreTests.Level();
+        Transform slab = LevelScene.Slab.transform;
+        Vector3 start = slab.position;
+        LevelScene.ZoneA.gameObject.SetActive(false);
+        slab.position += Vector3.right;
+        Kid.instance.Fail();
+        play.Seconds(3f);
+        Assert.Equal(start + Vector3.right, slab.position);
+
+        LevelScene.ZoneA.gameObject.SetActive(true);
+        Kid.instance.Fail();
+        play.Seconds(3f);
+        Assert.True(Vector3.Distance(start, slab.position) < 0.01f);
+    }
+
+    [Fact]
+    public void ANewGlideOfTheCameraMoverReplacesTheOldAndANewMoveKeepsItsSpeed()
+    {
+        using Play play = new Play();
+        MoveToDestinationCamera mover = null;
+        Engine.BuildScene = scene =>
+        {
+            mover = Scenes.CameraRig().gameObject.AddComponent<MoveToDestinationCamera>();
+            mover.movementCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        };
+        play.Load("Clearing");
+        Transform rig = TBCameraRig.instance.transform;
+        int reached = 0;
+        MoveToDestinationCamera.OnDestinationReached += () => reached++;
+        mover.movementType = MoveToDestinationCamera.MovementTypes.NodeSmoothMove;
+        mover.MoveToDestination(new Vector3(0f, 0f, 10f));
+        play.Seconds(0.5f);
+        mover.MoveToDestination(new Vector3(0f, 0f, -20f));
+        play.Seconds(1.5f);
+        Assert.Equal(0, reached);
+        Assert.True(mover.IsMoving());
+        play.Seconds(3f);
+        Assert.Equal(1, reached);
+        Assert.Equal(new Vector3(0f, 0f, -20f), rig.position);
+
+        mover.movementType = MoveToDestinationCamera.MovementTypes.FreeMove;
+        mover.MoveToDestination(new Vector3(0f, 0f, 100f));
+        play.Seconds(0.5f);
+        float z = rig.position.z;
+        mover.MoveToDestination(new Vector3(0f, 0f, 200f));
+        play.Frames(1);
+        Assert.True(rig.position.z - z > 0.1f);
+    }
+
+    [Fact]
+    public void LayerCullingPausesWhileDisabledAndSetsTheLayerAgainOnEnable()
+    {
+        using Play play = KidCoreTests.Level();
+        GameObject rock = new GameObject("Rock");
+        rock.layer = 9;
+        rock.transform.position = TBCameraRig.instance.GetTBCenter().position + new Vector3(0f, 0f, 41f);
+        ObjectLayerCull cull = rock.AddComponent<ObjectLayerCull>();
+        cull.litLayer = new SingleUnityLayer();
+        cull.litLayer.Set(9);
+        cull.unlitLayer = new SingleUnityLayer();
+        cull.unlitLayer.Set(20);
+        play.Frames(1);
+        Assert.Equal(20, rock.layer);
+
+        cull.enabled = false;
+        rock.transform.position -= new Vector3(0f, 0f, 2f);
+        play.Seconds(3.5f);
+        Assert.Equal(20, rock.layer);
+        cull.enabled = true;
+        play.Frames(1);
+        Assert.Equal(9, rock.layer);
+    }
+
+    [Fact]
+    public void AVertexColourReceiverFollowsOnlyTheLastLightSetOnIt()
+    {
+        using Play play = KidCoreTests.Level();
+        GameObject rock = new GameObject("MossyRock");
+        rock.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero } };
+        rock.AddComponent<VertexColorChanger>();
+        rock.AddComponent<VertexColorLightReceiver>();
+        VertexColorLight Light(float height)
+        {
+            VertexColorLight l = new GameObject("Firefly").AddComponent<VertexColorLight>();
+            l.lightColor = Color.yellow;
+            l.transform.position = new Vector3(0f, height, 0f);
+            play.Frames(1);
+            return l;
+        }
+        VertexColorLight first = Light(1f);
+        Light(4f);
+        first.transform.position = new Vector3(0f, 2f, 0f);
+        play.Frames(1);
+        Assert.Equal(Color.Lerp(Color.white, Color.yellow, 1f - 16f / 25f), rock.GetComponent<MeshFilter>().mesh.colors[0]);
     }
 
     [Fact]
