@@ -297,8 +297,9 @@ public class ReticleKidNavArrow : Reticle
         _showGuide = true;
         kidArrowContainer.DOScale(0.5f, _transitionTime);
         _kidArrowSpriteRenderer.DOFade(0.75f, _transitionTime);
-        // The arrow routine handle is overwritten here without stopping an earlier one, so an
-        // animation left running can end up running twice.
+        // An animation still running is stopped first, so only one runs.
+        if (_arrowAnimationRoutine != null)
+            StopCoroutine(_arrowAnimationRoutine);
         _arrowAnimationRoutine = StartCoroutine(AnimateGuideArrow());
         
         DOTween.Kill(ReticlePointer.instance.transform);
@@ -454,6 +455,8 @@ public class ReticleKidNavArrow : Reticle
 
         if (_showGuide)
         {
+            if (_arrowAnimationRoutine != null)
+                StopCoroutine(_arrowAnimationRoutine);
             _arrowAnimationRoutine = StartCoroutine(AnimateGuideArrow());
             DOTween.Kill(kidArrowContainer);
             _kidArrowSpriteRenderer.enabled = true;

@@ -253,9 +253,9 @@ public class ReticleManager : MonoBehaviour
     }
     private float CalculateDistanceToEdgeOfInteractionSphereFromPlayer()
     {
-        // The angle is measured from the source's own forward, while the ray uses
-        // _pointerDirection. These can differ with the arm model.
-        _angleBetweenInputForwardAndCenter = Vector3.Angle(_pointerSource.transform.forward, _avgPointBtwnHandleAndPlayer - _pointerSource.transform.position);
+        // The angle is measured from the ray's own direction, _pointerDirection, which can differ
+        // from the source's forward with the arm model.
+        _angleBetweenInputForwardAndCenter = Vector3.Angle(_pointerDirection.forward, _avgPointBtwnHandleAndPlayer - _pointerSource.transform.position);
         _distanceToAvgPos = Vector3.Distance(_avgPointBtwnHandleAndPlayer, PlayerInput.instance.transform.position);
         // Law of sines in the triangle of pointer source, midpoint and ray exit point. The side
         // facing the known angle is the radius, and the side facing the wanted angle is the
@@ -724,16 +724,16 @@ public class ReticleManager : MonoBehaviour
         {
             if (_reticleVFXTrail != null)
             {
-                // After despawn the field still refers to the pooled object, so a later "on" only
-                // reactivates it.
+                // The pool owns the despawned object now, so a later "on" spawns a new trail.
                 PoolBoss.Despawn(_reticleVFXTrail.transform);
+                _reticleVFXTrail = null;
             }
         }
         else if (on)
         {
             if (_reticleVFXTrail == null)
             {
-                // Respawned only if the trail was never assigned.
+                // Spawned when there is no trail yet or it was despawned.
                 _reticleVFXTrail = PoolBoss.SpawnInPool("VFX_Reticle_Kid_Nav_Loop", Vector3.zero, Quaternion.identity).GetComponent<ParticleSystem>();
                 _reticleVFXTrail.transform.MakeZeroedChildOf(ReticlePointer.instance.transform);
             }

@@ -65,12 +65,14 @@ public class UIReticleUpdate : MonoBehaviour {
     }
 
     /// <summary>
-    /// Compares against the stored hover target and resets the usable flag when it differs.
+    /// Compares against the stored hover target and resets the usable flag when it differs, then
+    /// stores the new target.
     /// </summary>
     public void SetHoveredObject(GameObject obj, bool callHoverEvent = true) {
         if(_hoveredObject != obj) {
             _hoveringOverUsableObject = false;
         }
+        _hoveredObject = obj;
     }
 
     public bool HasHoveredObject() {

@@ -71,6 +71,31 @@ public class KidCoreTests
     }
 
     [Fact]
+    public void AStoppedKidEndsTheWalkOnceAndTheGuideArrowStepsOncePerTick()
+    {
+        using Play play = Level();
+        List<string> log = Log();
+        Aim(Kid.instance.transform.position + new Vector3(-1.5f, 0f, 3.5f));
+        play.Seconds(0.3f);
+        Commands.Run("click");
+        SpriteRenderer arrow = ReticleKidNavArrow.instance.kidArrowContainer.GetComponentInChildren<SpriteRenderer>();
+        Sprite last = arrow.sprite;
+        int steps = 0;
+        for (int i = 0; i < Commands.Seconds(2f); i++)
+        {
+            play.Frames(1);
+            if (arrow.sprite != last) steps++;
+            last = arrow.sprite;
+        }
+        Assert.InRange(steps, 8, 10);
+
+        Kid.instance.Controller.SetCanMove(false);
+        play.Seconds(0.5f);
+        Assert.False(ReticleKidNavArrow.instance.IsMovingKid());
+        Assert.Single(log, "MasterAudio: play 'ui_kidNavigation_end' at Kid");
+    }
+
+    [Fact]
     public void TheReticleIsThePointerFarFromTheKidTheKidArrowNearItAndTheHandOverAGrabbable()
     {
         using Play play = Level();
@@ -86,6 +111,17 @@ public class KidCoreTests
         Aim(LevelScene.Gate.transform.position);
         play.Frames(2);
         Assert.Equal(Reticle.ReticleInteractionType.Hand, ReticleManager.instance.GetActiveReticleType());
+    }
+
+    [Fact]
+    public void TheUIReticleKeepsWhatItsRayHovers()
+    {
+        using Play play = Level();
+        UIReticleUpdate ui = new GameObject("UIReticle").AddComponent<UIReticleUpdate>();
+        Aim(Kid.instance.transform.position + new Vector3(2f, 0f, 4f));
+        Assert.Equal("Ground", ui.GetHoveredObject().name);
+        Aim(PlayerInput.instance.transform.position + Vector3.up);
+        Assert.False(ui.HasHoveredObject());
     }
 
     [Fact]
