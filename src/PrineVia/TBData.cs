@@ -19,16 +19,20 @@ namespace PrineVia {
 			return JsonUtility.FromJson<T>(asset.text);
 		}
 
+		static string DataPath(string filename) {
+			return Path.Combine(Application.persistentDataPath, filename);
+		}
+
 		public static bool HasDataFile(string filename) {
-			return File.Exists(Path.Combine(Application.persistentDataPath, filename));
+			return File.Exists(DataPath(filename));
 		}
 
 		public static T DeserializeFromFile<T>(string filename) {
-			return JsonUtility.FromJson<T>(File.ReadAllText(Path.Combine(Application.persistentDataPath, filename)));
+			return JsonUtility.FromJson<T>(File.ReadAllText(DataPath(filename)));
 		}
 
 		public static void SerializeObjectToFile<T>(T obj, string filename) {
-			File.WriteAllText(Path.Combine(Application.persistentDataPath, filename), JsonUtility.ToJson(obj, true));
+			File.WriteAllText(DataPath(filename), JsonUtility.ToJson(obj, true));
 		}
 	}
 }
