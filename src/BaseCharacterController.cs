@@ -170,7 +170,7 @@ public abstract class BaseCharacterController : WeightedObject {
 			return;
 		}
 		float distance = 0f;
-		if ((bool)_destinationTransform) {
+		if (_destinationTransform) {
 			distance = Vector3.Distance(_destinationTransform.position, transform.position);
 		}
 		if (Mathf.Approximately(desiredSpeed, _currentSpeed)) {
@@ -406,7 +406,7 @@ public abstract class BaseCharacterController : WeightedObject {
 	protected void JumpTo(Vector3 pos) {
 		_jumping = true;
 		_jumpToPos = pos;
-		if ((bool)jumpToMarker) {
+		if (jumpToMarker) {
 			jumpToMarker.transform.position = pos;
 		}
 	}
@@ -466,7 +466,7 @@ public abstract class BaseCharacterController : WeightedObject {
 
 	public void SetDestinationTransform(Transform t, bool orient = false, float radius = 0.2f) {
 		_destinationTransform = t;
-		if ((bool)t) {
+		if (t) {
 			_orientToDestination = orient;
 			_destinationRadius = radius;
 			_destinationReached = false;
@@ -499,7 +499,7 @@ public abstract class BaseCharacterController : WeightedObject {
 	}
 
 	public void RemoveContinuousDestination(Transform t) {
-		if ((bool)t) {
+		if (t) {
 			_continuousDestinations.Remove(t);
 		}
 	}
@@ -542,7 +542,7 @@ public abstract class BaseCharacterController : WeightedObject {
 	/// never used as parents.
 	/// </summary>
 	public virtual void ParentToGround() {
-		if (_climbing && (bool)_currentClimbingObject) {
+		if (_climbing && _currentClimbingObject) {
 			if (_currentClimbingObject.isStatic) {
 				ParentToNull();
 				if (debugParenting) {
@@ -554,7 +554,7 @@ public abstract class BaseCharacterController : WeightedObject {
 					Debug.Log(base.name + " parented to _currentClimbingObject: " + _currentClimbingObject.name);
 				}
 			}
-		} else if ((bool)_currentGroundObject) {
+		} else if (_currentGroundObject) {
 			if (_currentGroundObject.isStatic) {
 				ParentToNull();
 				if (debugParenting) {
@@ -566,7 +566,7 @@ public abstract class BaseCharacterController : WeightedObject {
 					Debug.Log(base.name + " parented to _currentGroundObject: " + _currentGroundObject.name);
 				}
 			}
-		} else if ((bool)_lastKnownGroundObject) {
+		} else if (_lastKnownGroundObject) {
 			if (_lastKnownGroundObject.isStatic) {
 				ParentToNull();
 				if (debugParenting) {
@@ -735,7 +735,7 @@ public abstract class BaseCharacterController : WeightedObject {
 						state = State.ledge;
 					} else {
 						state = State.steepwall;
-						_roundTop = (bool)hitInfo.collider.GetComponent<RoundTop>();
+						_roundTop = hitInfo.collider.GetComponent<RoundTop>();
 					}
 				} else if (_height >= _character.jumpMin && !mustCrouch) {
 					if (_character.noClimbMask.IncludesLayer(_layer)) {

@@ -342,7 +342,7 @@ public class KidAnim : Anim {
 
 	public void ResumeInteractiveObjectAnimation()
 	{
-		if ((bool)Kid.instance.GetTargetInteractiveObject())
+		if (Kid.instance.GetTargetInteractiveObject())
 		{
 			Kid.instance.GetTargetInteractiveObject().ResumeInteractionAnimation();
 		}
