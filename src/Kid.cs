@@ -329,10 +329,10 @@ public class Kid : MonoBehaviour {
 		_targetTreasure = treasure;
 
 		if(treasure != null) {
-			float distToItem = Vector3.Distance(transform.position, treasure.transform.position);
+			float distToTreasure = Vector3.Distance(transform.position, treasure.transform.position);
 			// Within 0.75 m the pickup starts now; otherwise OnReachedDestination starts it, as for
 			// items.
-			if(distToItem <= _itemInteractionDist) {
+			if(distToTreasure <= _itemInteractionDist) {
 				Debug.Log("Kid is already within range of the treasure");
 				StartCoroutine(PickUpTreasure(treasure));
 			}
@@ -359,7 +359,7 @@ public class Kid : MonoBehaviour {
 
 	#region Kid Behaviors
 	// Handling items
-	IEnumerator PickUpItem(Item i) {
+	IEnumerator PickUpItem(Item item) {
 		SetCanMove(false);
 
 		yield return StartCoroutine(instance.Controller.TurnToFace(Vector3.ProjectOnPlane(GetTargetItem().transform.position - transform.position, Vector3.up)));
@@ -367,20 +367,20 @@ public class Kid : MonoBehaviour {
 		// Not awaited: the kid turns toward the camera while the item shrinks.
 		StartCoroutine(instance.Controller.TurnToFace(Vector3.ProjectOnPlane(TBCameraRig.instance.transform.position - transform.position, Vector3.up)));
 
-		Tween scaleDown = i.transform.DOScale(Vector3.zero, 0.25f);
+		Tween scaleDown = item.transform.DOScale(Vector3.zero, 0.25f);
 		yield return scaleDown.WaitForCompletion();
 
-		i.DisplayTowardCamera();
+		item.DisplayTowardCamera();
 		// Raises the item 2 m and moves it a tenth of the way toward the viewer; e.g. viewer 10 m
 		// away at that height gives a 1 m nudge.
 		_directionToPlayer = (TBCameraRig.instance.GetTBCenter().position - transform.position + Vector3.up * 2) * 0.1f;
-		i.transform.position = transform.position + Vector3.up * 2 + _directionToPlayer;
+		item.transform.position = transform.position + Vector3.up * 2 + _directionToPlayer;
 		// Infinite yoyo bob; killed by DOKill before the item is parented to the kid.
-		i.transform.DOMove(i.transform.position + Vector3.up * 0.25f, 2).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutSine);
-		i.Scale(true, 0.5f);
+		item.transform.DOMove(item.transform.position + Vector3.up * 0.25f, 2).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutSine);
+		item.Scale(true, 0.5f);
 
-		DarkTonic.MasterAudio.MasterAudio.PlaySound3DAtTransform("itm_present_sparkle", i.transform);
-		Transform particles = PoolBoss.SpawnOutsidePool("VFX-Item-Collect-Sparkle", i.transform.position, Quaternion.identity);
+		DarkTonic.MasterAudio.MasterAudio.PlaySound3DAtTransform("itm_present_sparkle", item.transform);
+		Transform particles = PoolBoss.SpawnOutsidePool("VFX-Item-Collect-Sparkle", item.transform.position, Quaternion.identity);
 		particles.LookAt(TBCameraRig.instance.GetTBCenter());
 		particles.FaceCamera();
 		particles.position -= particles.forward * 0.2f;
@@ -388,15 +388,15 @@ public class Kid : MonoBehaviour {
 
 		yield return new WaitForSeconds(2);
 
-		scaleDown = i.Scale(false, 0.5f, -1);
+		scaleDown = item.Scale(false, 0.5f, -1);
 		yield return StartCoroutine(Anim.StashItem());
 		// Only the bob tween is stopped; the particle object itself stays spawned.
 		particles.DOKill();
 		SetCanMove(true);
 
 		// Equip item
-		i.transform.DOKill();
-		i.transform.SetParent(transform);
+		item.transform.DOKill();
+		item.transform.SetParent(transform);
 		EquipItem(GetTargetItem());
 		SetTargetItem(null);
 	}
@@ -525,9 +525,9 @@ public class Kid : MonoBehaviour {
 		transform = _BoneReferences.hips;
 	}
 	public void SpawnObjectInHand(string objectName, bool rightHand, Vector3 localPosition, Vector3 localRotation) {
-		Transform spawnGo = PoolBoss.Spawn(objectName, Vector3.zero, Quaternion.identity, rightHand ? _BoneReferences.rightHand : _BoneReferences.leftHand);
-		spawnGo.localPosition = localPosition;
-		spawnGo.localEulerAngles = localRotation;
+		Transform spawned = PoolBoss.Spawn(objectName, Vector3.zero, Quaternion.identity, rightHand ? _BoneReferences.rightHand : _BoneReferences.leftHand);
+		spawned.localPosition = localPosition;
+		spawned.localEulerAngles = localRotation;
 	}
 	#endregion
 

@@ -163,15 +163,15 @@ public class KidAnim : Anim {
 		}
 	}
 
-	public void SetLadderSpeed(float s)
+	public void SetLadderSpeed(float speed)
 	{
-		_animator.SetFloat(KidAnimHashIDs.ladderSpeedFloat, s);
+		_animator.SetFloat(KidAnimHashIDs.ladderSpeedFloat, speed);
 	}
 
-	public void SetOnLadder(bool b, bool top = false)
+	public void SetOnLadder(bool onLadder, bool top = false)
 	{
-		_animator.SetBool(KidAnimHashIDs.onLadderBool, b);
-		if (b)
+		_animator.SetBool(KidAnimHashIDs.onLadderBool, onLadder);
+		if (onLadder)
 		{
 			_animator.SetBool(KidAnimHashIDs.ladderTopBool, top);
 			_animator.SetTrigger(KidAnimHashIDs.ladderTrigger);
@@ -487,9 +487,9 @@ public class KidAnim : Anim {
 		// of 2 waits for two successive state changes.
 		for (int i = 0; i < states; i++)
 		{
-			int clip = _animator.GetCurrentAnimatorStateInfo(0).fullPathHash;
+			int stateHash = _animator.GetCurrentAnimatorStateInfo(0).fullPathHash;
 			// If the state never changes, this waits forever.
-			while (_animator.GetCurrentAnimatorStateInfo(0).fullPathHash == clip)
+			while (_animator.GetCurrentAnimatorStateInfo(0).fullPathHash == stateHash)
 			{
 				yield return null;
 			}

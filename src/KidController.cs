@@ -174,21 +174,21 @@ public class KidController : BaseCharacterController
 		if(!_destinationTransform || !currentLadder)
 			return 180;
 
-		Vector3 ladderToKidDir = transform.position - _destinationTransform.position;
-		Vector3 ladderToDestDir = transform.position - currentLadder.transform.position;
+		Vector3 destToKidDir = transform.position - _destinationTransform.position;
+		Vector3 ladderToKidDir = transform.position - currentLadder.transform.position;
 
-		return XZAngleDiff(ladderToKidDir, ladderToDestDir);
+		return XZAngleDiff(destToKidDir, ladderToKidDir);
 	}
 
-	void SetOnLadder(bool b, bool top = false)
+	void SetOnLadder(bool onLadder, bool top = false)
 	{
-		_onLadder = b;
-		_Kid.Anim.SetOnLadder(b, top);
+		_onLadder = onLadder;
+		_Kid.Anim.SetOnLadder(onLadder, top);
 	}
 
-	void SetLadderSpeed(float f)
+	void SetLadderSpeed(float speed)
 	{
-		_Kid.Anim.SetLadderSpeed(f);
+		_Kid.Anim.SetLadderSpeed(speed);
 	}
 
 	/// <summary>
