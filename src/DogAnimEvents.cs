@@ -80,13 +80,13 @@ public class DogAnimEvents : MonoBehaviour {
     }
 
     /// <summary>
-    /// Only index 1 has a clip, named "dog_idlebreak_0" + i, so 1 gives "dog_idlebreak_01". Any
+    /// Only index 1 has a clip, named "dog_idlebreak_0" + index, so 1 gives "dog_idlebreak_01". Any
     /// other value plays nothing.
     /// </summary>
-    void PlayIdleBreak(int i) {
-        switch (i) {
+    void PlayIdleBreak(int index) {
+        switch (index) {
             case 1:
-                _audioActor.PlayClip("dog_idlebreak_0" + i.ToString(), false, true);
+                _audioActor.PlayClip("dog_idlebreak_0" + index.ToString(), false, true);
                 break;
             default:
                 break;

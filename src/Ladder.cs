@@ -59,11 +59,11 @@ public class Ladder : MonoBehaviour
         _startingBounds.size = _collider.size;
 
         // Sphere trigger at the top of the ladder
-        SphereCollider cloneSphereCollider = gameObject.AddComponent<SphereCollider>() as SphereCollider;
+        SphereCollider topSphereCollider = gameObject.AddComponent<SphereCollider>() as SphereCollider;
         // InverseTransformPoint converts top to local space because collider centers are local.
-        cloneSphereCollider.center = transform.InverseTransformPoint( top );
-        cloneSphereCollider.radius = _collider.size.x / 2;
-        cloneSphereCollider.isTrigger = true;
+        topSphereCollider.center = transform.InverseTransformPoint( top );
+        topSphereCollider.radius = _collider.size.x / 2;
+        topSphereCollider.isTrigger = true;
     }
 
     public void SetTriggerBounds( int boundsIndex )

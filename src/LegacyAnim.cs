@@ -128,22 +128,22 @@ public abstract class LegacyAnim : MonoBehaviour {
 
 	protected void PlayGroupAsSequence(string groupName, bool queueGroup)
 	{
-		string[] array = _animationGroups[groupName];
+		string[] groupAnims = _animationGroups[groupName];
 		if (queueGroup)
 		{
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < groupAnims.Length; i++)
 			{
 				// Queued mode appends after whatever is playing; the other mode starts the group's
 				// first clip at once.
-				_AnimationComponent.CrossFadeQueued(array[i], 0.2f, QueueMode.CompleteOthers);
+				_AnimationComponent.CrossFadeQueued(groupAnims[i], 0.2f, QueueMode.CompleteOthers);
 			}
 			return;
 		}
 		_AnimationComponent.Stop();
-		_AnimationComponent.Play(array[0]);
-		for (int j = 1; j < array.Length; j++)
+		_AnimationComponent.Play(groupAnims[0]);
+		for (int j = 1; j < groupAnims.Length; j++)
 		{
-			_AnimationComponent.CrossFadeQueued(array[j], 0.2f, QueueMode.CompleteOthers);
+			_AnimationComponent.CrossFadeQueued(groupAnims[j], 0.2f, QueueMode.CompleteOthers);
 		}
 	}
 
