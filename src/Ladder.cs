@@ -59,7 +59,7 @@ public class Ladder : MonoBehaviour
         _startingBounds.size = _collider.size;
 
         // Sphere trigger at the top of the ladder
-        SphereCollider topSphereCollider = gameObject.AddComponent<SphereCollider>() as SphereCollider;
+        SphereCollider topSphereCollider = gameObject.AddComponent<SphereCollider>();
         // InverseTransformPoint converts top to local space because collider centers are local.
         topSphereCollider.center = transform.InverseTransformPoint( top );
         topSphereCollider.radius = _collider.size.x / 2;
