@@ -8,8 +8,6 @@ public class Waypoint : MonoBehaviour
 {
     private void OnDrawGizmos()
     {
-        Transform transform = GetComponent<Transform>();
-
         Gizmos.DrawIcon(transform.position, "enemyWaypointGizmo.png");
     }
 }
