@@ -335,23 +335,23 @@ public abstract class BaseCharacterController : WeightedObject {
 		case FeelerClass.State.drop:
 		{
 			bool foundLanding = false;
-			for (int j = 1; j < _feeler.Count; j++) {
-				_feeler[j].UpdateFeeler();
-				foundLanding |= ((_feeler[j].state != FeelerClass.State.drop) && (_feeler[j].state != FeelerClass.State.ledge));
+			for (int i = 1; i < _feeler.Count; i++) {
+				_feeler[i].UpdateFeeler();
+				foundLanding |= ((_feeler[i].state != FeelerClass.State.drop) && (_feeler[i].state != FeelerClass.State.ledge));
 			}
 			if (!foundLanding) {
 				break;
 			}
-			for (int k = 1; k < _feeler.Count; k++) {
+			for (int i = 1; i < _feeler.Count; i++) {
 				// If the next feeler is walkable the gap counts as small. Feeler 0 takes that
 				// feeler's state and the character keeps walking.
-				if (k == 1 && _feeler[k].walkable) {
-					_feeler[0].IgnoreSmallGap(_feeler[k]);
+				if (i == 1 && _feeler[i].walkable) {
+					_feeler[0].IgnoreSmallGap(_feeler[i]);
 					break;
 				}
 				// Otherwise jump to the first unblocked feeler whose hit is above feeler 0's hit.
-				if (!_feeler[k].blocked && _feeler[k].hitPos.y > _feeler[0].hitPos.y) {
-					JumpTo(_feeler[k].hitPos);
+				if (!_feeler[i].blocked && _feeler[i].hitPos.y > _feeler[0].hitPos.y) {
+					JumpTo(_feeler[i].hitPos);
 					break;
 				}
 			}
@@ -359,14 +359,14 @@ public abstract class BaseCharacterController : WeightedObject {
 		}
 		case FeelerClass.State.ledge:
 		{
-			for (int l = 1; l < _feeler.Count; l++) {
-				_feeler[l].UpdateFeeler();
-				if (l == 1 && _feeler[l].walkable) {
-					_feeler[0].IgnoreSmallGap(_feeler[l]);
+			for (int i = 1; i < _feeler.Count; i++) {
+				_feeler[i].UpdateFeeler();
+				if (i == 1 && _feeler[i].walkable) {
+					_feeler[0].IgnoreSmallGap(_feeler[i]);
 					break;
 				}
-				if (!_feeler[l].blocked) {
-					JumpTo(_feeler[l].hitPos);
+				if (!_feeler[i].blocked) {
+					JumpTo(_feeler[i].hitPos);
 					break;
 				}
 			}
@@ -389,11 +389,11 @@ public abstract class BaseCharacterController : WeightedObject {
 			}
 			// For other steep walls, only the first feeler past the wall matters; jump only if it
 			// is in jump state.
-			for (int m = 1; m < _feeler.Count; m++) {
-				_feeler[m].UpdateFeeler();
-				if (_feeler[m].state != FeelerClass.State.steepwall) {
-					if (_feeler[m].state == FeelerClass.State.jump) {
-						JumpTo(_feeler[m].hitPos);
+			for (int i = 1; i < _feeler.Count; i++) {
+				_feeler[i].UpdateFeeler();
+				if (_feeler[i].state != FeelerClass.State.steepwall) {
+					if (_feeler[i].state == FeelerClass.State.jump) {
+						JumpTo(_feeler[i].hitPos);
 					}
 					break;
 				}

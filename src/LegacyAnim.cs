@@ -69,9 +69,9 @@ public abstract class LegacyAnim : MonoBehaviour {
 			_AnimationComponent.AddClip(animationDefs[i].animClip, animationDefs[i].animName);
 			_AnimationComponent[animationDefs[i].animName].speed = animationDefs[i].animSpeed;
 		}
-		for (int j = 0; j < animationGroups.Length; j++)
+		for (int i = 0; i < animationGroups.Length; i++)
 		{
-			_animationGroups.Add(animationGroups[j].groupName, animationGroups[j].anims);
+			_animationGroups.Add(animationGroups[i].groupName, animationGroups[i].anims);
 		}
 	}
 
@@ -141,9 +141,9 @@ public abstract class LegacyAnim : MonoBehaviour {
 		}
 		_AnimationComponent.Stop();
 		_AnimationComponent.Play(groupAnims[0]);
-		for (int j = 1; j < groupAnims.Length; j++)
+		for (int i = 1; i < groupAnims.Length; i++)
 		{
-			_AnimationComponent.CrossFadeQueued(groupAnims[j], 0.2f, QueueMode.CompleteOthers);
+			_AnimationComponent.CrossFadeQueued(groupAnims[i], 0.2f, QueueMode.CompleteOthers);
 		}
 	}
 
