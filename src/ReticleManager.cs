@@ -853,7 +853,7 @@ public class ReticleManager : MonoBehaviour
             Invoke("StopHoverParticleSound", 0.25f);
         }
         // Clears the tag so the next tagged surface goes through the start branch.
-        _currentObjectTag = "Untagged";
+        _currentObjectTag = _surfaceUntagged;
     }
     private void DisableLeafParticles()
     {
