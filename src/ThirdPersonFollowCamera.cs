@@ -233,7 +233,7 @@ public class ThirdPersonFollowCamera : MonoBehaviour
         if (useProximityDetection == true && _curveEvalValue > 0.05f && _rooted == false)
         {
             RaycastHit hit;
-            if (Physics.Linecast(currPos, _targetCameraPos, out hit, (int)_ProximityManager.proximityMask))
+            if (Physics.Linecast(currPos, _targetCameraPos, out hit, _ProximityManager.proximityMask))
             {
                 _direction = (_targetCameraPos - currPos).normalized;
                 _movementAmount = (_targetCameraPos - hit.point).magnitude;
@@ -249,7 +249,7 @@ public class ThirdPersonFollowCamera : MonoBehaviour
             // The line of sight to a point one unit above the character is blocked. The direction
             // is mirrored about the hit normal and averaged with the proximity correction, and the
             // weight w is pulled halfway toward 1.
-            if (Physics.Linecast(currPos, _kidPos + Vector3.up, out hit, (int)_ProximityManager.proximityMask))
+            if (Physics.Linecast(currPos, _kidPos + Vector3.up, out hit, _ProximityManager.proximityMask))
             {
                 _direction = (_kidPos + Vector3.up - transform.position).normalized;
                 _reflectionDirection = -1 * (2 * (Vector3.Dot(hit.normal, _direction) * hit.normal) - _direction);
