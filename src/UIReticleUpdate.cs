@@ -47,7 +47,6 @@ public class UIReticleUpdate : MonoBehaviour {
 
         if (HasHoveredObject()) {
             Debug.DrawLine(_hit.point, PlayerInput.instance.transform.position, Color.yellow);
-            float distance = Vector3.Distance(_hit.point, PlayerInput.instance.transform.position);
         }
 
     }
