@@ -14,7 +14,7 @@ public class LightCull : MonoBehaviour
     float _cullingDist = 20f;
     float _sqrCullingDist;
     float _startIntensity;
-    float _dist;
+    float _sqrDist;
     bool _withinRange = true;
 
     void Awake()
@@ -44,8 +44,8 @@ public class LightCull : MonoBehaviour
 
     void CheckDistanceToKid()
     {
-        _dist = (transform.position - _Kid.transform.position).sqrMagnitude;
-        bool inRange = _dist < _sqrCullingDist;
+        _sqrDist = (transform.position - _Kid.transform.position).sqrMagnitude;
+        bool inRange = _sqrDist < _sqrCullingDist;
         if (inRange != _withinRange)
         {
             _withinRange = inRange;

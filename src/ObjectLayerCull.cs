@@ -15,7 +15,7 @@ public class ObjectLayerCull : MonoBehaviour
     
     private Transform _Camera;
 	private float _sqrCullingDist;
-    private float _dist;
+    private float _sqrDist;
     /// <summary>
     /// Distances are compared as squares, so with 40 the limit becomes 1600.
     /// </summary>
@@ -54,9 +54,9 @@ public class ObjectLayerCull : MonoBehaviour
     void CheckDistanceToCamera ()
     {
         // Cache the calculated square distance
-        _dist = (transform.position - _Camera.position).sqrMagnitude;
+        _sqrDist = (transform.position - _Camera.position).sqrMagnitude;
 
-        bool inRange = _dist < _sqrCullingDist;
+        bool inRange = _sqrDist < _sqrCullingDist;
 
         if (inRange != _withinRange)
         {

@@ -150,14 +150,14 @@ public class ProximityManager : MonoBehaviour
 		
 		if (numRaysHit > 0)
 		{
-			Vector3 final = (dirSum / numRaysHit).normalized;
+			Vector3 finalDirection = (dirSum / numRaysHit).normalized;
 			// Divides by the total ray count, not by the number of hits. Many weak hits or a few
 			// strong ones both give a modest w.
 			float finalStrength = strengthSquaredSum / _proximityRays.Length;
 			
-			_correctionVector.x = final.x;
-			_correctionVector.y = final.y;
-			_correctionVector.z = final.z;
+			_correctionVector.x = finalDirection.x;
+			_correctionVector.y = finalDirection.y;
+			_correctionVector.z = finalDirection.z;
 			_correctionVector.w = finalStrength;
 		}
 		else

@@ -54,7 +54,7 @@ public class ReticleKidNavArrow : Reticle
 
     #region Private Variables
     private float _maxInteractionDistanceSqr;
-    private float _lastInteractionDistance;
+    private float _lastInteractionDistanceSqr;
     
     private bool _withinRange;
     private bool _allowInteractions = true;
@@ -148,9 +148,9 @@ public class ReticleKidNavArrow : Reticle
             
             // Squared distance avoids a square root and is compared against
             // _maxInteractionDistanceSqr. For example, with a range of 3 the threshold is 9.
-            _lastInteractionDistance = (ReticleManager.instance.transform.position - Kid.instance.transform.position).sqrMagnitude;
+            _lastInteractionDistanceSqr = (ReticleManager.instance.transform.position - Kid.instance.transform.position).sqrMagnitude;
 
-            if (_lastInteractionDistance > _maxInteractionDistanceSqr)
+            if (_lastInteractionDistanceSqr > _maxInteractionDistanceSqr)
             {
                 ToggleWithinRange(false);
             }
@@ -412,18 +412,18 @@ public class ReticleKidNavArrow : Reticle
     {
         while (true)
         {
-            var distance = (ReticleManager.instance.transform.position - Kid.instance.transform.position).sqrMagnitude;
+            var sqrDistance = (ReticleManager.instance.transform.position - Kid.instance.transform.position).sqrMagnitude;
 
             // Beyond the range the arrow fades toward full movingColor. Inside half the squared
             // range it holds at alpha 0.5. Between those, alpha follows the squared ratio: with a
             // range of 4 and a squared distance of 12, alpha becomes 12/16, which is 0.75.
-            if (distance > _maxInteractionDistanceSqr)
+            if (sqrDistance > _maxInteractionDistanceSqr)
             {
                 _kidArrowSpriteRenderer.color = Color.Lerp(_kidArrowSpriteRenderer.color, movingColor,
                     Time.deltaTime * 10);
             }
 
-            else if (distance < _maxInteractionDistanceSqr/2)
+            else if (sqrDistance < _maxInteractionDistanceSqr/2)
             {
                 _kidArrowSpriteRenderer.color = Color.Lerp( _kidArrowSpriteRenderer.color,
                     new Color(movingColor.r, movingColor.g, movingColor.b, 0.5f), Time.deltaTime * 10);
@@ -432,7 +432,7 @@ public class ReticleKidNavArrow : Reticle
             else
             {
 
-                _kidArrowSpriteRenderer.color = Color.Lerp(  _kidArrowSpriteRenderer.color, new Color(movingColor.r, movingColor.g, movingColor.b, distance / _maxInteractionDistanceSqr),
+                _kidArrowSpriteRenderer.color = Color.Lerp(  _kidArrowSpriteRenderer.color, new Color(movingColor.r, movingColor.g, movingColor.b, sqrDistance / _maxInteractionDistanceSqr),
                     Time.deltaTime * 10);
                 
             }
@@ -495,12 +495,12 @@ public class ReticleKidNavArrow : Reticle
             if (i == joystickArrowSprites.Length)
                 i = 0;
 
-            // The integer Random.Range excludes its upper bound, so x is -1 or 0. That gives an
+            // The integer Random.Range excludes its upper bound, so flipRoll is -1 or 0. That gives an
             // even chance of mirroring the arrow horizontally, and the flip applies to the current
             // scale, so it accumulates.
-            var x = Random.Range(-1, 1);
+            var flipRoll = Random.Range(-1, 1);
 
-            if (x < 0)
+            if (flipRoll < 0)
                 scale.x *= -1f;
 
             _kidArrowSpriteRenderer.transform.localScale = scale;

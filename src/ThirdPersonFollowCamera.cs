@@ -283,13 +283,13 @@ public class ThirdPersonFollowCamera : MonoBehaviour
             _kidDirectionFromDeadZoneCenter.Normalize();
         }
         float kidDirDotCamForward = Vector3.Dot(_kidDirectionFromDeadZoneCenter, forward);
-        float clampedKidDirDotForward = kidDirDotCamForward;
+        float signedKidDirDotForward = kidDirDotCamForward;
         kidDirDotCamForward = Mathf.Abs(kidDirDotCamForward);
         // Multipliers are lerped from y, when the character is to the side, to x, when it is
         // straight ahead or behind. With distance 4.5 and the forward defaults, the dead zone runs
         // from 4.5 sideways down to 1.8 straight ahead.
-        float deadZoneDist = distance * (clampedKidDirDotForward >= 0 ? Mathf.Lerp(forwardDeadzoneRadiusMultiplier.y, forwardDeadzoneRadiusMultiplier.x, kidDirDotCamForward) : Mathf.Lerp(backwardDeadzoneRadiusMultiplier.y, backwardDeadzoneRadiusMultiplier.x, kidDirDotCamForward));
-        float maxSpeedDist = distance * (clampedKidDirDotForward >= 0 ? Mathf.Lerp(forwardMaxSpeedRadiusMultiplier.y, forwardMaxSpeedRadiusMultiplier.x, kidDirDotCamForward) : Mathf.Lerp(backwardMaxSpeedRadiusMultiplier.y, backwardMaxSpeedRadiusMultiplier.x, kidDirDotCamForward));
+        float deadZoneDist = distance * (signedKidDirDotForward >= 0 ? Mathf.Lerp(forwardDeadzoneRadiusMultiplier.y, forwardDeadzoneRadiusMultiplier.x, kidDirDotCamForward) : Mathf.Lerp(backwardDeadzoneRadiusMultiplier.y, backwardDeadzoneRadiusMultiplier.x, kidDirDotCamForward));
+        float maxSpeedDist = distance * (signedKidDirDotForward >= 0 ? Mathf.Lerp(forwardMaxSpeedRadiusMultiplier.y, forwardMaxSpeedRadiusMultiplier.x, kidDirDotCamForward) : Mathf.Lerp(backwardMaxSpeedRadiusMultiplier.y, backwardMaxSpeedRadiusMultiplier.x, kidDirDotCamForward));
         // 0 inside the dead zone and 1 at the max-speed radius. Backward and vertical motion can
         // each double it before clamping.
         _curveEvalValue = Mathf.InverseLerp(deadZoneDist, maxSpeedDist, _kidDistFromDeadZoneCenter);
