@@ -35,26 +35,26 @@ public class CameraPoint : MonoBehaviour
 
     public void ToggleRenderers(bool on)
     {
-        for (int a = 0; a < _renderers.Length; a++)
-            _renderers[a].enabled = on;
+        for (int i = 0; i < _renderers.Length; i++)
+            _renderers[i].enabled = on;
     }
 
     public void ToggleColliders(bool on)
     {
-        for (int a = 0; a < _colliders.Length; a++)
-            _colliders[a].enabled = on;
+        for (int i = 0; i < _colliders.Length; i++)
+            _colliders[i].enabled = on;
     }
 
     /// <summary>
     /// Run function when this camera point has been clicked on - tells the managers that the play
     /// wants to select this camera point.
     /// </summary>
-    /// <param name="g"></param>
-    private void OnSelected(GameObject g)
+    /// <param name="go"></param>
+    private void OnSelected(GameObject go)
     {
         // Every camera point receives every selection event, so each filters out selections meant
         // for other objects.
-        if (g != gameObject)
+        if (go != gameObject)
             return;
 
         CameraPointManager.instance.SetActiveCameraPoint(this);

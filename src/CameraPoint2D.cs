@@ -90,14 +90,14 @@ public class CameraPoint2D : MonoBehaviour
 
     public void ToggleRenderers(bool on)
     {
-        for (int a = 0; a < _renderers.Length; a++)
-            _renderers[a].enabled = on;
+        for (int i = 0; i < _renderers.Length; i++)
+            _renderers[i].enabled = on;
     }
 
     public void ToggleColliders(bool on)
     {
-        for (int a = 0; a < _colliders.Length; a++)
-            _colliders[a].enabled = on;
+        for (int i = 0; i < _colliders.Length; i++)
+            _colliders[i].enabled = on;
     }
 
     private void OnBecameVisible()

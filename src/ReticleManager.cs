@@ -145,8 +145,8 @@ public class ReticleManager : MonoBehaviour
         waterParticles.EnableEmission(false);
         waterParticles.gameObject.SetActive(false);
         leafParticles.gameObject.SetActive(false);
-        GameObject duic = Instantiate(daydreamUIController.gameObject);
-        duic.GetComponent<DaydreamUIController>().disableAtStart = true;
+        GameObject uiControllerObject = Instantiate(daydreamUIController.gameObject);
+        uiControllerObject.GetComponent<DaydreamUIController>().disableAtStart = true;
         _reticleVFXTrail = PoolBoss.SpawnInPool("VFX_Reticle_Kid_Nav_Loop", Vector3.zero, Quaternion.identity).GetComponent<ParticleSystem>();
         // Needs ReticlePointer.instance, which the reticlePointer instance set in its own Awake
         // earlier here.
@@ -466,13 +466,13 @@ public class ReticleManager : MonoBehaviour
     /// <summary>
     /// selecting is same as hovering, except it is locked to that object
     /// </summary>
-    /// <param name="g"></param>
-    public void SetSelectedObject(GameObject g)
+    /// <param name="go"></param>
+    public void SetSelectedObject(GameObject go)
     {
         // A previous selection is always cleared first, so passing null works as deselect.
         DeselectObject();
-        _selectedObject = g;
-        if (g == null)
+        _selectedObject = go;
+        if (go == null)
         {
             return;
         }
@@ -494,9 +494,9 @@ public class ReticleManager : MonoBehaviour
     /// set hoveredInteractiveObject (may not be the same as hoveredObject, as with pickups, esp.)
     /// </summary>
     private PlayerInteractiveObject _hoveredInteractiveObject;
-    public void SetHoveredInteractiveObject(PlayerInteractiveObject i)
+    public void SetHoveredInteractiveObject(PlayerInteractiveObject interactiveObject)
     {
-        _hoveredInteractiveObject = i;
+        _hoveredInteractiveObject = interactiveObject;
     }
     public PlayerInteractiveObject GetHoveredInteractiveObject()
     {
@@ -511,9 +511,9 @@ public class ReticleManager : MonoBehaviour
     /// select an interactive object
     /// </summary>
     private PlayerInteractiveObject _selectedInteractiveObject;
-    public void SetSelectedInteractiveObject(PlayerInteractiveObject i)
+    public void SetSelectedInteractiveObject(PlayerInteractiveObject interactiveObject)
     {
-        _selectedInteractiveObject = i;
+        _selectedInteractiveObject = interactiveObject;
     }
     public PlayerInteractiveObject GetSelectedInteractiveObject()
     {
