@@ -101,20 +101,20 @@ public class AmbientSoundController : MonoBehaviour {
 				_ambienceRight = "for_storm_R";
 				break;
 		}
-		PlaySoundResult playSoundResult = DarkTonic.MasterAudio.MasterAudio.PlaySound3DFollowTransform(_ambienceLeft, _ambienceLeftObject);
-		PlaySoundResult playSoundResult2 = DarkTonic.MasterAudio.MasterAudio.PlaySound3DFollowTransform(_ambienceRight, _ambienceRightObject);
+		PlaySoundResult newLeft = DarkTonic.MasterAudio.MasterAudio.PlaySound3DFollowTransform(_ambienceLeft, _ambienceLeftObject);
+		PlaySoundResult newRight = DarkTonic.MasterAudio.MasterAudio.PlaySound3DFollowTransform(_ambienceRight, _ambienceRightObject);
 		// New tracks start silent and fade in over 0.5 seconds while the old ones fade out over
 		// the same time.
-		playSoundResult2.ActingVariation.AdjustVolume(0f);
-		playSoundResult.ActingVariation.AdjustVolume(0f);
+		newRight.ActingVariation.AdjustVolume(0f);
+		newLeft.ActingVariation.AdjustVolume(0f);
 		_oldLeft = _ambienceLeftSoundResult;
 		_oldRight = _ambienceRightSoundResult;
 		_oldLeft.ActingVariation.FadeOutNow(0.5f);
 		_oldRight.ActingVariation.FadeOutNow(0.5f);
-		playSoundResult2.ActingVariation.FadeToVolume(1f, 0.5f);
-		playSoundResult.ActingVariation.FadeToVolume(1f, 0.5f);
-		_ambienceLeftSoundResult = playSoundResult;
-		_ambienceRightSoundResult = playSoundResult2;
+		newRight.ActingVariation.FadeToVolume(1f, 0.5f);
+		newLeft.ActingVariation.FadeToVolume(1f, 0.5f);
+		_ambienceLeftSoundResult = newLeft;
+		_ambienceRightSoundResult = newRight;
 		// The old tracks are stopped after 1 second, leaving a margin past the 0.5 second fade.
 		Invoke("StopOldTracks", 1f);
 	}
