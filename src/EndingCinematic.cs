@@ -72,13 +72,13 @@ public class EndingCinematic : MonoBehaviour
 	public void Play()
 	{
 		PlayerInput.instance.SetCanPause(false);
-		Transform transform = Kid.instance.transform;
+		Transform kidTransform = Kid.instance.transform;
 		MasterAudio.FadePlaylistToVolume(0f, 1f);
 		ScriptedSequence.PlayNextActionGroup();
 		// SetUpdate(true) makes the tweens run on unscaled time, so the kid still reaches its mark
 		// even while SlowTime has time scaled down.
-		transform.DOMove(kidStartingPoint.position, 1f).SetEase(Ease.Linear).SetUpdate<Tweener>(true);
-		transform.DORotate(kidStartingPoint.eulerAngles, 1f).SetEase(Ease.Linear).SetUpdate<Tweener>(true);
+		kidTransform.DOMove(kidStartingPoint.position, 1f).SetEase(Ease.Linear).SetUpdate<Tweener>(true);
+		kidTransform.DORotate(kidStartingPoint.eulerAngles, 1f).SetEase(Ease.Linear).SetUpdate<Tweener>(true);
 		Kid.instance.Anim.PlayEndingCinematic();
 		MasterAudio.TriggerNextPlaylistClip();
 		MasterAudio.FadePlaylistToVolume(1f, 0f);
