@@ -218,13 +218,13 @@ public class TutorialSequences : MonoBehaviour {
                 if(displayPositions[0].transform == null) {
                     break;
                 }
-                InteractionIcon icon2 = displayPositions[0].transform.gameObject.GetComponent<KidTreasure>().GetInteractionIcon();
-                float t = 0.0f;
+                InteractionIcon treasureIcon = displayPositions[0].transform.gameObject.GetComponent<KidTreasure>().GetInteractionIcon();
+                float waitTime = 0.0f;
                 // Gives up waiting after 10 seconds of game time and shows the prompt even if the
                 // kid is still out of range.
-                while (!icon2.IsInKidRange()) {
-                    t += Time.deltaTime;
-                    if(t > 10.0f) {
+                while (!treasureIcon.IsInKidRange()) {
+                    waitTime += Time.deltaTime;
+                    if(waitTime > 10.0f) {
                         break;
                     }
                     yield return null;
@@ -232,8 +232,8 @@ public class TutorialSequences : MonoBehaviour {
 
                 TutorialMessage.instance.ShowTutorialMessage(I2.Loc.ScriptLocalization.Get("Tutorial_InteractionIconUsage_01"), displayPositions[1].transform.position,
                     TutorialMessage.BubbleSize.Small, TutorialMessage.TextPosition.Middle);
-                TutorialLine.instance.DrawLine(icon2.actionIconRenderer.transform);
-                while (icon2.gameObject.activeSelf) {
+                TutorialLine.instance.DrawLine(treasureIcon.actionIconRenderer.transform);
+                while (treasureIcon.gameObject.activeSelf) {
                     yield return null;
                 }
                 TutorialMessage.instance.HideTutorialMessage();
