@@ -149,11 +149,11 @@ public class CinematicIntroSequence : CinematicSequence
 				environmentAtlases[i].sharedMaterial.SetFloat(_shaderWhiteoutAmount, 1f);
 				environmentAtlases[i].sharedMaterial.SetVector(_shaderWorldVector, environmentAtlases[0].transform.position);
 			}
-			PlaySoundResult res = MasterAudio.PlaySound3DAtTransform("Cinematic_WindLoop", transform);
+			PlaySoundResult windLoop = MasterAudio.PlaySound3DAtTransform("Cinematic_WindLoop", transform);
 			// The wind loop's variation is silenced one frame after it starts and then faded in
 			// over 2 s.
 			yield return null;
-			res.ActingVariation.AdjustVolume(0f);
+			windLoop.ActingVariation.AdjustVolume(0f);
 			MasterAudio.FadeSoundGroupToVolume("Cinematic_WindLoop", 1f, 2f);
 			yield return new WaitForSeconds(2f);
 			PrineVia.TBFade.FadeIn(2f);
@@ -281,33 +281,33 @@ public class CinematicIntroSequence : CinematicSequence
 		{
 			_fadeCompletion = x;
 		}, 0.55f, 7f).SetEase(Ease.InQuad);
-		float particleFloat = 1f;
-		float particlePositionFloat = 0.9f;
+		float particleRadius = 1f;
+		float particleZPosition = 0.9f;
 		float handParticlesEmissionRate = 50f;
-		float handParticleSizeFloat = 0.025f;
+		float handParticleSize = 0.025f;
 		StartCoroutine(FadeReveal());
 		DOTween.To(() => handParticlesEmissionRate, delegate(float x)
 		{
 			handParticlesEmissionRate = x;
 		}, 300f, 7f).SetEase(Ease.InQuad);
-		DOTween.To(() => particleFloat, delegate(float x)
+		DOTween.To(() => particleRadius, delegate(float x)
 		{
-			particleFloat = x;
+			particleRadius = x;
 		}, 5f, 7f).SetEase(Ease.InQuad);
-		DOTween.To(() => particlePositionFloat, delegate(float x)
+		DOTween.To(() => particleZPosition, delegate(float x)
 		{
-			particlePositionFloat = x;
+			particleZPosition = x;
 		}, 0f, 7f).SetEase(Ease.InQuad);
-		DOTween.To(() => handParticleSizeFloat, delegate(float x)
+		DOTween.To(() => handParticleSize, delegate(float x)
 		{
-			handParticleSizeFloat = x;
+			handParticleSize = x;
 		}, 0.2f, 7f).SetEase(Ease.InQuad);
 		while (!_isFaded)
 		{
-			handFormingVFX.transform.localScale = Vector3.one * handParticleSizeFloat;
+			handFormingVFX.transform.localScale = Vector3.one * handParticleSize;
 			handFormingVFX.SetEmissionRate(handParticlesEmissionRate);
 			CinematicFadeSphere.instance.SetFade(_fadeCompletion);
-			CinematicFadeSphere.instance.SetParticles(particleFloat, particlePositionFloat);
+			CinematicFadeSphere.instance.SetParticles(particleRadius, particleZPosition);
 			yield return null;
 		}
 		PoolBoss.Despawn(handFormingVFX.transform);
