@@ -68,18 +68,18 @@ public class CinematicFadeSphere : MonoBehaviour {
         material.SetColor(_shaderColorInt, color);
     }
 
-    public void SetFade(float f) {
+    public void SetFade(float fade) {
 
-        material.SetFloat(_shaderFadeInt, f);
+        material.SetFloat(_shaderFadeInt, fade);
 
     }
 
-    public void SetParticles(float f, float p) {
+    public void SetParticles(float radius, float zPosition) {
 
         // Radii below 0.5 are ignored, and the position is only moved along with a radius change.
-        if (f >= 0.5f) {
-            _shapeModule.radius = f;
-            _particleSystem.transform.localPosition = new Vector3(0, 0, p);
+        if (radius >= 0.5f) {
+            _shapeModule.radius = radius;
+            _particleSystem.transform.localPosition = new Vector3(0, 0, zPosition);
         }
 
     }
