@@ -38,7 +38,7 @@ public class CinematicFadeSphere : MonoBehaviour {
         material = GetComponent<Renderer>().sharedMaterial;
         SetFade(0.58f);
 
-        _canvas = (Canvas)this.GetComponentInChildren<Canvas>();
+        _canvas = GetComponentInChildren<Canvas>();
         _particleSystem = GetComponentInChildren<ParticleSystem>();
 
         if (_particleSystem != null) {
