@@ -20,8 +20,8 @@ using UnityEngine.UI;
         MeshRenderer _skyboxRenderer;
         Material _skyboxMat;
         int _skyColorHash;
-        int _skyHorizonHolorHash;
-        Color _tweenSkycolor;
+        int _skyHorizonColorHash;
+        Color _tweenSkyColor;
         Color _tweenHorizonColor;
 
         private void Start()
@@ -33,7 +33,7 @@ using UnityEngine.UI;
             // shared material asset alone.
             _skyboxMat = new Material(_skyboxRenderer.material);
             _skyboxRenderer.material = _skyboxMat;
-            _tweenSkycolor = _skyboxMat.GetColor(skyColorHash);
+            _tweenSkyColor = _skyboxMat.GetColor(skyColorHash);
             _tweenHorizonColor = _skyboxMat.GetColor(skyHorizonColorHash);
         }
 
