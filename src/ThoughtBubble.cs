@@ -38,10 +38,10 @@ public class ThoughtBubble : MonoBehaviour
         _showBubbleSequence = DOTween.Sequence();
         // All three tweens start together under Join; staggered delays of 0, 0.125 and 0.25 s give
         // the popping cascade.
-        Tween tween = smallBubble.DOScale(1.0f, 0.5f).SetEase(Ease.OutQuad).OnStart(PlayBubbleAppearSound);
-        Tween tween2 = medBubble.DOScale(1.0f, 0.5f).SetDelay(0.125f).SetEase(Ease.OutQuad).OnStart(PlayBubbleAppearSound);
-        Tween tween3 = largeBubble.DOScale(1.0f, 0.5f).SetDelay(0.25f).SetEase(Ease.OutQuad).OnStart(PlayBubbleAppearSound);
-        _showBubbleSequence.Append(tween).Join(tween2).Join(tween3);
+        Tween smallTween = smallBubble.DOScale(1.0f, 0.5f).SetEase(Ease.OutQuad).OnStart(PlayBubbleAppearSound);
+        Tween medTween = medBubble.DOScale(1.0f, 0.5f).SetDelay(0.125f).SetEase(Ease.OutQuad).OnStart(PlayBubbleAppearSound);
+        Tween largeTween = largeBubble.DOScale(1.0f, 0.5f).SetDelay(0.25f).SetEase(Ease.OutQuad).OnStart(PlayBubbleAppearSound);
+        _showBubbleSequence.Append(smallTween).Join(medTween).Join(largeTween);
         // Rewinding stops the new sequence from playing at once; it runs only through Show.
         _showBubbleSequence.Rewind();
     }
