@@ -135,9 +135,9 @@ public class MainMenuController : MonoBehaviour
                 StartCoroutine(MainMenuFlowRoutine());
                 break;
             case MainMenuScreens.None:
-                // A lastLevelCompleted of 0 means no level is done yet, so the game begins at
+                // A lastLevelCompleted of None means no level is done yet, so the game begins at
                 // Forest01 and a new-game event is sent; any other value resumes at the world map.
-                if ((int)SessionManager.instance.GetSessionData().lastLevelCompleted == 0)
+                if (SessionManager.instance.GetSessionData().lastLevelCompleted == SceneLookup.ImaginaryFriendScene.None)
                 {
                     TBAnalytics.SendEvent("OnNewGameStarted", new System.Collections.Generic.Dictionary<string, object>() { { "DeviceLanguage", Application.systemLanguage.ToString() }, { "KidType", SessionManager.instance.GetKidType().ToString() }, { "GameLangauge", TBGameSettings.playerSettings.languageFull.ToString() } });
                     TBManagers.instance.SceneManager.ChangeScene(SceneLookup.GetSceneFilename(SceneLookup.ImaginaryFriendScene.Forest01), 1.5f, true);

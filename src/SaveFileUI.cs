@@ -243,7 +243,7 @@ public class SaveFileUI : MonoBehaviour
 
             // A session with no completed level goes to character selection; any other goes to the
             // save view.
-            if((int)SessionManager.instance.GetSessionData().lastLevelCompleted == 0)
+            if(SessionManager.instance.GetSessionData().lastLevelCompleted == SceneLookup.ImaginaryFriendScene.None)
             {
                 MainMenuController.instance.SetTargetScreen(MainMenuController.MainMenuScreens.KidSelect);
             }
