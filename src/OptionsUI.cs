@@ -19,7 +19,7 @@ public class OptionsUI : MonoBehaviour
     private PlaySoundResult         _sliderSound;
     private EventSystem             _eventSystem;
 
-    private WaitForSeconds          _waitRoutine = new WaitForSeconds(0.2f);
+    private WaitForSeconds          _scribbleWait = new WaitForSeconds(0.2f);
     private Coroutine               _scribbleRoutine;
 
     private bool _selectionWasMade;
@@ -138,7 +138,7 @@ public class OptionsUI : MonoBehaviour
             }
             fill.transform.localScale = scale;
 
-            yield return _waitRoutine;
+            yield return _scribbleWait;
         }
     }
 
