@@ -20,16 +20,16 @@ public class ScriptedKidHelper : MonoBehaviour
         Kid.instance.SetCanControl( val );
     }
 
-    public void SetDestinationTransform( Transform t )
+    public void SetDestinationTransform( Transform destination )
     {
         // The false flag keeps the current facing on arrival, unlike
         // SetDestinationTransformAndOrient; 0.2 is passed in both.
-        Kid.instance.Controller.SetDestinationTransform( t, false, 0.2f );
+        Kid.instance.Controller.SetDestinationTransform( destination, false, 0.2f );
 	}
 
-    public void SetDestinationTransformAndOrient( Transform t )
+    public void SetDestinationTransformAndOrient( Transform destination )
     {
-        Kid.instance.Controller.SetDestinationTransform( t, true, 0.2f );
+        Kid.instance.Controller.SetDestinationTransform( destination, true, 0.2f );
 	}
 
     public void ClearDestinationTransform()
