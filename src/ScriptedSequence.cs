@@ -98,14 +98,14 @@ public class ScriptedSequence : MonoBehaviour {
 		}
 	}
 
-	public void PlayNextActionGroupConditionally (Condition c) {
-		if (c == null) {
+	public void PlayNextActionGroupConditionally (Condition condition) {
+		if (condition == null) {
 			PlayNextActionGroup ();
 			Debug.LogError ("Condition parameter was null. Consider using PlayNextActionGroup () instead.");
 			return;
 		}
 
-		if (c.IsMet ()) {
+		if (condition.IsMet ()) {
 			PlayNextActionGroup ();
 		}
 	}
