@@ -77,9 +77,9 @@ public class SessionManager : MonoBehaviour
 		return true;
 	}
 
-	public void SetHandedness( bool right )
+	public void SetHandedness( bool rightHanded )
 	{
-		_sessionSaveData.rightHanded = right;
+		_sessionSaveData.rightHanded = rightHanded;
 	}
 
 	public void SetLevelUnlocked( SceneLookup.ImaginaryFriendScene level )
