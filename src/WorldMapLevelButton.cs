@@ -84,9 +84,9 @@ public class WorldMapLevelButton : MonoBehaviour
     /// Has to run before a click, IsLocked aside; OnClick, ForceUnlock and HasUnlockedTreasure read
     /// _sceneSaveData without a null check.
     /// </summary>
-    public void SetLevelButtonData(SceneLookup.SceneSaveData data, string ID, string displayName)
+    public void SetLevelButtonData(SceneLookup.SceneSaveData data, string levelID, string displayName)
     {
-        _levelID = ID;
+        _levelID = levelID;
         _sceneSaveData = data;
         _sceneDisplayName = displayName;
     }
