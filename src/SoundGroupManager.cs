@@ -39,7 +39,7 @@ public class SoundGroupManager : PresetManager
 
 	DynamicSoundGroupCreator _kidSounds;
 	
-	//flags for dynamically loaded grups
+	//flags for dynamically loaded groups
 	bool _loadedSessionSounds;
 	bool _loadedKidSounds;
 	bool _loadedInteractionSounds;
