@@ -46,8 +46,6 @@ public class LevelEndTrigger : MonoBehaviour {
 	}
 	
 	void OnDrawGizmos () {
-		Transform transform = GetComponent<Transform>();
-		
 		Gizmos.matrix = transform.localToWorldMatrix;
 		
 		BoxCollider collider = GetComponent<BoxCollider>();
