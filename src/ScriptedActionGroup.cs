@@ -19,8 +19,8 @@ public class ScriptedActionGroup : MonoBehaviour {
 	bool _complete;
 
 	void Awake () {
-		// Includes actions on inactive children? No: GetComponentsInChildren without true skips
-		// inactive ones, so disabled children never play.
+		// GetComponentsInChildren without true skips inactive children, so disabled children never
+		// play.
 		_actions = GetComponentsInChildren<ScriptedAction> ();
 	}
 
