@@ -333,7 +333,7 @@ public static class ObjectMovementFX
         if (substance == SubstanceType.None)
             return;
 
-        var result = MasterAudio.PlaySound3DAtTransform(GetSoundGroup(substance).grabSound, soundSource, 1f);
+        MasterAudio.PlaySound3DAtTransform(GetSoundGroup(substance).grabSound, soundSource, 1f);
     }
 
     public static PlaySoundResult PlayMovementLoop(Transform soundSource, SubstanceType substance)
@@ -343,8 +343,7 @@ public static class ObjectMovementFX
         if (substance == SubstanceType.None)
             return null;
 
-        var result = MasterAudio.PlaySound3DFollowTransform(GetSoundGroup(substance).movementLoop, soundSource, 1f);
-        return result;
+        return MasterAudio.PlaySound3DFollowTransform(GetSoundGroup(substance).movementLoop, soundSource, 1f);
     }
 
     public static void PlayReleaseSound(Transform soundSource, SubstanceType substance)
@@ -352,7 +351,7 @@ public static class ObjectMovementFX
         if (substance == SubstanceType.None)
             return;
 
-        var result = MasterAudio.PlaySound3DAtTransform(GetSoundGroup(substance).releaseSound, soundSource, 1f);
+        MasterAudio.PlaySound3DAtTransform(GetSoundGroup(substance).releaseSound, soundSource, 1f);
     }
 
     public static void PlayBounceSound(Transform soundSource, SubstanceType substance)
@@ -360,7 +359,7 @@ public static class ObjectMovementFX
         if (substance == SubstanceType.None)
             return;
 
-        var result = MasterAudio.PlaySound3DAtTransform(GetSoundGroup(substance).bounceSound, soundSource, 1f);
+        MasterAudio.PlaySound3DAtTransform(GetSoundGroup(substance).bounceSound, soundSource, 1f);
     }
 
     /// <summary>
