@@ -77,10 +77,10 @@ public abstract class ConnectedObject : MonoBehaviour {
     void PopulateInteractiveObjectsList()
     {
         for (int i = 0; i < goals.Length; i++) {
-            PlayerInteractiveObject _temp = goals[i].goal.GetInteractiveObject();
+            PlayerInteractiveObject interactiveObject = goals[i].goal.GetInteractiveObject();
             // Null objects are skipped and objects shared by several goals are listed once.
-            if (_temp != null && !_interactiveObjects.Contains(_temp)) {
-                _interactiveObjects.Add(_temp);
+            if (interactiveObject != null && !_interactiveObjects.Contains(interactiveObject)) {
+                _interactiveObjects.Add(interactiveObject);
             }
         }
     }
@@ -91,10 +91,10 @@ public abstract class ConnectedObject : MonoBehaviour {
     /// </summary>
     protected virtual void OnProgressUpdated(Goal g, float progress)
     {
-        float tempProgress = 0;
+        float progressSum = 0;
         for (int i = 0; i < goals.Length; i++) {
             _goalsProgress[i] = goals[i].goal.GetProgress(goals[i].goalIndex);
-            tempProgress += goals[i].goal.GetProgress(goals[i].goalIndex);
+            progressSum += goals[i].goal.GetProgress(goals[i].goalIndex);
             
         }
         // Effects follow the speed of the first interactive object only.
@@ -102,7 +102,7 @@ public abstract class ConnectedObject : MonoBehaviour {
             PlayFXOnMovement(_interactiveObjects[0].GetNormalizedSpeed());
         }
         // An empty goals array divides zero by zero and gives NaN.
-        _totalProgress = tempProgress / goals.Length;
+        _totalProgress = progressSum / goals.Length;
         
         
     }
