@@ -104,13 +104,13 @@ public class MoverConnectedObject : ConnectedObject {
                 break;
             case MovementType.Waypoint:
                 // Segment index from total progress; at 0.6 with 4 waypoints it is 2.
-                int _currentWaypoint = Mathf.FloorToInt(_totalProgress / _incrementAmount);
+                int currentWaypoint = Mathf.FloorToInt(_totalProgress / _incrementAmount);
                 // At full progress the index equals the waypoint count and the object is not
                 // moved.
-                if (_currentWaypoint < waypoints.Length)
+                if (currentWaypoint < waypoints.Length)
                 {
                     // Remaps the total progress inside the segment's thresholds.
-                    transform.localPosition = Vector3.Lerp(_waypoints[_currentWaypoint], _waypoints[_currentWaypoint + 1], MathHelpers.Remap01(_totalProgress, _thresholds[_currentWaypoint], _thresholds[_currentWaypoint + 1]));
+                    transform.localPosition = Vector3.Lerp(_waypoints[currentWaypoint], _waypoints[currentWaypoint + 1], MathHelpers.Remap01(_totalProgress, _thresholds[currentWaypoint], _thresholds[currentWaypoint + 1]));
                 }
                 break;
         }

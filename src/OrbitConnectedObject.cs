@@ -8,9 +8,9 @@ public class OrbitConnectedObject : ConnectedObject {
         base.OnProgressUpdated(g, progress);
         // Turns by the change in total progress since the last update, so orbiting is relative and
         // builds up.
-        float _delta = _totalProgress - _lastProgress;
+        float delta = _totalProgress - _lastProgress;
         // A full 0..1 sweep turns rotationDegrees about g's position on world up.
-        transform.RotateAround(g.transform.position, UnityEngine.Vector3.up,  rotationDegrees * _delta);
+        transform.RotateAround(g.transform.position, UnityEngine.Vector3.up,  rotationDegrees * delta);
         _lastProgress = _totalProgress;
     }
 }

@@ -23,12 +23,12 @@ public class SplineConnectedObject : ConnectedObject {
         if (faceForwardAlongSpline) {
             // Looks 0.3 units ahead, turned into alpha by dividing by curve length; a 3 unit curve
             // adds 0.1.
-            float _offsetAmount = _totalProgress + ConvertDistanceToAlphaDelta(0.3f, _SplineFollow.Targets[0].shape);
+            float offsetAmount = _totalProgress + ConvertDistanceToAlphaDelta(0.3f, _SplineFollow.Targets[0].shape);
             // The same offset and modifier as the target are applied, so the look point matches
             // the follow position.
-            _offsetAmount = (_offsetAmount + _SplineFollow.Targets[0].offset) * _SplineFollow.Targets[0].modifier;
-            Vector3 _lookAhead = _SplineFollow.Targets[0].shape.transform.TransformPoint(_SplineFollow.Targets[0].shape.InterpCurve3D(0, _offsetAmount, true));
-            transform.LookAt(_lookAhead);
+            offsetAmount = (offsetAmount + _SplineFollow.Targets[0].offset) * _SplineFollow.Targets[0].modifier;
+            Vector3 lookAhead = _SplineFollow.Targets[0].shape.transform.TransformPoint(_SplineFollow.Targets[0].shape.InterpCurve3D(0, offsetAmount, true));
+            transform.LookAt(lookAhead);
         }
 
     }
