@@ -22,7 +22,7 @@ public class Handle : MonoBehaviour
     /// Compared against squared distances to avoid a square root each frame; 0.75 gives 0.5625.
     /// </summary>
     private float _sqrMaxReticleDist;
-    private float _distanceToReticle;
+    private float _sqrDistanceToReticle;
     private bool _hovered;
     private Vector3 _lockedScale = new Vector3(0.5f, 1f, 0.5f);
 
@@ -319,14 +319,14 @@ public class Handle : MonoBehaviour
         }
 
         // the handle art should always face the reticle (distance doesn't really matter)
-        _distanceToReticle = (transform.position - ReticleManager.instance.transform.position).sqrMagnitude;
+        _sqrDistanceToReticle = (transform.position - ReticleManager.instance.transform.position).sqrMagnitude;
         if (_handleArt != null) _handleArt.transform.FaceCamera();
         // Ratio of squared distances; HandleArt clamps it to 0.5..1, e.g. half the max distance
         // gives 0.25, clamped to 0.5.
-        if (_handleArt != null) _handleArt.UpdateRenderer(_distanceToReticle / _sqrMaxReticleDist);
+        if (_handleArt != null) _handleArt.UpdateRenderer(_sqrDistanceToReticle / _sqrMaxReticleDist);
     
         // check if we're close enough to the reticle
-        if (_distanceToReticle <= _sqrMaxReticleDist)
+        if (_sqrDistanceToReticle <= _sqrMaxReticleDist)
         {
             // close, are we the closest?
             if (_InteractiveObject.GetClosestHandle() != this)
