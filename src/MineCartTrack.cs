@@ -436,11 +436,11 @@ public class MineCartTrack : MonoBehaviour
     float DistanceBetweenPointAndClosestPointOnSpline(Vector3 point, MegaShape trackPiece, ref float trackPieceAlpha)
     {
         int nearestSeg = 0;
-        Vector3 nearestPoint = Vector3.zero;
+        Vector3 nearestTangent = Vector3.zero;
 
         // 50 is passed to MegaShapes' nearest-point search; alpha comes back through the ref
         // argument.
-        Vector3 closestPointOnSpline = trackPiece.FindNearestPointWorld(point, 50, ref nearestSeg, ref nearestPoint, ref trackPieceAlpha);
+        Vector3 closestPointOnSpline = trackPiece.FindNearestPointWorld(point, 50, ref nearestSeg, ref nearestTangent, ref trackPieceAlpha);
         return Vector3.Distance(point, closestPointOnSpline);
     }
 
