@@ -14,8 +14,8 @@ public class ClearTrigger : StateMachineBehaviour
     [Visibility("onStateExit", true)]
     public string triggerToClearOnExit;
 
-    private int _triggerToClearOnEnter;
-    private int _triggerToClearOnExit;
+    private int _triggerToClearOnEnterHash;
+    private int _triggerToClearOnExitHash;
 
     /// <summary>
     /// Names are hashed only for the events that are enabled. Toggling onStateEnter or onStateExit
@@ -25,11 +25,11 @@ public class ClearTrigger : StateMachineBehaviour
     {
         if (onStateEnter)
         {
-            _triggerToClearOnEnter = Animator.StringToHash(triggerToClearOnEnter);
+            _triggerToClearOnEnterHash = Animator.StringToHash(triggerToClearOnEnter);
         }
         if (onStateExit)
         {
-            _triggerToClearOnExit = Animator.StringToHash(triggerToClearOnExit);
+            _triggerToClearOnExitHash = Animator.StringToHash(triggerToClearOnExit);
         }
     }
 
@@ -43,7 +43,7 @@ public class ClearTrigger : StateMachineBehaviour
 
     private void StateEnter(Animator a)
     {
-        a.ResetTrigger(_triggerToClearOnEnter);
+        a.ResetTrigger(_triggerToClearOnEnterHash);
     }
 
     public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
@@ -56,6 +56,6 @@ public class ClearTrigger : StateMachineBehaviour
 
     private void StateExit(Animator a)
     {
-        a.ResetTrigger(_triggerToClearOnExit);
+        a.ResetTrigger(_triggerToClearOnExitHash);
     }
 }
