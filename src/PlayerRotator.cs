@@ -470,15 +470,15 @@ public class PlayerRotator : PlayerInteractiveObject {
 
 				// calculate all negative orientations
 				if (rotationParameters.minRotationAmount < 0) {
-					for (int temp = i; temp < i+_negativeOrientationsCount; temp++) {
-						_lockableOrientations[temp] = Quaternion.AngleAxis(_negativeAngleDelta*(float)(temp-i+1), rotationParameters.GetRotationAxis()) * transform.rotation;
+					for (int slot = i; slot < i+_negativeOrientationsCount; slot++) {
+						_lockableOrientations[slot] = Quaternion.AngleAxis(_negativeAngleDelta*(float)(slot-i+1), rotationParameters.GetRotationAxis()) * transform.rotation;
 					}
 					i = i + _negativeOrientationsCount;
 				}
 				// calculate all positive orientations
 				if (rotationParameters.maxRotationAmount > 0) {
-					for (int temp = i; temp < i+_positiveOrientationsCount; temp++) {
-						_lockableOrientations[temp] = Quaternion.AngleAxis(_positiveAngleDelta*(float)(temp-i+1), rotationParameters.GetRotationAxis()) * transform.rotation;
+					for (int slot = i; slot < i+_positiveOrientationsCount; slot++) {
+						_lockableOrientations[slot] = Quaternion.AngleAxis(_positiveAngleDelta*(float)(slot-i+1), rotationParameters.GetRotationAxis()) * transform.rotation;
 					}
 					// Setting this to the full count marks every slot as written.
 					i = lockableOrientationsCount;
@@ -491,7 +491,7 @@ public class PlayerRotator : PlayerInteractiveObject {
 		_vectorToPlayer = PlayerInput.instance.transform.position - transform.position;	
         // This is a point straight below the pivot, at twice the handle's distance from it, and
         // the vector runs from there to the player.
-        Vector3 pLinHToSwitchVector = (PlayerInput.instance.transform.position - (transform.position + (_closestHandle.transform.position - transform.position).magnitude * 2f * Vector3.down));
+        Vector3 belowPivotToPlayer = (PlayerInput.instance.transform.position - (transform.position + (_closestHandle.transform.position - transform.position).magnitude * 2f * Vector3.down));
         Debug.DrawLine(PlayerInput.instance.transform.position, transform.position + (_closestHandle.transform.position - transform.position).magnitude * 2f * Vector3.down, Color.magenta, Time.deltaTime);
 		_vectorToPlayer = Vector3.ProjectOnPlane(_vectorToPlayer, Vector3.up);
 		_lateralAxis = Vector3.ProjectOnPlane(rotationParameters.GetRotationAxis(), Vector3.up);
@@ -508,7 +508,7 @@ public class PlayerRotator : PlayerInteractiveObject {
         }
         else if (_angleBetweenPlayerAndAxis >=75f && _angleBetweenPlayerAndAxis <= 90f && !_canRotateWithKidOnPlatform)
         {
-            _interactionPlane = new Plane(pLinHToSwitchVector.normalized, _closestHandle.transform.position);
+            _interactionPlane = new Plane(belowPivotToPlayer.normalized, _closestHandle.transform.position);
         }
         else
         {
