@@ -645,7 +645,7 @@ public class PlayerInteractiveObject : InteractiveObject
         return _normalizedSpeed;
     }
 
-    protected void SetDangerZonesSelected(bool b)
+    protected void SetDangerZonesSelected(bool selected)
     {
         // Runs the migration of the old single dangerZone field into the list before the list is
         // used, at runtime as well as in the editor.
@@ -653,7 +653,7 @@ public class PlayerInteractiveObject : InteractiveObject
         for (int i = 0; i < dangerZones.Count; i++)
         {
             if(dangerZones[i])
-                dangerZones[i].SetSelected(b);
+                dangerZones[i].SetSelected(selected);
         }
     }
     protected bool KidInsideDangerZone()

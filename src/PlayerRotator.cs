@@ -614,11 +614,11 @@ public class PlayerRotator : PlayerInteractiveObject {
 		}
 	}
 
-    public void SetBaseGroundLayerRecursively(bool b) {
+    public void SetBaseGroundLayerRecursively(bool ground) {
         if (!baseObject) {
             return;
         }
-        GameObject_extensions.SetLayerRecursively(baseObject.gameObject, b ? Layers.ground : Layers.obstacles);
+        GameObject_extensions.SetLayerRecursively(baseObject.gameObject, ground ? Layers.ground : Layers.obstacles);
     }
 
     // Validation
