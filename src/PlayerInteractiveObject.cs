@@ -468,31 +468,31 @@ public class PlayerInteractiveObject : InteractiveObject
 
     protected Handle CalcClosestHandle()
     {
-        float tmpD;
-        float closestD = float.PositiveInfinity;
-        Handle closestH = null;
+        float sqrDist;
+        float closestSqrDist = float.PositiveInfinity;
+        Handle closestHandle = null;
 
         for (int i = 0; i < _Handles.Length; i++)
         {
             // Squared distance is enough to order the handles and avoids a square root.
-            tmpD = (ReticleManager.instance.transform.position - _Handles[i].transform.position).sqrMagnitude;
-            if (tmpD < closestD)
+            sqrDist = (ReticleManager.instance.transform.position - _Handles[i].transform.position).sqrMagnitude;
+            if (sqrDist < closestSqrDist)
             {
-                closestD = tmpD;
-                closestH = _Handles[i];
+                closestSqrDist = sqrDist;
+                closestHandle = _Handles[i];
             }
         }
 
-        if (closestH != null)
+        if (closestHandle != null)
         {
             // If the nearest handle is of the wrong type, the result is null rather than the
             // nearest handle of the right type. The two types are compared by enum member name.
-            if (closestH.handleType.ToString() != _interactionType.ToString())
+            if (closestHandle.handleType.ToString() != _interactionType.ToString())
             {
                 return null;
             }
         }
-        return closestH;
+        return closestHandle;
     }
 
     protected void HighlightHandles(bool on)
