@@ -486,8 +486,8 @@ public class PlayerInteractiveObject : InteractiveObject
         if (closestHandle != null)
         {
             // If the nearest handle is of the wrong type, the result is null rather than the
-            // nearest handle of the right type. The two types are compared by enum member name.
-            if (closestHandle.handleType.ToString() != _interactionType.ToString())
+            // nearest handle of the right type.
+            if (closestHandle.handleType != _interactionType)
             {
                 return null;
             }
@@ -978,8 +978,7 @@ public class PlayerInteractiveObject : InteractiveObject
     }
     
     /// <summary>
-    /// CalcClosestHandle compares handle types with these by name, so member names have to match
-    /// the handle type names.
+    /// Kind of interaction of an object, and of the handles (Handle.handleType) it answers to.
     /// </summary>
     public enum Type
     {
