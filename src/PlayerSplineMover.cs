@@ -314,7 +314,7 @@ public class PlayerSplineMover : PlayerInteractiveObject
             // Otherwise
             else
             {
-                Debug.DrawRay(transform.position, transform.transform.forward * _progressDirection * 3, Color.blue, Time.deltaTime);
+                Debug.DrawRay(transform.position, transform.forward * _progressDirection * 3, Color.blue, Time.deltaTime);
                 
                 // Set the vector to reticle to the one projected onto the moving direction, to ignore any motion not in that direction
                 _directionToReticle = Vector3.Project(_directionToReticle, directionOfMovement * movementDirectionSign);
