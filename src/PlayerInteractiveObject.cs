@@ -410,8 +410,7 @@ public class PlayerInteractiveObject : InteractiveObject
         // object's position.
         Vector3 normal = -transform.GetAxisDirection(Axis.X, _reticleAxisLockSpace);
         float d = -Vector3.Dot(normal, transform.position);
-        Plane p = new Plane(normal, d);
-        return p;
+        return new Plane(normal, d);
     }
 
     private Handle[] FindHandles()
