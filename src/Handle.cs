@@ -76,14 +76,14 @@ public class Handle : MonoBehaviour
 
     private void InitHandle()
     {
-        // find our object manager
-        PlayerInteractiveObject[] objManagers = GetComponentsInParent<PlayerInteractiveObject>();
+        // find our interactive object
+        PlayerInteractiveObject[] interactiveObjects = GetComponentsInParent<PlayerInteractiveObject>();
         // Last matching parent wins when several share the handle type.
-        for (int i = 0; i < objManagers.Length; i++)
+        for (int i = 0; i < interactiveObjects.Length; i++)
         {
-            if (objManagers[i].GetInteractionType() == handleType)
+            if (interactiveObjects[i].GetInteractionType() == handleType)
             {
-                _InteractiveObject = objManagers[i];
+                _InteractiveObject = interactiveObjects[i];
             }
         }
        
