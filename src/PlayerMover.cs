@@ -62,7 +62,7 @@ public class PlayerMover : PlayerInteractiveObject {
 
 	private Vector3[] _lockablePositions;
 	private float _actualAmtMovedThisFrame;
-	private Vector3 lateralDirectionToHandle;
+	private Vector3 _lateralDirectionToHandle;
 	private bool _handleAbovePlayer;
 	private Plane _interactionPlane;
 	private Vector3 _vectorToPlayer;
@@ -164,7 +164,7 @@ public class PlayerMover : PlayerInteractiveObject {
 			MoverHoverGuide.instance.MatchMoverBounds(this);
 		}
 
-		lateralDirectionToHandle = Vector3.ProjectOnPlane((_closestHandle.transform.position - TBCameraRig.instance.transform.position), Vector3.up);
+		_lateralDirectionToHandle = Vector3.ProjectOnPlane((_closestHandle.transform.position - TBCameraRig.instance.transform.position), Vector3.up);
 		_handleAbovePlayer = _closestHandle.transform.position.y > PlayerInput.instance.transform.position.y;
 
 		// An elastic mover may still be springing back; grabbing it must stop both the release
