@@ -23,7 +23,7 @@ public class MoverHoverGuide : MonoBehaviour {
         Vector3 middle  = (start + end) / 2;
         Vector3 scale   = defaultBounds;
         // Default z is 0.2, so z becomes distanceLimit; a limit of 2 gives z 2.
-        scale.z *= mover.movementParameters.distanceLimit / 0.2f;
+        scale.z *= mover.movementParameters.distanceLimit / defaultBounds.z;
 
         // correctly orient the particle emitter
         Vector3 mvmAxis = mover.transform.parent.TransformDirection( mover.movementParameters.GetMovementAxis() );
