@@ -410,8 +410,7 @@ public class PlayerInteractiveObject : InteractiveObject
         // object's position.
         Vector3 normal = -transform.GetAxisDirection(Axis.X, _reticleAxisLockSpace);
         float d = -Vector3.Dot(normal, transform.position);
-        Plane p = new Plane(normal, d);
-        return p;
+        return new Plane(normal, d);
     }
 
     private Handle[] FindHandles()
@@ -468,31 +467,31 @@ public class PlayerInteractiveObject : InteractiveObject
 
     protected Handle CalcClosestHandle()
     {
-        float tmpD;
-        float closestD = float.PositiveInfinity;
-        Handle closestH = null;
+        float sqrDist;
+        float closestSqrDist = float.PositiveInfinity;
+        Handle closestHandle = null;
 
         for (int i = 0; i < _Handles.Length; i++)
         {
             // Squared distance is enough to order the handles and avoids a square root.
-            tmpD = (ReticleManager.instance.transform.position - _Handles[i].transform.position).sqrMagnitude;
-            if (tmpD < closestD)
+            sqrDist = (ReticleManager.instance.transform.position - _Handles[i].transform.position).sqrMagnitude;
+            if (sqrDist < closestSqrDist)
             {
-                closestD = tmpD;
-                closestH = _Handles[i];
+                closestSqrDist = sqrDist;
+                closestHandle = _Handles[i];
             }
         }
 
-        if (closestH != null)
+        if (closestHandle != null)
         {
             // If the nearest handle is of the wrong type, the result is null rather than the
-            // nearest handle of the right type. The two types are compared by enum member name.
-            if (closestH.handleType.ToString() != _interactionType.ToString())
+            // nearest handle of the right type.
+            if (closestHandle.handleType != _interactionType)
             {
                 return null;
             }
         }
-        return closestH;
+        return closestHandle;
     }
 
     protected void HighlightHandles(bool on)
@@ -645,7 +644,7 @@ public class PlayerInteractiveObject : InteractiveObject
         return _normalizedSpeed;
     }
 
-    protected void SetDangerZonesSelected(bool b)
+    protected void SetDangerZonesSelected(bool selected)
     {
         // Runs the migration of the old single dangerZone field into the list before the list is
         // used, at runtime as well as in the editor.
@@ -653,7 +652,7 @@ public class PlayerInteractiveObject : InteractiveObject
         for (int i = 0; i < dangerZones.Count; i++)
         {
             if(dangerZones[i])
-                dangerZones[i].SetSelected(b);
+                dangerZones[i].SetSelected(selected);
         }
     }
     protected bool KidInsideDangerZone()
@@ -978,8 +977,7 @@ public class PlayerInteractiveObject : InteractiveObject
     }
     
     /// <summary>
-    /// CalcClosestHandle compares handle types with these by name, so member names have to match
-    /// the handle type names.
+    /// Kind of interaction of an object, and of the handles (Handle.handleType) it answers to.
     /// </summary>
     public enum Type
     {
