@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-/// <summary>Follow camera, camera zones, fail and respawn, ladders, climbing, platforms (issue 6).</summary>
+/// <summary>Follow camera, camera zones, fail and respawn, ladders, climbing, platforms.</summary>
 public class CameraTests
 {
     static Transform Target(Vector3 position)

@@ -9,7 +9,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The cinematics (issue 12). Each test adds the cinematic to a level as its scene file would.</summary>
+/// <summary>The cinematics. Each test adds the cinematic to a level as its scene file would.</summary>
 public class CinematicTests : System.IDisposable
 {
     readonly List<string> Log = new List<string>();

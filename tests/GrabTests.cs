@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 8: the objects the player grabs in the level (host/LevelGrabObjects.cs), played with the
+/// The objects the player grabs in the level (tests/Level/LevelGrabObjects.cs), played with the
 /// controller as the player does: aim at a handle, click, move the aim, release.
 /// </summary>
 public class GrabTests : IDisposable

@@ -9,7 +9,7 @@ using Xunit;
 using Scene = SceneLookup.ImaginaryFriendScene;
 
 /// <summary>
-/// Items, imaginary items, the level's treasure, the treasure viewer and the handheld mini-game (issues 13, 22).
+/// Items, imaginary items, the level's treasure, the treasure viewer and the handheld mini-game.
 /// </summary>
 public class ItemTests
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Junkyard machines and mine-cart tracks (issue 10).</summary>
+/// <summary>Junkyard machines and mine-cart tracks.</summary>
 public class JunkyardTests
 {
     static Play Junkyard() => PuzzleTests.Level("Junkyard01");

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-/// <summary>The kid's animation, emotions, look-at and pointing, footsteps and state behaviours (issue 7).</summary>
+/// <summary>The kid's animation, emotions, look-at and pointing, footsteps and state behaviours.</summary>
 public class KidAnimTests : IDisposable
 {
     readonly Play _play = new Play();

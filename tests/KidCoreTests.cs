@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
-/// <summary>Gameplay core (issue 5): the reticle, click to walk, the kid, the pause menu.</summary>
+/// <summary>Gameplay core: the reticle, click to walk, the kid, the pause menu.</summary>
 public class KidCoreTests
 {
     /// <summary>Points the controller so the pointer ray from PlayerInput passes through target.</summary>

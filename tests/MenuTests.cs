@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 using Scene = SceneLookup.ImaginaryFriendScene;
 
-/// <summary>Issue 3: the main menu, the save slots and the options, from the start.</summary>
+/// <summary>The main menu, the save slots and the options, from the start.</summary>
 public class MenuTests
 {
     /// <summary>Starts the game as the host does and lets the title screen slide in.</summary>

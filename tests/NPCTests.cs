@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 11: the level's NPCs (host/LevelNPCs.cs): the dog, the patrolling spider, the crow, the track's danger zone.
+/// The level's NPCs (tests/Level/LevelNPCs.cs): the dog, the patrolling spider, the crow, the track's danger zone.
 /// </summary>
 public class NPCTests
 {

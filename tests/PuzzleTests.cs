@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Objects the kid operates, triggered objects, conditions, charges and lamps (issue 9).</summary>
+/// <summary>Objects the kid operates, triggered objects, conditions, charges and lamps.</summary>
 public class PuzzleTests
 {
     public static Play Level(string scene)

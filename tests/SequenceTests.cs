@@ -7,7 +7,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
-/// Scripted sequences and tutorials (issue 12).
+/// Scripted sequences and tutorials.
 /// </summary>
 public class SequenceTests
 {

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using Scene = SceneLookup.ImaginaryFriendScene;
 
-/// <summary>Issue 4: the world map and the level end.</summary>
+/// <summary>The world map and the level end.</summary>
 public class WorldMapTests
 {
     /// <summary>Chooses save slot 0 as the menu does (a girl's save), completes the given levels in it and saves.</summary>
