@@ -12,10 +12,10 @@ namespace DG.Tweening
         {
             if (t <= 0f) return 0f;
             if (t >= 1f) return 1f;
-            return Evaluate0(ease, t);
+            return EvaluateUnclamped(ease, t);
         }
 
-        static float Evaluate0(Ease ease, float t)
+        static float EvaluateUnclamped(Ease ease, float t)
         {
             switch (ease)
             {
@@ -41,7 +41,7 @@ namespace DG.Tweening
                 case Ease.InCirc: return 1f - (float)Math.Sqrt(1f - t * t);
                 case Ease.OutCirc: { float u = t - 1f; return (float)Math.Sqrt(1f - u * u); }
                 case Ease.InOutCirc: return InOut(Ease.InCirc, t);
-                case Ease.InElastic: return 1f - Evaluate0(Ease.OutElastic, 1f - t);
+                case Ease.InElastic: return 1f - EvaluateUnclamped(Ease.OutElastic, 1f - t);
                 case Ease.OutElastic: return t == 0f ? 0f : (float)Math.Pow(2, -10 * t) * (float)Math.Sin((t - 0.075f) * TwoPi / 0.3f) + 1f;
                 case Ease.InOutElastic: return InOut(Ease.InElastic, t);
                 case Ease.InBack: return t * t * ((Back + 1f) * t - Back);
@@ -50,13 +50,13 @@ namespace DG.Tweening
                 case Ease.InBounce: return 1f - OutBounce(1f - t);
                 case Ease.OutBounce: return OutBounce(t);
                 case Ease.InOutBounce: return t < 0.5f ? 0.5f * (1f - OutBounce(1f - 2f * t)) : 0.5f * OutBounce(2f * t - 1f) + 0.5f;
-                default: return Evaluate0(Ease.OutQuad, t);
+                default: return EvaluateUnclamped(Ease.OutQuad, t);
             }
         }
 
         /// <summary>First half runs the "in" curve, second half its mirror.</summary>
         static float InOut(Ease inEase, float t) =>
-            t < 0.5f ? 0.5f * Evaluate0(inEase, 2f * t) : 1f - 0.5f * Evaluate0(inEase, 2f - 2f * t);
+            t < 0.5f ? 0.5f * EvaluateUnclamped(inEase, 2f * t) : 1f - 0.5f * EvaluateUnclamped(inEase, 2f - 2f * t);
 
         static float OutBounce(float t)
         {

@@ -8,7 +8,7 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
-        static Tweener V3(Component target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration, bool snapping = false)
+        static Tweener Vector3Tween(Component target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration, bool snapping = false)
         {
             Vector3 start = default;
             return DOTween.Make(() => { start = get(); return (end - start).magnitude; }, a =>
@@ -19,7 +19,7 @@ namespace DG.Tweening
             }, duration, target);
         }
 
-        static Tweener F(Component target, Func<float> get, Action<float> set, float end, float duration, bool snapping = false)
+        static Tweener FloatTween(Component target, Func<float> get, Action<float> set, float end, float duration, bool snapping = false)
         {
             float start = 0f;
             return DOTween.Make(() => { start = get(); return Math.Abs(end - start); }, a =>
@@ -29,7 +29,7 @@ namespace DG.Tweening
             }, duration, target);
         }
 
-        static Tweener C(object target, Func<Color> get, Action<Color> set, Color end, float duration, bool alphaOnly = false)
+        static Tweener ColorTween(object target, Func<Color> get, Action<Color> set, Color end, float duration, bool alphaOnly = false)
         {
             Color start = default;
             return DOTween.Make(() => { start = get(); return 0f; }, a =>
@@ -42,25 +42,25 @@ namespace DG.Tweening
 
         // Transform
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
-            V3(target, () => target.position, v => target.position = v, endValue, duration, snapping);
+            Vector3Tween(target, () => target.position, v => target.position = v, endValue, duration, snapping);
 
         public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false) =>
-            F(target, () => target.position.y, y => { Vector3 p = target.position; p.y = y; target.position = p; }, endValue, duration, snapping);
+            FloatTween(target, () => target.position.y, y => { Vector3 p = target.position; p.y = y; target.position = p; }, endValue, duration, snapping);
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
-            V3(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, snapping);
+            Vector3Tween(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, snapping);
 
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false) =>
-            F(target, () => target.localPosition.x, x => { Vector3 p = target.localPosition; p.x = x; target.localPosition = p; }, endValue, duration, snapping);
+            FloatTween(target, () => target.localPosition.x, x => { Vector3 p = target.localPosition; p.x = x; target.localPosition = p; }, endValue, duration, snapping);
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration) =>
-            V3(target, () => target.localScale, v => target.localScale = v, endValue, duration);
+            Vector3Tween(target, () => target.localScale, v => target.localScale = v, endValue, duration);
 
         public static Tweener DOScale(this Transform target, float endValue, float duration) =>
             target.DOScale(new Vector3(endValue, endValue, endValue), duration);
 
         public static Tweener DOScaleY(this Transform target, float endValue, float duration) =>
-            F(target, () => target.localScale.y, y => { Vector3 s = target.localScale; s.y = y; target.localScale = s; }, endValue, duration);
+            FloatTween(target, () => target.localScale.y, y => { Vector3 s = target.localScale; s.y = y; target.localScale = s; }, endValue, duration);
 
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
             Rotate(target, false, endValue, duration, mode);
@@ -167,32 +167,32 @@ namespace DG.Tweening
 
         // SpriteRenderer
         public static Tweener DOColor(this SpriteRenderer target, Color endValue, float duration) =>
-            C(target, () => target.color, c => target.color = c, endValue, duration);
+            ColorTween(target, () => target.color, c => target.color = c, endValue, duration);
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration) =>
-            C(target, () => target.color, c => target.color = c, WithAlpha(target.color, endValue), duration, true);
+            ColorTween(target, () => target.color, c => target.color = c, WithAlpha(target.color, endValue), duration, true);
 
         // Material
         public static Tweener DOColor(this Material target, Color endValue, string property, float duration) =>
-            C(target, () => target.GetColor(property), c => target.SetColor(property, c), endValue, duration);
+            ColorTween(target, () => target.GetColor(property), c => target.SetColor(property, c), endValue, duration);
 
         // Light
         public static Tweener DOIntensity(this Light target, float endValue, float duration) =>
-            F(target, () => target.intensity, v => target.intensity = v, endValue, duration);
+            FloatTween(target, () => target.intensity, v => target.intensity = v, endValue, duration);
 
         // AudioSource
         public static Tweener DOPitch(this AudioSource target, float endValue, float duration) =>
-            F(target, () => target.pitch, v => target.pitch = v, endValue, duration);
+            FloatTween(target, () => target.pitch, v => target.pitch = v, endValue, duration);
 
         // UI
         public static Tweener DOColor(this Graphic target, Color endValue, float duration) =>
-            C(target, () => target.color, c => target.color = c, endValue, duration);
+            ColorTween(target, () => target.color, c => target.color = c, endValue, duration);
 
         public static Tweener DOFade(this Graphic target, float endValue, float duration) =>
-            C(target, () => target.color, c => target.color = c, WithAlpha(target.color, endValue), duration, true);
+            ColorTween(target, () => target.color, c => target.color = c, WithAlpha(target.color, endValue), duration, true);
 
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) =>
-            F(target, () => target.alpha, v => target.alpha = v, endValue, duration);
+            FloatTween(target, () => target.alpha, v => target.alpha = v, endValue, duration);
 
         static Color WithAlpha(Color c, float a) { c.a = a; return c; }
     }

@@ -107,7 +107,7 @@ namespace UnityEngine
         readonly Dictionary<AvatarIKGoal, Quaternion> m_IKRot = new Dictionary<AvatarIKGoal, Quaternion>();
         readonly Dictionary<AvatarIKGoal, float> m_IKPosW = new Dictionary<AvatarIKGoal, float>();
         readonly Dictionary<AvatarIKGoal, float> m_IKRotW = new Dictionary<AvatarIKGoal, float>();
-        float m_Manual;
+        float m_ManualTime;
 
         // ---- stand-in records a test can read (not Unity API) ----
         /// <summary>Every trigger set, in order (hashes), even if later reset.</summary>
@@ -121,9 +121,9 @@ namespace UnityEngine
 
         public static int StringToHash(string name) => NameHash.Of(name);
 
-        float Now => (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time) + m_Manual;
+        float Now => (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time) + m_ManualTime;
         /// <summary>Advances the animator's clock by deltaTime (as a manual evaluation would).</summary>
-        public void Update(float deltaTime) => m_Manual += deltaTime;
+        public void Update(float deltaTime) => m_ManualTime += deltaTime;
         public void Rebind() { m_Floats.Clear(); m_Ints.Clear(); m_Bools.Clear(); m_Triggers.Clear(); m_Layers.Clear(); m_Layers.Add(new Layer { weight = 1f }); }
 
         // ---- parameters ----
@@ -152,7 +152,7 @@ namespace UnityEngine
         public void ResetTrigger(int id) => m_Triggers.Remove(id);
 
         // ---- layers and states ----
-        Layer L(int layer)
+        Layer LayerAt(int layer)
         {
             if (layer < 0) layer = 0;
             while (m_Layers.Count <= layer) m_Layers.Add(new Layer());
@@ -160,12 +160,12 @@ namespace UnityEngine
         }
         public int layerCount => m_Layers.Count;
         public string GetLayerName(int layer) => layer == 0 ? "Base Layer" : "Layer " + layer;
-        public void SetLayerWeight(int layer, float weight) => L(layer).weight = weight;
-        public float GetLayerWeight(int layer) => L(layer).weight;
+        public void SetLayerWeight(int layer, float weight) => LayerAt(layer).weight = weight;
+        public float GetLayerWeight(int layer) => LayerAt(layer).weight;
 
         void Enter(int layer, string name, int hash, float normalizedTime, float fadeSeconds)
         {
-            Layer l = L(layer);
+            Layer l = LayerAt(layer);
             if (name == null) name = NameHash.NameOf(hash);
             int shortH = hash, fullH = hash;
             if (name != null)
@@ -207,12 +207,12 @@ namespace UnityEngine
             return new AnimatorStateInfo { m_Short = s, m_FullPath = f, m_Normalized = norm, m_Length = len, m_Speed = 1f, m_Loop = ClipOf(s)?.isLooping ?? false };
         }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info(L(layerIndex), false, Now);
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => Info(L(layerIndex), true, Now);
-        public bool IsInTransition(int layerIndex) { var l = L(layerIndex); return Now < l.fadeStart + l.fadeDuration; }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info(LayerAt(layerIndex), false, Now);
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => Info(LayerAt(layerIndex), true, Now);
+        public bool IsInTransition(int layerIndex) { var l = LayerAt(layerIndex); return Now < l.fadeStart + l.fadeDuration; }
         public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
         {
-            var l = L(layerIndex);
+            var l = LayerAt(layerIndex);
             if (!IsInTransition(layerIndex)) return default;
             return new AnimatorTransitionInfo { m_FullPath = l.fullHash, m_Duration = l.fadeDuration, m_Normalized = (Now - l.fadeStart) / l.fadeDuration };
         }

@@ -146,17 +146,17 @@ namespace UnityEngine
         internal static void StandInFixedStep()
         {
             var now = new Dictionary<(int, int), Pair>();
-            var cols = new List<Collider>();
-            foreach (var c in Object.FindObjectsOfType<Collider>()) if (c.IsLive) cols.Add(c);
-            int n = cols.Count;
+            var colliders = new List<Collider>();
+            foreach (var c in Object.FindObjectsOfType<Collider>()) if (c.IsLive) colliders.Add(c);
+            int n = colliders.Count;
             var bodies = new Rigidbody[n];
             var boxes = new Bounds[n];
-            for (int i = 0; i < n; i++) { bodies[i] = cols[i].attachedRigidbody; boxes[i] = cols[i].WorldBounds(); }
+            for (int i = 0; i < n; i++) { bodies[i] = colliders[i].attachedRigidbody; boxes[i] = colliders[i].WorldBounds(); }
             for (int i = 0; i < n; i++)
                 for (int j = i + 1; j < n; j++)
                 {
                     if (!Shapes.AabbOverlap(boxes[i], boxes[j])) continue;
-                    Collider a = cols[i], b = cols[j];
+                    Collider a = colliders[i], b = colliders[j];
                     Rigidbody ra = bodies[i], rb = bodies[j];
                     if (ReferenceEquals(a.gameObject, b.gameObject) || (ra is object && ReferenceEquals(ra, rb))) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
@@ -166,12 +166,12 @@ namespace UnityEngine
                     if (!moving || !Shapes.Overlap(a, b)) continue;
                     now[Key(a, b)] = new Pair { a = a, b = b, trigger = trigger };
                 }
-            var cols2 = new List<Collider2D>();
-            foreach (var c in Object.FindObjectsOfType<Collider2D>()) if (c.IsLive) cols2.Add(c);
-            for (int i = 0; i < cols2.Count; i++)
-                for (int j = i + 1; j < cols2.Count; j++)
+            var colliders2D = new List<Collider2D>();
+            foreach (var c in Object.FindObjectsOfType<Collider2D>()) if (c.IsLive) colliders2D.Add(c);
+            for (int i = 0; i < colliders2D.Count; i++)
+                for (int j = i + 1; j < colliders2D.Count; j++)
                 {
-                    Collider2D a = cols2[i], b = cols2[j];
+                    Collider2D a = colliders2D[i], b = colliders2D[j];
                     if (a.gameObject == b.gameObject) continue;
                     Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                     if (ra != null && ra == rb) continue;
@@ -205,7 +205,7 @@ namespace UnityEngine
             object arg = p.trigger ? other : MakeCollision((Collider)self, (Collider)other);
             var go = ((Component)self).gameObject;
             go.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
-            Component body = self is Collider c3 ? c3.attachedRigidbody : ((Collider2D)self).attachedRigidbody;
+            Component body = self is Collider collider ? collider.attachedRigidbody : ((Collider2D)self).attachedRigidbody;
             if (body != null && body.gameObject != go) body.gameObject.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
         }
 
