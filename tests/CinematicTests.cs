@@ -13,7 +13,7 @@ using Xunit;
 public class CinematicTests : System.IDisposable
 {
     readonly List<string> Log = new List<string>();
-    void OnLog(string m, string s, LogType t) { Log.Add(m); }
+    void OnLog(string message, string stackTrace, LogType type) { Log.Add(message); }
     public CinematicTests() { Application.logMessageReceived += OnLog; }
     public void Dispose() { Application.logMessageReceived -= OnLog; }
 
@@ -23,7 +23,7 @@ public class CinematicTests : System.IDisposable
 
     bool Played(string sound) { return Log.Exists(m => m.StartsWith("MasterAudio: play '" + sound + "'")); }
 
-    static GameObject Obj(string name, Transform parent = null, Vector3 position = default)
+    static GameObject NewObject(string name, Transform parent = null, Vector3 position = default)
     {
         GameObject g = new GameObject(name);
         g.transform.SetParent(parent, false);
@@ -31,24 +31,24 @@ public class CinematicTests : System.IDisposable
         return g;
     }
 
-    static DynamicSoundGroupCreator Sounds(string name) { return Obj(name).AddComponent<DynamicSoundGroupCreator>(); }
+    static DynamicSoundGroupCreator Sounds(string name) { return NewObject(name).AddComponent<DynamicSoundGroupCreator>(); }
 
     static Renderer Atlas(string name, Transform parent)
     {
-        MeshRenderer r = Obj(name, parent).AddComponent<MeshRenderer>();
+        MeshRenderer r = NewObject(name, parent).AddComponent<MeshRenderer>();
         r.sharedMaterial = new Material((Shader)null);
         return r;
     }
 
     static CinematicFadeSphere FadeSphere()
     {
-        GameObject sphere = Obj("CinematicFadeSphere");
+        GameObject sphere = NewObject("CinematicFadeSphere");
         sphere.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = "FadeSphere" };
-        GameObject canvas = Obj("Canvas", sphere.transform);
+        GameObject canvas = NewObject("Canvas", sphere.transform);
         canvas.AddComponent<Canvas>();
-        Obj("Particles", sphere.transform).AddComponent<ParticleSystem>();
+        NewObject("Particles", sphere.transform).AddComponent<ParticleSystem>();
         CinematicFadeSphere fade = sphere.AddComponent<CinematicFadeSphere>();
-        fade.circleImage = Obj("Circle", canvas.transform).AddComponent<Image>();
+        fade.circleImage = NewObject("Circle", canvas.transform).AddComponent<Image>();
         return fade;
     }
 
@@ -57,39 +57,39 @@ public class CinematicTests : System.IDisposable
     static CinematicIntroSequence Intro()
     {
         FadeSphere();
-        ParticleSystem vfx = Obj("VFX_HandForming").AddComponent<ParticleSystem>();
+        ParticleSystem vfx = NewObject("VFX_HandForming").AddComponent<ParticleSystem>();
         vfx.gameObject.SetActive(false);
         PoolBoss.Instance.AddPoolingGroup(new List<PoolBossItem> { new PoolBossItem { prefabTransform = vfx.transform } });
 
-        CinematicIntroSequence intro = Obj("CinematicIntro").AddComponent<CinematicIntroSequence>();
+        CinematicIntroSequence intro = NewObject("CinematicIntro").AddComponent<CinematicIntroSequence>();
         intro.sharedSounds = Sounds("SharedSounds");
         intro.boySounds = Sounds("BoySounds");
         intro.girlSounds = Sounds("GirlSounds");
-        CameraZone panelZone = Obj("StoryPanelZone", null, new Vector3(0f, 50f, 0f)).AddComponent<CameraZone>();
+        CameraZone panelZone = NewObject("StoryPanelZone", null, new Vector3(0f, 50f, 0f)).AddComponent<CameraZone>();
         panelZone.disableWhenNotActive = false;
-        intro.storyPanelSequence = Obj("StoryPanels", panelZone.transform).AddComponent<StoryPanelSequence>();
+        intro.storyPanelSequence = NewObject("StoryPanels", panelZone.transform).AddComponent<StoryPanelSequence>();
         intro.storyPanelSequence.panelDuration = 3f;
-        Obj("Panel1", intro.storyPanelSequence.transform).SetActive(false);
-        Obj("Panel2", intro.storyPanelSequence.transform).SetActive(false);
-        intro.introZone = Obj("IntroZone", LevelScene.ZoneA, new Vector3(0f, 0f, -2f)).AddComponent<CameraZone>();
+        NewObject("Panel1", intro.storyPanelSequence.transform).SetActive(false);
+        NewObject("Panel2", intro.storyPanelSequence.transform).SetActive(false);
+        intro.introZone = NewObject("IntroZone", LevelScene.ZoneA, new Vector3(0f, 0f, -2f)).AddComponent<CameraZone>();
 
-        GameObject trees = Obj("Trees");
+        GameObject trees = NewObject("Trees");
         Atlas("TreeAtlas", trees.transform);
         intro.atlasGroups = new[] { trees };
         intro.environmentAtlases = new[] { trees.GetComponentInChildren<Renderer>() };
         intro.whiteoutAtlasMaterials = new[] { new Material((Shader)null) { name = "Whiteout" } };
         intro.targetEnvironmentAtlases = new[] { Atlas("ForestAtlas", intro.transform) };
-        intro.environmentContainers = new[] { Obj("Rocks") };
+        intro.environmentContainers = new[] { NewObject("Rocks") };
 
-        intro.raiseHandSequence = Obj("RaiseHandTutorial").AddComponent<TutorialSequences>();
+        intro.raiseHandSequence = NewObject("RaiseHandTutorial").AddComponent<TutorialSequences>();
         intro.raiseHandSequence.sequence = TutorialSequences.Sequence.RaiseHand;
-        intro.waveSequence = Obj("WaveTutorial").AddComponent<TutorialSequences>();
+        intro.waveSequence = NewObject("WaveTutorial").AddComponent<TutorialSequences>();
         intro.waveSequence.sequence = TutorialSequences.Sequence.WaveAtKid;
         intro.movementSequence = Object.FindObjectOfType<TutorialSequences>();
         intro.movementSequence.startOnLoad = false;
         foreach (TutorialSequences t in new[] { intro.raiseHandSequence, intro.waveSequence })
             t.displayPositions = intro.movementSequence.displayPositions;
-        intro.startTreeCollider = Obj("StartTree", null, new Vector3(-2f, 0f, 3f)).AddComponent<BoxCollider>();
+        intro.startTreeCollider = NewObject("StartTree", null, new Vector3(-2f, 0f, 3f)).AddComponent<BoxCollider>();
         intro.startTreeCollider.enabled = false;
         return intro;
     }
@@ -154,10 +154,10 @@ public class CinematicTests : System.IDisposable
         ForestEndingSequence storm = null;
         Engine.Loading(() =>
         {
-            Obj("skyDome").AddComponent<MeshRenderer>().material = new Material((Shader)null) { name = "Sky" };
-            Obj("DaydreamRenderer").AddComponent<DaydreamRenderer>();
-            storm = Obj("ForestEndingSequence").AddComponent<ForestEndingSequence>();
-            storm.rainSystem = Obj("Rain");
+            NewObject("skyDome").AddComponent<MeshRenderer>().material = new Material((Shader)null) { name = "Sky" };
+            NewObject("DaydreamRenderer").AddComponent<DaydreamRenderer>();
+            storm = NewObject("ForestEndingSequence").AddComponent<ForestEndingSequence>();
+            storm.rainSystem = NewObject("Rain");
             storm.rainSystem.SetActive(false);
             storm.distantThunderColor = Color.gray;
         });
@@ -190,28 +190,28 @@ public class CinematicTests : System.IDisposable
         EndingCinematic ending = null;
         Engine.Loading(() =>
         {
-            ending = Obj("EndingCinematic").AddComponent<EndingCinematic>();
+            ending = NewObject("EndingCinematic").AddComponent<EndingCinematic>();
             ending.gameObject.AddComponent<TriggeredAudio>().soundGroupName = "ending_slowmo";
             ending.boySounds = Sounds("BoyEndingSounds");
             ending.girlSounds = Sounds("GirlEndingSounds");
-            ending.kidStartingPoint = Obj("KidMark", null, new Vector3(1f, 0f, 3f)).transform;
-            ending.selfieLocation = Obj("SelfieSpot", null, new Vector3(1f, 1.2f, 5f)).transform;
+            ending.kidStartingPoint = NewObject("KidMark", null, new Vector3(1f, 0f, 3f)).transform;
+            ending.selfieLocation = NewObject("SelfieSpot", null, new Vector3(1f, 1.2f, 5f)).transform;
             ending.timeEaseIn = ending.timeEaseOut = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-            ending.ScriptedSequence = Obj("EndingSequence").AddComponent<ScriptedSequence>();
-            Obj("Wait", ending.ScriptedSequence.transform).AddComponent<ScriptedActionGroup>().interruptable = true;
-            ending.DumpTruck = Obj("DumpTruck").AddComponent<Animator>();
-            ending.Mattress = Obj("Mattress").AddComponent<Animator>();
-            ending.Dog = Obj("EndingDog").AddComponent<Animator>();
+            ending.ScriptedSequence = NewObject("EndingSequence").AddComponent<ScriptedSequence>();
+            NewObject("Wait", ending.ScriptedSequence.transform).AddComponent<ScriptedActionGroup>().interruptable = true;
+            ending.DumpTruck = NewObject("DumpTruck").AddComponent<Animator>();
+            ending.Mattress = NewObject("Mattress").AddComponent<Animator>();
+            ending.Dog = NewObject("EndingDog").AddComponent<Animator>();
             ending.Dog.gameObject.AddComponent<EndingDog>();
-            ending.creditsZone = Obj("CreditsZone", null, new Vector3(0f, 30f, 0f)).AddComponent<CameraZone>();
-            ending.storyPanel = Obj("EndingStoryPanel").AddComponent<EndingStoryPanel>();
-            ending.storyPanel.creditsSequence = Obj("Credits");
+            ending.creditsZone = NewObject("CreditsZone", null, new Vector3(0f, 30f, 0f)).AddComponent<CameraZone>();
+            ending.storyPanel = NewObject("EndingStoryPanel").AddComponent<EndingStoryPanel>();
+            ending.storyPanel.creditsSequence = NewObject("Credits");
             ending.storyPanel.creditsSequence.SetActive(false);
-            ending.storyPanel.photoGroup = Obj("Photo", ending.storyPanel.transform).AddComponent<CanvasGroup>();
-            ending.storyPanel.handImage = Obj("Hand", ending.storyPanel.transform).AddComponent<Image>();
+            ending.storyPanel.photoGroup = NewObject("Photo", ending.storyPanel.transform).AddComponent<CanvasGroup>();
+            ending.storyPanel.handImage = NewObject("Hand", ending.storyPanel.transform).AddComponent<Image>();
             ending.storyPanel.fadeSphere = FadeSphere();
-            InstantCamera camera = Obj("InstantCamera", null, new Vector3(1f, 1f, 3.5f)).AddComponent<InstantCamera>();
-            camera.flashLocation = Obj("Flash", camera.GetComponent<Transform>(), Vector3.up * 0.1f).transform;
+            InstantCamera camera = NewObject("InstantCamera", null, new Vector3(1f, 1f, 3.5f)).AddComponent<InstantCamera>();
+            camera.flashLocation = NewObject("Flash", camera.GetComponent<Transform>(), Vector3.up * 0.1f).transform;
         });
         play.Frames(1);
         Log.Clear();

@@ -241,22 +241,22 @@ public class PuzzleTests
         }
     }
 
-    /// <summary>Goals a and b drive obj (built as the scene would, woken after its fields are set).</summary>
+    /// <summary>Goals a and b drive the connected object (built as the scene would, woken after its fields are set).</summary>
     static T Connected<T>(out Goal a, out Goal b, System.Action<T> setUp) where T : ConnectedObject
     {
         Goal ga = null, gb = null;
-        T obj = null;
+        T connected = null;
         UnityEngine.StandIn.Engine.Loading(() =>
         {
             ga = new GameObject("GoalA").AddComponent<Goal>();
             gb = new GameObject("GoalB").AddComponent<Goal>();
-            obj = new GameObject(typeof(T).Name).AddComponent<T>();
-            obj.goals = new[] { new ConnectedObject.GoalDef { goal = ga }, new ConnectedObject.GoalDef { goal = gb } };
-            setUp(obj);
+            connected = new GameObject(typeof(T).Name).AddComponent<T>();
+            connected.goals = new[] { new ConnectedObject.GoalDef { goal = ga }, new ConnectedObject.GoalDef { goal = gb } };
+            setUp(connected);
         });
         a = ga;
         b = gb;
-        return obj;
+        return connected;
     }
 
     static Transform Point(Vector3 at)

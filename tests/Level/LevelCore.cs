@@ -137,25 +137,25 @@ public static partial class LevelScene
         input.AddComponent<PlayerInput>();
 
         // The player's hand model held at the controller.
-        GameObject hand0 = new GameObject("PlayerHand");
-        hand0.transform.SetParent(arm.transform, false);
-        Transform handModel = Child(hand0, "HandModel", Vector3.zero);
+        GameObject playerHand = new GameObject("PlayerHand");
+        playerHand.transform.SetParent(arm.transform, false);
+        Transform handModel = Child(playerHand, "HandModel", Vector3.zero);
         handModel.gameObject.AddComponent<Animator>();
         handModel.gameObject.AddComponent<SkinnedMeshRenderer>();
-        hand0.AddComponent<PlayerHand>().handTransform = handModel;
+        playerHand.AddComponent<PlayerHand>().handTransform = handModel;
 
-        GameObject rm = new GameObject("ReticleManager");
-        rm.transform.SetParent(input.transform, false);
-        ReticleManager manager = rm.AddComponent<ReticleManager>();
+        GameObject reticles = new GameObject("ReticleManager");
+        reticles.transform.SetParent(input.transform, false);
+        ReticleManager manager = reticles.AddComponent<ReticleManager>();
         manager.raycastDistance = 50f;
         manager.layerMask = (1 << Layers.ground) | (1 << Layers.obstacles) | (1 << Layers.narrowGround) | (1 << Layers.noClimb) | (1 << Layers.kidInteraction);
 
         GameObject pointer = Prefab("ReticlePointer");
         pointer.AddComponent<SpriteRenderer>();
-        ReticlePointer rp = pointer.AddComponent<ReticlePointer>();
-        rp.type = Reticle.ReticleInteractionType.Pointer;
-        rp.glow = Child(pointer, "Glow", Vector3.zero).gameObject.AddComponent<SpriteRenderer>();
-        manager.reticlePointer = rp;
+        ReticlePointer pointerReticle = pointer.AddComponent<ReticlePointer>();
+        pointerReticle.type = Reticle.ReticleInteractionType.Pointer;
+        pointerReticle.glow = Child(pointer, "Glow", Vector3.zero).gameObject.AddComponent<SpriteRenderer>();
+        manager.reticlePointer = pointerReticle;
 
         GameObject hand = Prefab("ReticleHand");
         Child(hand, "HandSprite", Vector3.zero).gameObject.AddComponent<SpriteRenderer>();
@@ -176,11 +176,11 @@ public static partial class LevelScene
 
         manager.reticleUIPointer = Prefab("ReticleUIPointer").AddComponent<ReticleUIPointer>();
 
-        GameObject duic = Prefab("DaydreamUIController");
-        DaydreamUIController ui = duic.AddComponent<DaydreamUIController>();
-        ui.clickButtonTooltip = Child(duic, "ClickTooltip", Vector3.zero).gameObject.AddComponent<Text>();
-        ui.appButtonTooltip = Child(duic, "AppTooltip", Vector3.zero).gameObject.AddComponent<Text>();
-        ui.controllerRenderer = duic.AddComponent<MeshRenderer>();
+        GameObject controllerUI = Prefab("DaydreamUIController");
+        DaydreamUIController ui = controllerUI.AddComponent<DaydreamUIController>();
+        ui.clickButtonTooltip = Child(controllerUI, "ClickTooltip", Vector3.zero).gameObject.AddComponent<Text>();
+        ui.appButtonTooltip = Child(controllerUI, "AppTooltip", Vector3.zero).gameObject.AddComponent<Text>();
+        ui.controllerRenderer = controllerUI.AddComponent<MeshRenderer>();
         ui.defaultMaterial = new Material((Shader)null) { name = "ControllerDefault" };
         ui.pauseMenuMaterial = new Material((Shader)null) { name = "ControllerPause" };
         manager.daydreamUIController = ui;
