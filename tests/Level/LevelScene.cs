@@ -16,7 +16,6 @@ public static partial class LevelScene
         BuildSequences();
         BuildItems();
         BuildSceneHelpers();
-        BuildHands();
         LevelEnd.Build();
         LevelKidAnim.Build();
     }
@@ -30,5 +29,4 @@ public static partial class LevelScene
     static partial void BuildSequences();
     static partial void BuildItems();
     static partial void BuildSceneHelpers();
-    static partial void BuildHands();
 }
