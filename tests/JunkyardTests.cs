@@ -23,7 +23,7 @@ public class JunkyardTests
 
     static void Until(Play play, System.Func<bool> done, float seconds)
     {
-        for (float t = 0f; t < seconds && !done(); t += 1f / 60f) play.Frames(1);
+        for (float t = 0f; t < seconds && !done(); t += Program.FrameTime) play.Frames(1);
         Assert.True(done());
     }
 
