@@ -39,28 +39,28 @@ public static class Commands
 {
     public static void Run(string line)
     {
-        string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        switch (w[0])
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        switch (words[0])
         {
-            case "wait": Frames(Seconds(Number(w[1]))); break;
+            case "wait": Frames(Seconds(Number(words[1]))); break;
             case "click": DeviceInput.ClickButton = true; Frames(1); break;
             case "release": DeviceInput.ClickButton = false; Frames(1); break;
             case "back": DeviceInput.AppButton = true; Frames(1); DeviceInput.AppButton = false; Frames(1); break;
             case "touch":
                 DeviceInput.IsTouching = true;
-                DeviceInput.TouchPos = new Vector2(Number(w[1]), Number(w[2]));
+                DeviceInput.TouchPos = new Vector2(Number(words[1]), Number(words[2]));
                 Frames(1);
                 break;
             case "untouch": DeviceInput.IsTouching = false; Frames(1); break;
-            case "swipe": Swipe(w[1] == "left" ? -1f : 1f); break;
+            case "swipe": Swipe(words[1] == "left" ? -1f : 1f); break;
             case "aim":
-                DeviceInput.Orientation = Quaternion.Euler(-Number(w[2]), Number(w[1]), 0f);
+                DeviceInput.Orientation = Quaternion.Euler(-Number(words[2]), Number(words[1]), 0f);
                 Frames(1);
                 break;
             case "select": Select(line.Substring(line.IndexOf(' ') + 1)); Frames(1); break;
-            case "slide": Slide(w[1], Number(w[2])); Frames(1); break;
+            case "slide": Slide(words[1], Number(words[2])); Frames(1); break;
             case "tree": foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>()) if (t.parent == null) Print(t, ""); break;
-            default: throw new ArgumentException("unknown command: " + w[0]);
+            default: throw new ArgumentException("unknown command: " + words[0]);
         }
     }
 
