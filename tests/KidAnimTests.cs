@@ -51,7 +51,7 @@ public class KidAnimTests : IDisposable
         _play.Seconds(seconds);
     }
 
-    /// <summary>Plays n frames (the engine runs the IK pass), each followed by the state's behaviour update.</summary>
+    /// <summary>Plays that many frames (the engine runs the IK pass), each followed by the state's behaviour update.</summary>
     void Animate(int frames, StateMachineBehaviour state)
     {
         for (int i = 0; i < frames; i++)
