@@ -87,11 +87,11 @@ namespace PrineVia
 			//create a new manager if one wasn't passed in
 			if (instance == null) {
 				// typeof(T).ToString() gives the namespace-qualified name, trimmed below.
-				m = new GameObject (((System.Type)typeof(T)).ToString ());
-				manager = m.AddComponent<T> () as MonoBehaviour;
+				m = new GameObject (typeof(T).ToString ());
+				manager = m.AddComponent<T> ();
 			} else { //otherwise use the one that was passed in
 				m = instance.gameObject;
-				manager = (instance as MonoBehaviour);
+				manager = instance;
 				// A passed-in object belongs to the scene, so it is always tracked as a regular
 				// manager and purged on reset.
 				if (super) {
@@ -152,7 +152,7 @@ namespace PrineVia
 			if (manager != null) {
 				return manager;
 			}
-			Debug.Log ("Couldn't find a manager of type " + ((System.Type)typeof(T)).ToString () + "!");
+			Debug.Log ("Couldn't find a manager of type " + typeof(T).ToString () + "!");
 			return null;
 		}
 		public void PurgeManagers()
