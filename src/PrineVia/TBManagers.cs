@@ -82,32 +82,32 @@ namespace PrineVia
 		/// <typeparam name="T">The manager's type.</typeparam>
 		public MonoBehaviour AddManager<T>(bool super = false, T instance = null) where T : MonoBehaviour
 		{
-			GameObject m;
+			GameObject managerObject;
 			MonoBehaviour manager;
 			//create a new manager if one wasn't passed in
 			if (instance == null) {
 				// typeof(T).ToString() gives the namespace-qualified name, trimmed below.
-				m = new GameObject (typeof(T).ToString ());
-				manager = m.AddComponent<T> ();
+				managerObject = new GameObject (typeof(T).ToString ());
+				manager = managerObject.AddComponent<T> ();
 			} else { //otherwise use the one that was passed in
-				m = instance.gameObject;
+				managerObject = instance.gameObject;
 				manager = instance;
 				// A passed-in object belongs to the scene, so it is always tracked as a regular
 				// manager and purged on reset.
 				if (super) {
-					Debug.LogWarning ("Trying to add scene instance of " + m.name + " as a SuperManager. This is not allowed because multiple SuperManager copies of it would exist on multiple scene loads. Forcing it to be a regular manager...");
+					Debug.LogWarning ("Trying to add scene instance of " + managerObject.name + " as a SuperManager. This is not allowed because multiple SuperManager copies of it would exist on multiple scene loads. Forcing it to be a regular manager...");
 					super = false;
 				}
 			}
 			//make's the manager object a child of Managers
-			m.transform.parent = gameObject.transform;
+			managerObject.transform.parent = gameObject.transform;
 			//remove the namespace from the object name
-			string name = m.name;
+			string name = managerObject.name;
 			// For example, "PrineVia.TBSceneManager" becomes "TBSceneManager". Names without a dot
 			// are kept as they are.
-			int length = name.LastIndexOf (".");
-			if (length >= 0) {
-				m.name = name.Substring (length + 1);
+			int lastDot = name.LastIndexOf (".");
+			if (lastDot >= 0) {
+				managerObject.name = name.Substring (lastDot + 1);
 			}
 			//if we aren't persisting this manager through scene swaps, track it in case we have to remove it
 			if (!super) {
