@@ -23,7 +23,7 @@ namespace PrineVia {
 			}
 			// The Daydream and GVR controller components are added whatever the requirements say.
 			gameObject.AddComponent<TBDaydreamController>(); //constantly on
-			GvrController gvr = gameObject.AddComponent<GvrController>();
+			gameObject.AddComponent<GvrController>();
 		}
 		/// <summary>
 		/// Returns null until the first scene-enter event has run.
