@@ -87,20 +87,20 @@ namespace PrineVia
 		/// <returns>The dynamics of the tracked device</returns>
 		protected TrackedDeviceDynamics CalculateDynamics()
 		{
-			TrackedDeviceDynamics d = new TrackedDeviceDynamics ();
-			Vector3 v = Vector3.zero;
-			Vector3 av = Vector3.zero;
+			TrackedDeviceDynamics result = new TrackedDeviceDynamics ();
+			Vector3 velocitySum = Vector3.zero;
+			Vector3 angularVelocitySum = Vector3.zero;
 			for (int i = 0; i < dynamics.Length; i++) {
 				if (dynamics [i] != null) {
-					v += dynamics [i].velocity;
-					av += dynamics [i].angularVelocity;
+					velocitySum += dynamics [i].velocity;
+					angularVelocitySum += dynamics [i].angularVelocity;
 				}
 			}
 			// Divides by the full ring length. For example, ten samples summing to 12 m/s give 1.2
 			// m/s.
-			d.velocity = v / dynamics.Length;
-			d.angularVelocity = av / dynamics.Length;
-			return d;
+			result.velocity = velocitySum / dynamics.Length;
+			result.angularVelocity = angularVelocitySum / dynamics.Length;
+			return result;
 		}
 		/// <summary>
 		/// Records a single frame of dynamic measurements and fills in the structure
@@ -111,8 +111,8 @@ namespace PrineVia
 			// Angular velocity is in degrees per second from Euler angle differences, each taken the
 			// short way round, so 359 to 1 degree is 2 degrees.
 			dynamics [sampleIndex].velocity = (transform.position - lastPosition) / Time.deltaTime;
-			Vector3 e = transform.eulerAngles;
-			dynamics [sampleIndex].angularVelocity = new Vector3 (Mathf.DeltaAngle (lastRotation.x, e.x), Mathf.DeltaAngle (lastRotation.y, e.y), Mathf.DeltaAngle (lastRotation.z, e.z)) / Time.deltaTime;
+			Vector3 euler = transform.eulerAngles;
+			dynamics [sampleIndex].angularVelocity = new Vector3 (Mathf.DeltaAngle (lastRotation.x, euler.x), Mathf.DeltaAngle (lastRotation.y, euler.y), Mathf.DeltaAngle (lastRotation.z, euler.z)) / Time.deltaTime;
 			sampleIndex++;
 			// Wraps so the oldest sample is overwritten next.
 			if (sampleIndex == dynamics.Length) {
