@@ -27,8 +27,8 @@ namespace PrineVia {
 			
             //Grab the serialized JSON.
             platformServiceIDs = TBData.DeserializeResourceFile<TBPlatformServiceIDs>("Settings/ServiceIDs");
-            TBControllerSettings cs = TBData.DeserializeResourceFile<TBControllerSettings>("Settings/ControllerSettings");
-            controllerRequirements = cs.requirements;
+            TBControllerSettings controllerSettings = TBData.DeserializeResourceFile<TBControllerSettings>("Settings/ControllerSettings");
+            controllerRequirements = controllerSettings.requirements;
             // Enforce logical settings
             if (!controllerRequirements.gamepadSupported) {
                 controllerRequirements.gamepadEmulatesTouchpad = false;
@@ -43,7 +43,7 @@ namespace PrineVia {
                 controllerRequirements.mouseEmulatesTouchpad = false;
             }
 
-            calibrationSettings = cs.calibrationMenu;
+            calibrationSettings = controllerSettings.calibrationMenu;
 
 			playerSettings = GetPlayerSettings();
 			qualityLevel = SetQualityLevel();
@@ -88,26 +88,26 @@ namespace PrineVia {
 		}
 		
 		private static TBPlayerSettings GetPlayerSettings() {
-			TBPlayerSettings s = new TBPlayerSettings();
+			TBPlayerSettings settings = new TBPlayerSettings();
  			// The filename is looked up in the player's data folder.
  			if (TBData.HasDataFile(playerSettingsFilename)) {
-				s = TBData.DeserializeFromFile<TBPlayerSettings>(playerSettingsFilename);
+				settings = TBData.DeserializeFromFile<TBPlayerSettings>(playerSettingsFilename);
 			}
 			// A missing languagePrefix is treated as a first run. Language, all three volumes at 1
 			// and handedness from the GVR preference are filled in and written out.
-			if (s.languagePrefix == null) {
-				s.languagePrefix = SetLanguage(Application.systemLanguage);
-                s.languageFull = Application.systemLanguage;
-                s.musicVolume = 1f;
-				s.sfxVolume = 1f;
-				s.voVolume = 1f;
-				s.rightHanded = GvrSettings.Handedness == GvrSettings.UserPrefsHandedness.Right;
-				// SavePlayerSettings writes the static field, not s, so the field has to be
-				// assigned first.
-				playerSettings = s;
+			if (settings.languagePrefix == null) {
+				settings.languagePrefix = SetLanguage(Application.systemLanguage);
+                settings.languageFull = Application.systemLanguage;
+                settings.musicVolume = 1f;
+				settings.sfxVolume = 1f;
+				settings.voVolume = 1f;
+				settings.rightHanded = GvrSettings.Handedness == GvrSettings.UserPrefsHandedness.Right;
+				// SavePlayerSettings writes the static field, not the local settings, so the field
+				// has to be assigned first.
+				playerSettings = settings;
 				SavePlayerSettings();
 			}
-			return s;
+			return settings;
 		}
 
 		public static void SavePlayerSettings() {
