@@ -46,7 +46,7 @@ namespace PrineVia {
             calibrationSettings = controllerSettings.calibrationMenu;
 
 			playerSettings = GetPlayerSettings();
-			qualityLevel = SetQualityLevel();
+			qualityLevel = GetQualityLevel();
             LanguageUI.SetLanguage(playerSettings.languageFull);
         }
 		
@@ -83,7 +83,7 @@ namespace PrineVia {
 			}
 		}
 			
-		private static TBQualityLevel SetQualityLevel() {
+		private static TBQualityLevel GetQualityLevel() {
 			return TBQualityLevel.PCHigh;
 		}
 		
