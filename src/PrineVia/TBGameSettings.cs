@@ -96,7 +96,7 @@ namespace PrineVia {
 			// A missing languagePrefix is treated as a first run. Language, all three volumes at 1
 			// and handedness from the GVR preference are filled in and written out.
 			if (settings.languagePrefix == null) {
-				settings.languagePrefix = SetLanguage(Application.systemLanguage);
+				settings.languagePrefix = GetLanguagePrefix(Application.systemLanguage);
                 settings.languageFull = Application.systemLanguage;
                 settings.musicVolume = 1f;
 				settings.sfxVolume = 1f;
@@ -119,7 +119,7 @@ namespace PrineVia {
 		/// other language falls back to "en_", while languageFull still holds the real system
 		/// language.
 		/// </summary>
-		private static string SetLanguage(SystemLanguage sysLang) {
+		private static string GetLanguagePrefix(SystemLanguage sysLang) {
 			switch (sysLang) {
 				case (SystemLanguage.English):
 					return "en_";
