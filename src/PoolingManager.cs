@@ -106,7 +106,7 @@ public class PoolingManager : PresetManager
     /// <summary>
     /// Skips a group already added, so shared groups are not registered twice.
     /// </summary>
-    public void AddGroupTooPool(TBPoolingGroup group)
+    public void AddGroupToPool(TBPoolingGroup group)
     {
         if (_loadedGroups.Contains(group)) { return; }
         PoolBoss.Instance.AddPoolingGroup(group.poolItems);
@@ -122,7 +122,7 @@ public class PoolingManager : PresetManager
         for (int i=0; i<environmentGroups.Count; i++) {
             if (environmentGroups[i].environment == environment) {
                 for (int j=0; j<environmentGroups[i].groups.Count; j++) {
-                    AddGroupTooPool(environmentGroups[i].groups[j]);
+                    AddGroupToPool(environmentGroups[i].groups[j]);
                 }
                 break;
             }
@@ -138,7 +138,7 @@ public class PoolingManager : PresetManager
         if (_loadedNPCGroups.Contains(npc)) { return; }
         for (int i=0; i<npcGroups.Count; i++) {
             if (npcGroups[i].npc == npc) {
-                AddGroupTooPool(npcGroups[i].group);
+                AddGroupToPool(npcGroups[i].group);
                 _loadedNPCGroups.Add(npc);
                 break;
             }
@@ -149,7 +149,7 @@ public class PoolingManager : PresetManager
         if (_loadedItemGroups.Contains(itemType)) { return; }
         for (int i=0; i<itemGroups.Count; i++) {
             if (itemGroups[i].item == itemType) {
-                AddGroupTooPool(itemGroups[i].group);
+                AddGroupToPool(itemGroups[i].group);
                 _loadedItemGroups.Add(itemType);
                 break;
             }
@@ -160,7 +160,7 @@ public class PoolingManager : PresetManager
         if (_loadedImaginaryItemGroups.Contains(itemType)) { return; }
         for (int i=0; i<imaginaryItemGroups.Count; i++) {
             if (imaginaryItemGroups[i].item == itemType) {
-                AddGroupTooPool(imaginaryItemGroups[i].group);
+                AddGroupToPool(imaginaryItemGroups[i].group);
                 _loadedImaginaryItemGroups.Add(itemType);
                 break;
             }
@@ -172,7 +172,7 @@ public class PoolingManager : PresetManager
         if (GameManagers.instance.IsMenuScene()) { return; }
         for (int i = 0; i < globalPoolingGroups.Count; i++)
         {
-            AddGroupTooPool(globalPoolingGroups[i]);
+            AddGroupToPool(globalPoolingGroups[i]);
         }
 
         _loadedGlobalPoolingGroups = true;
