@@ -5,8 +5,8 @@ public class TreasureMagnifyingGlassBehavior : TreasureBehavior {
 
     public Transform cameraTransform;
     public Transform lensTransform;
-    private Vector3 _cameraAngle;
-	private Vector3 _glassAngle;
+    private Vector3 _facingPoint;
+	private Vector3 _lensUpPoint;
 	
     void Start()
     {
@@ -40,11 +40,11 @@ public class TreasureMagnifyingGlassBehavior : TreasureBehavior {
 	{
 		// Point half a unit ahead of the lens along the player's facing; with the point five units
 		// along the lens's up axis it gives the view direction.
-		_cameraAngle = lensTransform.position + TBCameraRig.instance.GetTBCenter().transform.forward * 0.5f;
-		_glassAngle = lensTransform.position + lensTransform.up * 5f;
+		_facingPoint = lensTransform.position + TBCameraRig.instance.GetTBCenter().transform.forward * 0.5f;
+		_lensUpPoint = lensTransform.position + lensTransform.up * 5f;
         cameraTransform.position = lensTransform.position;
         // Looks from the facing point towards the lens-up point, so tilting the lens steers the
         // camera.
-        cameraTransform.rotation = Quaternion.LookRotation( _glassAngle - _cameraAngle, Vector3.up );
+        cameraTransform.rotation = Quaternion.LookRotation( _lensUpPoint - _facingPoint, Vector3.up );
     }
 }
