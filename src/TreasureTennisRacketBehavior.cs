@@ -34,12 +34,12 @@ public class TreasureTennisRacketBehavior : TreasureBehavior {
             return;
         }
         // Squared per-frame travel scaled by 500 and capped at 1; a 0.03 unit step gives 0.45.
-        float _speed = (transform.position - _lastPosition).sqrMagnitude * 500;
-        if (_speed > 1f) {
-            _speed = 1f;
+        float speed = (transform.position - _lastPosition).sqrMagnitude * 500;
+        if (speed > 1f) {
+            speed = 1f;
         }
         // Eases volume towards the target at ten times frame time to smooth out jitter.
-        _wooshingSound.ActingVariation.VarAudio.volume = Mathf.Lerp(_wooshingSound.ActingVariation.VarAudio.volume, _speed, Time.deltaTime * 10);
+        _wooshingSound.ActingVariation.VarAudio.volume = Mathf.Lerp(_wooshingSound.ActingVariation.VarAudio.volume, speed, Time.deltaTime * 10);
         _lastPosition = transform.position;
     }
 }

@@ -18,10 +18,10 @@ public class TreasureToyRobotBehavior : TreasureBehavior {
     void Awake()
     {
         // Only bodies that carry a HingeJoint are driven, one per joint, in the same order.
-        HingeJoint[] _joints = GetComponentsInChildren<HingeJoint>();
-        _rigidbodies = new Rigidbody[_joints.Length];
-        for (int i = 0; i < _joints.Length; i++) {
-            _rigidbodies[i] = _joints[i].GetComponent<Rigidbody>();
+        HingeJoint[] joints = GetComponentsInChildren<HingeJoint>();
+        _rigidbodies = new Rigidbody[joints.Length];
+        for (int i = 0; i < joints.Length; i++) {
+            _rigidbodies[i] = joints[i].GetComponent<Rigidbody>();
         }
 
         // Flicker images stay hidden until the button is pressed.
@@ -57,8 +57,8 @@ public class TreasureToyRobotBehavior : TreasureBehavior {
     IEnumerator FlickerRoutine()
     {
         // Twenty on/off cycles of 0.05 s each, about two seconds in all.
-        int _flickers = 20;
-        while (_flickers > 0) {
+        int flickers = 20;
+        while (flickers > 0) {
             for (int i = 0; i < flickerImages.Length; i++) {
                 flickerImages[i].color = _onColor;
             }
@@ -67,7 +67,7 @@ public class TreasureToyRobotBehavior : TreasureBehavior {
                 flickerImages[i].color = _offColor;
             }
             yield return _flickerSpan;
-            _flickers--;
+            flickers--;
         }
         ToggleImages(false);
         _flickerRoutine = null;
