@@ -87,67 +87,67 @@ namespace MiniGame
         void SpawnWave(int count)
         {
             //track used lanes so no lane gets two spikes in one wave
-            bool out1 = false;
-            bool out2 = false;
-            bool out3 = false;
+            bool topTaken = false;
+            bool middleTaken = false;
+            bool bottomTaken = false;
 
             for (int i = 0; i < count; i++)
             {
                 // Range(0, 3) with ints excludes 3, giving Top, Bottom or Middle.
-                SpawnLocation rand = (SpawnLocation)UnityEngine.Random.Range(0, 3);
-                switch (rand)
+                SpawnLocation lane = (SpawnLocation)UnityEngine.Random.Range(0, 3);
+                switch (lane)
                 {
                     // A lane already taken falls through to the next free lane, so count spikes
                     // always fill count different lanes, up to three.
                     case SpawnLocation.Top:
-                        if (!out1)
+                        if (!topTaken)
                         {
                             SpawnSpike(SpawnLocation.Top);
-                            out1 = true;
+                            topTaken = true;
                         }
-                        else if (!out2)
+                        else if (!middleTaken)
                         {
                             SpawnSpike(SpawnLocation.Middle);
-                            out2 = true;
+                            middleTaken = true;
                         }
-                        else if (!out3)
+                        else if (!bottomTaken)
                         {
                             SpawnSpike(SpawnLocation.Bottom);
-                            out3 = true;
+                            bottomTaken = true;
                         }
                         break;
                     case SpawnLocation.Middle:
-                        if (!out2)
+                        if (!middleTaken)
                         {
                             SpawnSpike(SpawnLocation.Middle);
-                            out2 = true;
+                            middleTaken = true;
                         }
-                        else if (!out3)
+                        else if (!bottomTaken)
                         {
                             SpawnSpike(SpawnLocation.Bottom);
-                            out3 = true;
+                            bottomTaken = true;
                         }
-                        else if (!out1)
+                        else if (!topTaken)
                         {
                             SpawnSpike(SpawnLocation.Top);
-                            out1 = true;
+                            topTaken = true;
                         }
                         break;
                     case SpawnLocation.Bottom:
-                        if (!out3)
+                        if (!bottomTaken)
                         {
                             SpawnSpike(SpawnLocation.Bottom);
-                            out3 = true;
+                            bottomTaken = true;
                         }
-                        else if (!out1)
+                        else if (!topTaken)
                         {
                             SpawnSpike(SpawnLocation.Top);
-                            out1 = true;
+                            topTaken = true;
                         }
-                        else if (!out2)
+                        else if (!middleTaken)
                         {
                             SpawnSpike(SpawnLocation.Middle);
-                            out2 = true;
+                            middleTaken = true;
                         }
                         break;
                 }
