@@ -179,7 +179,7 @@ public class KidTreasure : KidInteractiveObject
         // Just rotate the low res model to do things in the UI
         Vector3 camDir = PrineVia.TBCameraRig.instance.GetTBCenter().position - (Kid.instance.transform.position + Vector3.up * 2.0f);
 
-        Transform par = transform.parent;
+        Transform originalParent = transform.parent;
         // Temporarily parenting to the camera rig with zero local angles makes the object take the
         // rig's rotation; the original parent is then restored.
         transform.SetParent(PrineVia.TBCameraRig.instance.transform);
@@ -187,7 +187,7 @@ public class KidTreasure : KidInteractiveObject
 
         model.lowResModel.transform.localEulerAngles = model.presentationAngle;
 
-        transform.SetParent(par);
+        transform.SetParent(originalParent);
     }
 
     void OnSlingshotHitNearby()
