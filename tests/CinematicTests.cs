@@ -140,9 +140,9 @@ public class CinematicTests : System.IDisposable
         Assert.Contains(TutorialMessage.instance.text.text, new[] { "01", "02" }.Select(n => I2.Loc.ScriptLocalization.Get("Tutorial_MovementStart_" + n)));
         Assert.False(intro.startTreeCollider.enabled);
         // The player calls the kid and points where it should go.
-        ItemTests.Aim(Kid.instance.transform.position + Vector3.up * 0.5f);
+        KidCoreTests.Aim(Kid.instance.transform.position + Vector3.up * 0.5f);
         Commands.Run("click");
-        ItemTests.Aim(GameObject.Find("Key").transform.position);
+        KidCoreTests.Aim(GameObject.Find("Key").transform.position);
         Assert.True(intro.startTreeCollider.enabled);
     }
 

@@ -13,21 +13,10 @@ using Scene = SceneLookup.ImaginaryFriendScene;
 /// </summary>
 public class ItemTests
 {
-    /// <summary>Points the controller at a spot, as the player turning the pointer would.</summary>
-    public static void Aim(Vector3 target)
-    {
-        for (int i = 0; i < 3; i++)
-        {
-            Vector3 dir = target - PlayerInput.instance.transform.position;
-            DeviceInput.Orientation = Quaternion.Inverse(TBCameraRig.instance.transform.rotation) * Quaternion.LookRotation(dir);
-            Commands.Frames(1);
-        }
-    }
-
     /// <summary>Points at the object and clicks on it: the kid is sent there.</summary>
-    public static void Send(GameObject target)
+    internal static void Send(GameObject target)
     {
-        Aim(target.transform.position);
+        KidCoreTests.Aim(target.transform.position);
         Commands.Run("click");
         Commands.Run("release");
     }
@@ -97,7 +86,7 @@ public class ItemTests
         // The click takes the slingshot, and only that: held on the ground by the kid, it does not
         // walk him. The tutorial then asks to pull it.
         Vector3 kidAt = Kid.instance.transform.position;
-        Aim(kidAt + new Vector3(1.5f, 0f, 1f));
+        KidCoreTests.Aim(kidAt + new Vector3(1.5f, 0f, 1f));
         Press(true);
         play.Seconds(1f);
         Press(false);
@@ -108,10 +97,10 @@ public class ItemTests
 
         // Pulled back while pointing by the kid, swung to the target and let go: a hit, and the kid stays.
         SlingshotTarget target = Object.FindObjectOfType<SlingshotTarget>();
-        Aim(kidAt + new Vector3(1.5f, 0f, 2.3f));
+        KidCoreTests.Aim(kidAt + new Vector3(1.5f, 0f, 2.3f));
         Press(true);
         play.Seconds(0.6f);
-        Aim(target.transform.position);
+        KidCoreTests.Aim(target.transform.position);
         play.Seconds(0.6f);
         Assert.True(slingshot.IsFullyCharged());
         Press(false);
@@ -145,7 +134,7 @@ public class ItemTests
 
         // Taken, pulled and put away mid-pull: no shot, now or on the next take.
         SlingshotTarget target = Object.FindObjectOfType<SlingshotTarget>();
-        Aim(target.transform.position);
+        KidCoreTests.Aim(target.transform.position);
         Press(true); Press(false);
         Press(true);
         play.Seconds(1.2f);
@@ -155,7 +144,7 @@ public class ItemTests
 
         VisitSlingshotSpot(play);
         Assert.True(Kid.instance.GetEquippedItem().IsImaginary());
-        Aim(target.transform.position);
+        KidCoreTests.Aim(target.transform.position);
         Press(true); Press(false);
         Assert.True(spot.IsInteracting());
         Assert.Equal(0, target.GetHitCount());

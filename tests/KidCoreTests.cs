@@ -11,7 +11,7 @@ using Xunit;
 public class KidCoreTests
 {
     /// <summary>Points the controller so the pointer ray from PlayerInput passes through target.</summary>
-    public static void Aim(Vector3 target)
+    internal static void Aim(Vector3 target)
     {
         for (int i = 0; i < 3; i++)
         {

@@ -14,7 +14,7 @@ public class PuzzleTests
     }
 
     /// <summary>The player points at the object's icon and clicks: the kid walks there and uses it.</summary>
-    public static void Use(Play play, KidInteractiveObject o, float seconds)
+    internal static void Use(Play play, KidInteractiveObject o, float seconds)
     {
         KidCoreTests.Aim(o.GetInteractionIcon().transform.position);
         Commands.Run("click");

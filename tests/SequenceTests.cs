@@ -78,7 +78,7 @@ public class SequenceTests
         Assert.True(BubbleShown());
         Assert.Equal(I2.Loc.ScriptLocalization.Get("Tutorial_MovementStart_01"), Text());
         // Pointing at the kid brings the controller graphic with the click button lit.
-        ItemTests.Aim(Kid.instance.GetComponent<Transform>().position + Vector3.up * 0.5f);
+        KidCoreTests.Aim(Kid.instance.GetComponent<Transform>().position + Vector3.up * 0.5f);
         play.Seconds(0.5f);
         Assert.Equal(I2.Loc.ScriptLocalization.Get("Tutorial_MovementStart_02"), Text());
         Assert.True(DaydreamControllerGraphic.instance.gameObject.activeSelf);
@@ -109,7 +109,7 @@ public class SequenceTests
         using var play = new Play();
         play.Load("Forest01");
         play.Seconds(2.5f);
-        ItemTests.Aim(GameObject.Find("StoneSlab").GetComponentInChildren<Handle>().transform.position);
+        KidCoreTests.Aim(GameObject.Find("StoneSlab").GetComponentInChildren<Handle>().transform.position);
         play.Frames(5);
         Commands.Run("click");
         play.Frames(2);
