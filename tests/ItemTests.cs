@@ -24,9 +24,7 @@ public class ItemTests
     [Fact]
     public void TheKidFetchesTheTorchRaisesItAndOnlyTheKeyOpensTheLock()
     {
-        using var play = new Play();
-        play.Load("Forest02");
-        play.Seconds(0.5f);
+        using var play = PuzzleTests.Level("Forest02");
         Item torch = GameObject.Find("Torch").GetComponent<Item>();
         Send(torch.gameObject);
         play.Seconds(8f);
@@ -153,9 +151,7 @@ public class ItemTests
     [Fact]
     public void TheKidEmptyHandedIsRefusedAtTheSlingshotSpot()
     {
-        using var play = new Play();
-        play.Load("Forest02");
-        play.Seconds(0.5f);
+        using var play = PuzzleTests.Level("Forest02");
         KidImaginaryItemLocation spot = VisitSlingshotSpot(play);
         Assert.Null(Kid.instance.GetTargetInteractiveObject());
         Assert.True(spot.CanBeSelected());
@@ -171,9 +167,7 @@ public class ItemTests
     [Fact]
     public void TheKidCollectsTheLevelsTreasureAndASecondVisitFindsItGone()
     {
-        using var play = new Play();
-        play.Load("Forest02");
-        play.Seconds(0.5f);
+        using var play = PuzzleTests.Level("Forest02");
         KidTreasure treasure = Object.FindObjectOfType<KidTreasure>();
         Assert.Equal(TreasureRoster.TreasureType.SparklePen, treasure.model.treasureType);
         Assert.NotNull(treasure.transform.Find("Treasure-Aura-VFX"));

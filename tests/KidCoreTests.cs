@@ -28,13 +28,7 @@ public class KidCoreTests
         return lines;
     }
 
-    public static Play Level()
-    {
-        Play play = new Play();
-        play.Load("Forest01");
-        play.Seconds(0.5f);
-        return play;
-    }
+    public static Play Level() => PuzzleTests.Level("Forest01");
 
     static float Speed() => Kid.instance.GetComponent<Animator>().GetFloat(KidAnimHashIDs.hMovementSpeedFloat);
 
@@ -253,9 +247,7 @@ public class KidCoreTests
     [Fact]
     public void ATreasureOutOfReachIsWalkedToAndPickedUp()
     {
-        using Play play = new Play();
-        play.Load("Forest02");
-        play.Seconds(0.5f);
+        using Play play = PuzzleTests.Level("Forest02");
         KidTreasure treasure = Object.FindObjectOfType<KidTreasure>();
         Kid.instance.SetTargetTreasure(treasure);
         play.Seconds(12f);
